@@ -1,0 +1,31 @@
+namespace Pelmemex.VelnoRia.Common
+{
+    /// <summary>
+    /// Numbered from 0 in declaration order, so inserting or reordering members changes the number
+    /// of every member after it.
+    /// </summary>
+    public enum BaseParameters : int
+    {
+        BaselineCorrectionMethod = 0,
+        CtThresholdMethod,
+        CtThreshold,
+        PeakSensitivity,
+        AutoCallConfidenceThreshold,
+        PeakDetectionRange,
+        ForceAutoDetection,
+        QualityThreshold,
+        PeakDivide,         
+        HierarchicalClusteringMethod,     
+        SelectedAttributeIndex,
+        RatioThresholdMethod,
+        RatioThreshold,
+        TargetCtRange,
+        ConfidenceThreshold,
+        NormalizationMethod,
+        CycleIndex,
+        PeakRatioThreshold,
+        DirtyAttributes,
+    };
+
+
+}
