@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 using Pelmemex.VelnoRia.DataModel.Images;
-using Pelmemex.VelnoRia.DataModel.ChipDefinition;
+using static Pelmemex.VelnoRia.DataModel.ChipDefinition;
 
 namespace Pelmemex.VelnoRia.Common.ImagingProcessing
 {

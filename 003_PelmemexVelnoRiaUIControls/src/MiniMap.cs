@@ -4,18 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Microsoft.Win32;
-using Pelmemex.Reporting.Schemas;
-using Pelmemex.DataLayer;
-using Pelmemex.DataStructures;
-using Pelmemex.Utilities;
-using Pelmemex.Infrastructures.Interfaces;
-using Pelmemex.Controls;
-using Pelmemex.Infrastructures;
-using Pelmemex.Visualization;
-using Pelmemex.Controls.DataModel;
-using Pelmemex.Automation;
-using Pelmemex.Analysis;
-using LogHelper;
 
 namespace Pelmemex.VelnoRia.UIControls
 {

@@ -44,7 +44,7 @@ namespace Pelmemex.VelnoRia.UIControls
             this.imageWidget1.DrawImage = null;
             this.imageWidget1.EnableDragging = true;
             this.imageWidget1.EnableZooming = false;
-            this.imageWidget1.Fit = Pelmemex.VelnoRia.UIControls.ImageWidget.FitType.EnumFitToExtents;
+            this.imageWidget1.Fit = Pelmemex.VelnoRia.UIControls.ImageWidget.FitType.eBest;
             this.imageWidget1.HideSelectionOnBitmap = true;
             this.imageWidget1.Location = new System.Drawing.Point(0, 0);
             this.imageWidget1.Name = "imageWidget1";

@@ -122,7 +122,7 @@ namespace Pelmemex.VelnoRia.UIControls
             visibleOverlay.OverlayLineWidth = 1;
             visibleOverlay.OverlayLocation = new System.Drawing.Point(0, 0);
             visibleOverlay.OverlaySize = new System.Drawing.Size(1024, 1024);
-            visibleOverlay.OverlayType = ImageWidgetGraphicOverlay.GraphicType.EnumWidgetRectangle;
+            visibleOverlay.OverlayType = ImageWidgetGraphicOverlay.GraphicType.Rectangle;
             imageWidget1.ImageGraphicOverlays.Add(visibleOverlay);
         }
         private void MiniMapDlg_Load(object sender, EventArgs e)
@@ -154,7 +154,7 @@ namespace Pelmemex.VelnoRia.UIControls
                     this.Size = MiniMapSize;
                 }
                 this.imageWidget1.DrawImage = this.image;
-                this.imageWidget1.Fit = ImageWidget.FitType.EnumFitToExtents;
+                this.imageWidget1.Fit = ImageWidget.FitType.eBest;
                 // The border is the non-client thickness (title bar and frame). Adding it back
                 // keeps the client area equal to the scaled image: a 1000x500 image at ZoomScale
                 // 0.2 gives a 200x100 client area.
@@ -219,7 +219,7 @@ namespace Pelmemex.VelnoRia.UIControls
             selectedOverlay.OverlayLineWidth = 1;
             selectedOverlay.OverlayLocation = overlay.OverlayLocation;
             selectedOverlay.OverlaySize = overlay.OverlaySize;
-            selectedOverlay.OverlayType = ImageWidgetGraphicOverlay.GraphicType.EnumWidgetRectangle;
+            selectedOverlay.OverlayType = ImageWidgetGraphicOverlay.GraphicType.Rectangle;
             imageWidget1.ImageGraphicOverlays.Add(selectedOverlay);
             imageWidget1.DrawInvalidatedOverlays();
         }

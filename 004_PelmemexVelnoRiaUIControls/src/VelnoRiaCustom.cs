@@ -58,16 +58,16 @@ namespace Pelmemex.VelnoRia.UIControls
 
             switch (chipDef.format)
             {
-                case eContainerFormat.SBS96Format:
+                case eContainerFormat.SBS96:
                     SBS96Format.SetWellFormats(this);
                     break;
-                case eContainerFormat.SBS384Format:
+                case eContainerFormat.SBS384:
                     SBS384Format.SetWellFormats(this);
                     break;
-                case eContainerFormat.SBS1536Format:
+                case eContainerFormat.SBS1536:
                     SBS1536Format.SetWellFormats(this);
                     break;
-                case eContainerFormat.SBS384FormatModified:
+                case eContainerFormat.SBS384Mod:
                     SBS384FormatModified.SetWellFormats(this);
                     break;
                 default:
@@ -115,7 +115,7 @@ namespace Pelmemex.VelnoRia.UIControls
             containerSample.Visible = true;
 
             // The modified 384 layout shows its two containers without titles.
-            if (chipDef.format == eContainerFormat.SBS384FormatModified)
+            if (chipDef.format == eContainerFormat.SBS384Mod)
             {
                 containerReagents.Label = string.Empty;
                 containerSample.Label = string.Empty;
@@ -144,14 +144,14 @@ namespace Pelmemex.VelnoRia.UIControls
                         well.ShowIndexAsLabel = true;
                         well.IsAvailableForUse = w.bIsAvailableForUse;
 
-                        if (w.type == ChipUIRenderingDefinitionWell.WellType.kReagent)
+                        if (w.type == ChipUIRenderingDefinitionWell.WellType.Reagent)
                         {
-                            well.Type = ContainerWell.WellType.Normal;
+                            well.Type = ContainerWell.WellType.Any;
                             containerReagents.Wells.Add(well);
                         }
-                        else if (w.type == ChipUIRenderingDefinitionWell.WellType.kSample)
+                        else if (w.type == ChipUIRenderingDefinitionWell.WellType.Sample)
                         {
-                            well.Type = ContainerWell.WellType.Normal;
+                            well.Type = ContainerWell.WellType.Any;
                             containerSample.Wells.Add(well);
                         }
                     }
@@ -172,22 +172,22 @@ namespace Pelmemex.VelnoRia.UIControls
                         // own type and color.
                         GraphicOverlay graphic = new GraphicOverlay();
 
-                        if (g.type == ChipUIRenderingDefinitionGraphic.GraphicType.kRectangle)
+                        if (g.type == ChipUIRenderingDefinitionGraphic.GraphicType.Rectangle)
                         {
                             graphic.Type = GraphicOverlay.OverlayType.Rectangle;
                             graphic.Color = Color.Silver;
                         }
-                        else if (g.type == ChipUIRenderingDefinitionGraphic.GraphicType.kRoundedRectangle)
+                        else if (g.type == ChipUIRenderingDefinitionGraphic.GraphicType.RoundedRectangle)
                         {
                             graphic.Type = GraphicOverlay.OverlayType.RoundedRectangle;
                             graphic.Color = Color.Silver;
                         }
-                        else if (g.type == ChipUIRenderingDefinitionGraphic.GraphicType.kEllipse)
+                        else if (g.type == ChipUIRenderingDefinitionGraphic.GraphicType.Ellipse)
                         {
                             graphic.Type = GraphicOverlay.OverlayType.Ellipse;
                             graphic.Color = Color.Silver;
                         }
-                        else if (g.type == ChipUIRenderingDefinitionGraphic.GraphicType.kFilledRectangle)
+                        else if (g.type == ChipUIRenderingDefinitionGraphic.GraphicType.FilledRectangle)
                         {
                             graphic.Type = GraphicOverlay.OverlayType.FilledRectangle;
                             // Alpha 64 of 255 leaves the fill about one quarter opaque.

@@ -124,7 +124,7 @@ namespace Pelmemex.VelnoRia.UIControls
                 {
                     well.Index = i + 1;
                     well.ShowIndexAsLabel = true;
-                    well.Type = ContainerWell.WellType.NoType;
+                    well.Type = ContainerWell.WellType.Any;
                     containerReagents.Wells.Add(well);
                     // The same well goes into both containers, so it draws visible through either.
                     containerSample.Wells.Add(well);

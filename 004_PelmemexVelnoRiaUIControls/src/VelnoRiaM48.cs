@@ -120,7 +120,7 @@ namespace Pelmemex.VelnoRia.UIControls
                         // B4 is 4, so 16 rows give 1 to 48.
                         well.Index = (wellIndex * 3) + i + 1;
                         well.ShowIndexAsLabel = true;
-                        well.Type = ContainerWell.WellType.Normal;
+                        well.Type = ContainerWell.WellType.Any;
                         containerReagents.Wells.Add(well);
                     }
                 }

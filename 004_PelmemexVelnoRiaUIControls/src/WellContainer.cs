@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using FDSustain;
 
 namespace Pelmemex.VelnoRia.UIControls
 {

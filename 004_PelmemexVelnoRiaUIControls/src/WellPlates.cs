@@ -527,7 +527,7 @@ namespace Pelmemex.VelnoRia.UIControls
                 for ( int nCol =0;nCol<this.NumberCols();nCol++) 
                 {                    
                     UIWell well = new UIWell(strRow,nCol+this.numColumnStart);
-                    well.Type = Pelmemex.VelnoRia.DataModel.Dispensing.ContainerWell.WellType.NoType; //not necessary two look for parent container to determine
+                    well.Type = Pelmemex.VelnoRia.DataModel.Dispensing.ContainerWell.WellType.Any; //not necessary two look for parent container to determine
                     well.RowNumericIndex = nRow+1;
                     well.Radius = this.WellRadius();
                     // link the well

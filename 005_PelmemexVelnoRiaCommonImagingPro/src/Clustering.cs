@@ -2304,6 +2304,17 @@ namespace Pelmemex.VelnoRia.Common.ImagingProcessing
 			CallInvalid = 5
 		}
 
+		// Point labels of a genotype clustering, numbered as the quadrant calls.
+		public enum ClusterLabel
+		{
+			A1A1 = 0,
+			A1A2 = 1,
+			A2A2 = 2,
+			NTC = 3,
+			NoCall = 4,
+			Invalid = 5
+		}
+
 		public enum MCAClusteringGenotypingDiploidCallDefinition
 		{
 			Blank = -4,

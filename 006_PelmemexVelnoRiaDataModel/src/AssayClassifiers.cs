@@ -108,7 +108,7 @@ namespace Pelmemex.VelnoRia.DataModel
 			double	result	= 0;
 			if (this.center != null)
 			{
-				if ((gtlabel == null) || (gtlabel.Allele1Axis == Allele1Axis_Type.X))
+				if ((gtlabel == null) || (gtlabel.Allele1Axis == AlleleAxis.X))
 				{
 					result = this.center[0];
 				}
@@ -124,7 +124,7 @@ namespace Pelmemex.VelnoRia.DataModel
 			double	result	= 0;
 			if (this.center != null)
 			{
-				if ((gtlabel == null) || (gtlabel.Allele1Axis == Allele1Axis_Type.X))
+				if ((gtlabel == null) || (gtlabel.Allele1Axis == AlleleAxis.X))
 				{
 					result = this.center[1];
 				}
@@ -144,7 +144,7 @@ namespace Pelmemex.VelnoRia.DataModel
 			double[]	result	= null;
 			if (this.center != null)
 			{
-				if ((gtlabel == null) || (gtlabel.Allele1Axis == Allele1Axis_Type.X))
+				if ((gtlabel == null) || (gtlabel.Allele1Axis == AlleleAxis.X))
 				{
 					result = this.center; 
 				}
@@ -162,7 +162,7 @@ namespace Pelmemex.VelnoRia.DataModel
 			double[]	result	= null;
 			if (this.majorAxis != null)
 			{
-				if ((gtlabel == null) || (gtlabel.Allele1Axis == Allele1Axis_Type.X))
+				if ((gtlabel == null) || (gtlabel.Allele1Axis == AlleleAxis.X))
 				{
 					result = this.majorAxis; 
 				}
@@ -180,7 +180,7 @@ namespace Pelmemex.VelnoRia.DataModel
 			double[]	result	= null;
 			if (this.minorAxis != null)
 			{
-				if ((gtlabel == null) || (gtlabel.Allele1Axis == Allele1Axis_Type.X))
+				if ((gtlabel == null) || (gtlabel.Allele1Axis == AlleleAxis.X))
 				{
 					result = this.minorAxis; 
 				}
@@ -713,15 +713,15 @@ namespace Pelmemex.VelnoRia.DataModel
 				int	index = 0;
 				if ((this.A1A1 != null) && (this.A1A1.IsEmptyClusterWithZeroPoints() == false))
 				{
-					clusterCalls[index++] = Clustering.QuadrantCallTypes.Allele1_Allele1;	
+					clusterCalls[index++] = Clustering.QuadrantCallTypes.Call10;	
 				}
 				if ((this.A1A2 != null) && (this.A1A2.IsEmptyClusterWithZeroPoints() == false))
 				{
-					clusterCalls[index++] = Clustering.QuadrantCallTypes.Allele1_Allele2;
+					clusterCalls[index++] = Clustering.QuadrantCallTypes.Call11;
 				}
 				if ((this.A2A2 != null) && (this.A2A2.IsEmptyClusterWithZeroPoints() == false))
 				{
-					clusterCalls[index++] = Clustering.QuadrantCallTypes.Allele2_Allele2;
+					clusterCalls[index++] = Clustering.QuadrantCallTypes.Call01;
 				}
 				return(clusterCalls);
 			}

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 
 
-using Pelmemex.VelnoRia.Common.Exceptions;
 using Pelmemex.VelnoRia.DataModel;
 
 namespace Pelmemex.VelnoRia.DataModel

@@ -4,7 +4,6 @@ using System.Collections;
 using Pelmemex.VelnoRia.Common;
 using System.Windows.Forms;
 using System.Runtime.Serialization;
-using Pelmemex.VelnoRia.AppSettingsProxy;
 using System.Drawing;
 
 namespace Pelmemex.VelnoRia.DataModel
@@ -172,7 +171,8 @@ namespace Pelmemex.VelnoRia.DataModel
             {
                 MatrixRow = 0,
                 MatrixColumn = 1,
-                Single = 2
+                Single = 2,
+                ReagentNumberAndSampleNumber = 3
             }
 
 
@@ -235,6 +235,37 @@ namespace Pelmemex.VelnoRia.DataModel
             public Size ChamberSize;
 
             public BlockInfo[] BlockInfoArray;
+
+            // Mono's SOAP reader loses arrays held in structs of an array, so the block
+            // mappings are also saved here and put back after loading.
+            [OptionalField]
+            private int[][] sampleMappings;
+            [OptionalField]
+            private int[][] reagentMappings;
+
+            [OnSerializing]
+            private void KeepBlockMappings(StreamingContext sc)
+            {
+                if (BlockInfoArray == null)
+                    return;
+                sampleMappings = new int[BlockInfoArray.Length][];
+                reagentMappings = new int[BlockInfoArray.Length][];
+                for (int i = 0; i < BlockInfoArray.Length; i++)
+                {
+                    sampleMappings[i] = BlockInfoArray[i].SampeToChamberMapping;
+                    reagentMappings[i] = BlockInfoArray[i].ReagentToChamberMapping;
+                }
+            }
+
+            [OnDeserialized]
+            private void RestoreBlockMappings(StreamingContext sc)
+            {
+                for (int i = 0; BlockInfoArray != null && sampleMappings != null && i < BlockInfoArray.Length && i < sampleMappings.Length; i++)
+                {
+                    BlockInfoArray[i].SampeToChamberMapping = sampleMappings[i];
+                    BlockInfoArray[i].ReagentToChamberMapping = reagentMappings[i];
+                }
+            }
 
             /// <summary>
             /// Example: 2x2 blocks of 48x24 chambers gives 48*24*2*2 = 4608. This can overflow int

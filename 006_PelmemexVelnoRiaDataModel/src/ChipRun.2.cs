@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using Pelmemex.VelnoRia.Common;
-using Pelmemex.VelnoRia.Common.CSVReaderWriter;
+using static Pelmemex.VelnoRia.Common.CSVReaderWriter;
 using Pelmemex.VelnoRia.DataModel.Images;
 
 namespace Pelmemex.VelnoRia.DataModel

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Pelmemex.VelnoRia.Common;
-using Pelmemex.VelnoRia.CumulativeLatency.Common;
-using Pelmemex.VelnoRia.Data;
-using Pelmemex.VelnoRia.ErrorDescriptions;
 
 namespace Pelmemex.VelnoRia.DataModel
 {
@@ -125,7 +122,7 @@ namespace Pelmemex.VelnoRia.DataModel
                 PlateReader.ClearPlateReader();
                 try
                 {
-                    PlateReader.SetCSV(FileName, PlateReader.ePlateType.IMMUNO_REAGENT);
+                    PlateReader.SetCSV(FileName, PlateReader.ePlateType.eImmuno);
                 }
                 catch (Exception ex)
                 {
@@ -268,7 +265,7 @@ namespace Pelmemex.VelnoRia.DataModel
                 PlateReader.ClearPlateReader();
                 try
                 {
-                    PlateReader.SetCSV(FileName, PlateReader.ePlateType.IMMUNO_SAMPLE);
+                    PlateReader.SetCSV(FileName, PlateReader.ePlateType.eImmuno);
                 }
                 catch (Exception ex)
                 {
@@ -398,7 +395,7 @@ namespace Pelmemex.VelnoRia.DataModel
                 PlateReader.ClearPlateReader();
                 try
                 {
-                    PlateReader.SetCSV(FileName, PlateReader.ePlateType.SAMPLE);
+                    PlateReader.SetCSV(FileName, PlateReader.ePlateType.eSample);
                 }
                 catch (Exception ex)
                 {
@@ -588,7 +585,7 @@ namespace Pelmemex.VelnoRia.DataModel
                 #region Step0: Read CSV file
                 try
                 {
-                    PlateReader.SetCSV(FileName, PlateReader.ePlateType.DETECTOR);
+                    PlateReader.SetCSV(FileName, PlateReader.ePlateType.eDetector);
                 }
                 catch (Exception ex)
                 {

@@ -72,7 +72,7 @@ namespace Pelmemex.VelnoRia.DataModel
                 }
 
                 // Check whether it has same layout
-                if (bSuccess && detCont.ContainerType == eContainerType.EE96 && detCont.ToChipContainerMapping != null)
+                if (bSuccess && detCont.ContainerType == eContainerType.SBSPlate && detCont.ToChipContainerMapping != null)
                 {
                     if (detCont.ToChipContainerMapping.TargetPlateDefinition.SampleReagentWellLayoutID != chipDefinition.SampleReagentWellLayoutID)
                     {

@@ -45,6 +45,8 @@ namespace Pelmemex.VelnoRia.DataModel
             {
                 return typeof(Color);
             }
+            if (0 == String.Compare(typeName, "DataModel.ChipRun"))
+                typeName = "Pelmemex.VelnoRia.DataModel.ChipRun";
             
 
             return System.Type.GetType(String.Format("{0}, {1}", typeName, assemblyName));

@@ -73,7 +73,7 @@ namespace Pelmemex.VelnoRia.DataModel
             foreach (ImmunoComponentSolutionMix mix in m_solutionMix)
             {
                  if ((string.IsNullOrEmpty(mix.Name)) &&
-                    (mix.ImmunoSolutionMixType != eImmunoSolutionMixTypes.eSourceWell))
+                    (mix.ImmunoSolutionMixType != eImmunoComponentType.SourceWell))
                 {
                     ii = mix.Solutions.Count;
                     if (ii > 0)

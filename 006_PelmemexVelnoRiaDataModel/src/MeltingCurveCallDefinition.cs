@@ -8,6 +8,7 @@ namespace Pelmemex.VelnoRia.DataModel
         /// <summary>
         /// Negative values are non-type outcomes; Type10 is 9 and follows Type9 in numeric order.
         /// </summary>
+        CallNone = -5,
         Blank = -4,
         Invalid = -3,
         NTC = -2,

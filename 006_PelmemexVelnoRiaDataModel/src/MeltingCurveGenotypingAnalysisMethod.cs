@@ -10,6 +10,7 @@ namespace Pelmemex.VelnoRia.DataModel
         /// </summary>
         None = -1,
         UnlabeledProbe = 0,
-        AmpliconTmShift = 1
+        AmpliconTmShift = 1,
+        STANDARD_HIERARCHICAL_CLUSTERING = 2
     }
 }

@@ -77,7 +77,7 @@ namespace Pelmemex.VelnoRia.DataModel
             int iIndex = -1;
             if (this.ContainerType == eContainerType.FICC)
             {
-                if(this.IndexedMethod==INDEX_METHOD.ROW_MAJOR)
+                if(this.IndexedMethod==eIndexedMethod.RowByRow)
                     iIndex = (rowOrder - 1)* this.iNumberOfColumns +(columnOrder-1);
                 else
                     iIndex = (columnOrder - 1) * this.iNumberOfRows + (rowOrder - 1);
@@ -112,7 +112,7 @@ namespace Pelmemex.VelnoRia.DataModel
                 return null;
 
             int wellIndex = -1;
-            if (this.IndexedMethod == INDEX_METHOD.ROW_MAJOR)
+            if (this.IndexedMethod == eIndexedMethod.RowByRow)
             {
                 wellIndex = (row_index - 1) * iNumberOfColumns + (col_index - 1);
             }
@@ -155,7 +155,7 @@ namespace Pelmemex.VelnoRia.DataModel
                 return null;
 
             int wellIndex = -1;
-            if (this.IndexedMethod == INDEX_METHOD.ROW_MAJOR)
+            if (this.IndexedMethod == eIndexedMethod.RowByRow)
             {
                 wellIndex = (row_index - 1) * iNumberOfColumns + (col_index - 1);
             }
@@ -184,11 +184,11 @@ namespace Pelmemex.VelnoRia.DataModel
             {
                 return true;
             }
-            if (this.ToChipContainerMapping == null && this.ContainerType == eContainerType.PCR)
+            if (this.ToChipContainerMapping == null && this.ContainerType == eContainerType.SBSPlate)
             {
                 return false;
             }
-            if (this.ToChipContainerMapping != null && this.ContainerType == eContainerType.PCR)
+            if (this.ToChipContainerMapping != null && this.ContainerType == eContainerType.SBSPlate)
             {
                 return true;
 
@@ -267,7 +267,7 @@ namespace Pelmemex.VelnoRia.DataModel
         public virtual bool IsReagentPlateDefinitionCompleted()
         {
             bool foo = true;
-            if (this.ContainerType == eContainerType.PCR && ToChipContainerMapping == null) return false;
+            if (this.ContainerType == eContainerType.SBSPlate && ToChipContainerMapping == null) return false;
             for (int rowLoop = 1; (rowLoop <= this.iNumberOfRows) & (foo != false); rowLoop++)
             {
                 int row_index = rowLoop;

@@ -20,6 +20,8 @@ namespace Pelmemex.VelnoRia.DataModel
         [Description("Antigen")]
         Antigen = 3,
         [Description("Unknown")]
-        Unknown = 4
+        Unknown = 4,
+        [Description("Source Well")]
+        SourceWell = 5
     }
 }

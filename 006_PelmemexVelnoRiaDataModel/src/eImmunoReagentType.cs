@@ -13,6 +13,8 @@ namespace Pelmemex.VelnoRia.DataModel
         [Description("Capture")]
         Capture = 1,
         [Description("Detection")]
-        Detection = 2
+        Detection = 2,
+        [Description("Unknown")]
+        Unknown = 3
     }
 }

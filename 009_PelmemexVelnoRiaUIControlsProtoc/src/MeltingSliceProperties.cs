@@ -69,7 +69,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
       InitializeComponent();
 
       // The add order fixes the indices that LoadSliceProperties and ApplyChangesToSlice use: 0
-      // and 1 pair with EndIncrementEachCycle, 2 and 3 with EndOfSlice.
+      // and 1 pair with EXPERT_TIME, 2 and 3 with SMART_TIME.
       this.cbCaptureImageAt.Items.Add(strEndofSlice);
       this.cbCaptureImageAt.Items.Add(strEndofSegment);
       this.cbCaptureImageAt.Items.Add(strAfterEndofSlice);
@@ -111,14 +111,14 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
       checkCaptureImage.Checked = slice.CaptureImage;
       sliceTempInc.Text = slice.TemperatureIncrement.ToString();
 
-      // Any mode other than EndIncrementEachCycle maps to the "After" entries, 2 or 3.
-      if (slice.ImageCaptureMode == eCaptureMode.EndIncrementEachCycle)
+      // Any mode other than EXPERT_TIME maps to the "After" entries, 2 or 3.
+      if (slice.ImageCaptureMode == eCaptureMode.EXPERT_TIME)
       {
-        if (slice.CaptureImageType == ProtocolSliceTemplate.CaptureImageInterval.SLICE)
+        if (slice.CaptureImageType == ProtocolSliceTemplate.CaptureImageInterval.EndOfSlice)
         {
           this.cbCaptureImageAt.SelectedIndex = 0;
         }
-        else if (slice.CaptureImageType == ProtocolSliceTemplate.CaptureImageInterval.SEGMENT)
+        else if (slice.CaptureImageType == ProtocolSliceTemplate.CaptureImageInterval.EndOfSegment)
         {
           this.cbCaptureImageAt.SelectedIndex = 1;
         }
@@ -126,11 +126,11 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
       }
       else
       {
-        if (slice.CaptureImageType == ProtocolSliceTemplate.CaptureImageInterval.SLICE)
+        if (slice.CaptureImageType == ProtocolSliceTemplate.CaptureImageInterval.EndOfSlice)
         {
           this.cbCaptureImageAt.SelectedIndex = 2;
         }
-        else if (slice.CaptureImageType == ProtocolSliceTemplate.CaptureImageInterval.SEGMENT)
+        else if (slice.CaptureImageType == ProtocolSliceTemplate.CaptureImageInterval.EndOfSegment)
         {
           this.cbCaptureImageAt.SelectedIndex = 3;
         }
@@ -213,35 +213,35 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
       currentSlice.Name = textSliceName.Text;
       currentSlice.WaitToReachTemp = checkBoxSliceWaitTemp.Checked;
 
-      // Reset first so every branch below starts from Undefined.
-      currentSlice.ImageCaptureMode = eCaptureMode.Undefined;
+      // Reset first so every branch below starts from CAPTURE_MODE_NONE.
+      currentSlice.ImageCaptureMode = eCaptureMode.CAPTURE_MODE_NONE;
 
       if (cbCaptureImageAt.SelectedIndex == 0)
       {
-        currentSlice.CaptureImageType = ProtocolSliceTemplate.CaptureImageInterval.SLICE;
-        currentSlice.ImageCaptureMode = eCaptureMode.EndIncrementEachCycle;
+        currentSlice.CaptureImageType = ProtocolSliceTemplate.CaptureImageInterval.EndOfSlice;
+        currentSlice.ImageCaptureMode = eCaptureMode.EXPERT_TIME;
       }
       else if (cbCaptureImageAt.SelectedIndex == 1)
       {
-        currentSlice.CaptureImageType = ProtocolSliceTemplate.CaptureImageInterval.SEGMENT;
-        currentSlice.ImageCaptureMode = eCaptureMode.EndIncrementEachCycle;
+        currentSlice.CaptureImageType = ProtocolSliceTemplate.CaptureImageInterval.EndOfSegment;
+        currentSlice.ImageCaptureMode = eCaptureMode.EXPERT_TIME;
       }
       else if (cbCaptureImageAt.SelectedIndex == 2)
       {
-        currentSlice.CaptureImageType = ProtocolSliceTemplate.CaptureImageInterval.SLICE;
-        currentSlice.ImageCaptureMode = eCaptureMode.EndOfSlice;
+        currentSlice.CaptureImageType = ProtocolSliceTemplate.CaptureImageInterval.EndOfSlice;
+        currentSlice.ImageCaptureMode = eCaptureMode.SMART_TIME;
       }
       else
       {
-        currentSlice.CaptureImageType = ProtocolSliceTemplate.CaptureImageInterval.SEGMENT;
-        currentSlice.ImageCaptureMode = eCaptureMode.EndOfSlice;
+        currentSlice.CaptureImageType = ProtocolSliceTemplate.CaptureImageInterval.EndOfSegment;
+        currentSlice.ImageCaptureMode = eCaptureMode.SMART_TIME;
       }
 
       currentSlice.CaptureImage = checkCaptureImage.Checked;
-      // With capture off the mode goes back to Undefined, but the chosen CaptureImageType is still
+      // With capture off the mode goes back to CAPTURE_MODE_NONE, but the chosen CaptureImageType is still
       // stored.
       if (currentSlice.CaptureImage == false)
-        currentSlice.ImageCaptureMode = eCaptureMode.Undefined;
+        currentSlice.ImageCaptureMode = eCaptureMode.CAPTURE_MODE_NONE;
       
       {
         try

@@ -5,8 +5,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using Pelmemex.VelnoRia.DataModel;
-using Pelmemex.VelnoRia.DataModel.Protocol.ProtocolSegment;
-using Pelmemex.VelnoRia.DataModel.Protocol.ProtocolSlice;
 using Pelmemex.VelnoRia.DataModel.Protocol.Templates;
 
 namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor

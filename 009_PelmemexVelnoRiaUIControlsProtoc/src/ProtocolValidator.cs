@@ -73,21 +73,21 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
         }
 
         /// <summary>
-        /// Throws when a MeltCurve segment comes after any PCR segment. Example: MeltCurve, PCR
-        /// passes; PCR, MeltCurve fails.
+        /// Throws when a PCR segment comes after any MeltingCurve segment. Example: PCR, MeltingCurve
+        /// passes; MeltingCurve, PCR fails.
         /// </summary>
         private void ValidatePCRMCA()
         {
-            bool bPCRFound = false;
+            bool bMeltFound = false;
             foreach(ProtocolSegmentTemplate pst in modelTemplate.Segments)
             {
-                if (pst.SegmentType == ProtocolSegmentTemplate.SegmentTypeEnum.PCR)
+                if (pst.SegmentType == ProtocolSegmentTemplate.SegmentTypeEnum.MeltingCurve)
                 {
-                    bPCRFound = true;
+                    bMeltFound = true;
                 }
-                else if (pst.SegmentType == ProtocolSegmentTemplate.SegmentTypeEnum.MeltCurve)
+                else if (pst.SegmentType == ProtocolSegmentTemplate.SegmentTypeEnum.PCR)
                 {
-                    if (bPCRFound)
+                    if (bMeltFound)
                     {
                         throw new ProtocolException("MCA protocol segments must be after PCR protocol segments");
                     }
@@ -100,7 +100,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
             ProtocolSegmentTemplate pstPCR = null;
             foreach (ProtocolSegmentTemplate pst in modelTemplate.Segments)
             {
-                if (pst.SegmentType == ProtocolSegmentTemplate.SegmentTypeEnum.MeltCurve)
+                if (pst.SegmentType == ProtocolSegmentTemplate.SegmentTypeEnum.MeltingCurve)
                 {
                     pstPCR = pst;
                 }

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using Pelmemex.VelnoRia.Common;
 using Pelmemex.VelnoRia.DataModel.Protocol;
 using Pelmemex.VelnoRia.DataModel.Protocol.Templates;
-using Pelmemex.VelnoRia.DataModel.Protocol.Plates;
 
 
 namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
@@ -86,13 +85,14 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
             // get component strings that needed to be localized.
             cbCaptureImageAt.Items.Add(strEndofSlice);
             // The item order is the index mapping shared by LoadSliceProperties and
-            // ApplyChangesToSlice: 0 = AFTER/End, 1 = AFTER/LastSlice, 2 = AT/End, 3 =
-            // AT/LastSlice. Reordering these lines changes what gets saved.
+            // ApplyChangesToSlice: 0 = EXPERT_TIME/EndOfSlice, 1 = EXPERT_TIME/EndOfSegment, 2 =
+            // SMART_TIME/EndOfSlice, 3 = SMART_TIME/EndOfSegment. Reordering these lines changes
+            // what gets saved.
             cbCaptureImageAt.Items.Add(strEndofSegment);
             cbCaptureImageAt.Items.Add(strAfterEndofSlice);
             cbCaptureImageAt.Items.Add(strAfterEndofSegment);
 
-            // Default selection, so applying without touching the combo saves index 0 (AFTER/End).
+            // Default selection, so applying without touching the combo saves index 0 (EXPERT_TIME/EndOfSlice).
             cbCaptureImageAt.SelectedIndex = 0;
         }
 
@@ -155,28 +155,28 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
             checkCaptureImage.Checked = slice.CaptureImage;
 
             // set capture image at
-            if (slice.ImageCaptureMode == eCaptureMode.AFTER)
+            if (slice.ImageCaptureMode == eCaptureMode.EXPERT_TIME)
             {
-                // If CaptureImageType is neither End nor LastSlice, the combo keeps its previous
-                // index, which is the one from the previously loaded slice or the constructor's 0.
-                // Any mode other than AFTER, including the -1 "not set" value, falls to the AT
-                // branch below.
-                if (slice.CaptureImageType == ProtocolSliceTemplate.CaptureImageInterval.End)
+                // If CaptureImageType is neither EndOfSlice nor EndOfSegment, the combo keeps its
+                // previous index, which is the one from the previously loaded slice or the
+                // constructor's 0. Any mode other than EXPERT_TIME, including the -1 "not set" value,
+                // falls to the SMART_TIME branch below.
+                if (slice.CaptureImageType == ProtocolSliceTemplate.CaptureImageInterval.EndOfSlice)
                 {
                     cbCaptureImageAt.SelectedIndex = 0;
                 }
-                else if (slice.CaptureImageType == ProtocolSliceTemplate.CaptureImageInterval.LastSlice)
+                else if (slice.CaptureImageType == ProtocolSliceTemplate.CaptureImageInterval.EndOfSegment)
                 {
                     cbCaptureImageAt.SelectedIndex = 1;
                 }
             }
             else
             {
-                if (slice.CaptureImageType == ProtocolSliceTemplate.CaptureImageInterval.End)
+                if (slice.CaptureImageType == ProtocolSliceTemplate.CaptureImageInterval.EndOfSlice)
                 {
                     cbCaptureImageAt.SelectedIndex = 2;
                 }
-                else if (slice.CaptureImageType == ProtocolSliceTemplate.CaptureImageInterval.LastSlice)
+                else if (slice.CaptureImageType == ProtocolSliceTemplate.CaptureImageInterval.EndOfSegment)
                 {
                     cbCaptureImageAt.SelectedIndex = 3;
                 }
@@ -265,23 +265,23 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
 
             if (cbCaptureImageAt.SelectedIndex == 0)
             {
-                currentSlice.CaptureImageType   = ProtocolSliceTemplate.CaptureImageInterval.End;
-                currentSlice.ImageCaptureMode   = eCaptureMode.AFTER;
+                currentSlice.CaptureImageType   = ProtocolSliceTemplate.CaptureImageInterval.EndOfSlice;
+                currentSlice.ImageCaptureMode   = eCaptureMode.EXPERT_TIME;
             }
             else if (cbCaptureImageAt.SelectedIndex == 1)
             {
-                currentSlice.CaptureImageType   = ProtocolSliceTemplate.CaptureImageInterval.LastSlice;
-                currentSlice.ImageCaptureMode   = eCaptureMode.AFTER;
+                currentSlice.CaptureImageType   = ProtocolSliceTemplate.CaptureImageInterval.EndOfSegment;
+                currentSlice.ImageCaptureMode   = eCaptureMode.EXPERT_TIME;
             }
             else if (cbCaptureImageAt.SelectedIndex == 2)
             {
-                currentSlice.CaptureImageType   = ProtocolSliceTemplate.CaptureImageInterval.End;
-                currentSlice.ImageCaptureMode   = eCaptureMode.AT;
+                currentSlice.CaptureImageType   = ProtocolSliceTemplate.CaptureImageInterval.EndOfSlice;
+                currentSlice.ImageCaptureMode   = eCaptureMode.SMART_TIME;
             }
             else
             {
-                currentSlice.CaptureImageType   = ProtocolSliceTemplate.CaptureImageInterval.LastSlice;
-                currentSlice.ImageCaptureMode   = eCaptureMode.AT;
+                currentSlice.CaptureImageType   = ProtocolSliceTemplate.CaptureImageInterval.EndOfSegment;
+                currentSlice.ImageCaptureMode   = eCaptureMode.SMART_TIME;
             }
 
             currentSlice.CaptureImage = checkCaptureImage.Checked;

@@ -307,9 +307,9 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
                totalWidth = sliceWidth + rampOffset;
             }
 
-            // Only non-plate capture reserves room for the camera column, and Draw uses the same
+            // Capture reserves room for the camera column, and Draw uses the same
             // condition for its camera box and extended temperature line.
-            if ((slice.CaptureImage == true) && (slice.ImageCaptureMode != PT.eCaptureMode.Plate))
+            if (slice.CaptureImage == true)
             {
                totalWidth += CaptureImageIconSize.Width;
             }
@@ -612,7 +612,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
          }
 
          float effectiveWidth = 0.0f;
-         if ((slice.CaptureImage == true) && (slice.ImageCaptureMode != PT.eCaptureMode.Plate))
+         if (slice.CaptureImage == true)
          {
             effectiveWidth = CaptureImageIconSize.Width * parentControl.ZoomFactor;
             RectangleF cameraBox = new RectangleF(rectRendered.Right - CaptureImageIconSize.Width * parentControl.ZoomFactor, rectRendered.Top + headerHeight, CaptureImageIconSize.Width * parentControl.ZoomFactor, rectRendered.Height);
@@ -760,7 +760,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
             string postStartStr = "last\nslice";
             // The label text is overridden in order, so increment steps take precedence over the
             // capture interval.
-            if (slice.CaptureImageType == ProtocolSliceTemplate.CaptureImageInterval.Slice)
+            if (slice.CaptureImageType == ProtocolSliceTemplate.CaptureImageInterval.EndOfSlice)
             {
                postStartStr = "each\nslice";
             }
@@ -853,9 +853,8 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
                      gc.DrawImage(parentControl.images.Images["Ldelete" + appendColor], del);
                      hitRectangles[hitEnumeration.remove] = del;
                   }
-                  // Insert is not offered for MELT or COOL segments.
-                  if ((this.parentSeg.Segment.SegmentType != ProtocolSegmentTemplate.SegmentTypeEnum.MELT) &&
-                     (this.parentSeg.Segment.SegmentType != ProtocolSegmentTemplate.SegmentTypeEnum.COOL))
+                  // Insert is not offered for melting-curve segments.
+                  if (this.parentSeg.Segment.SegmentType != ProtocolSegmentTemplate.SegmentTypeEnum.MeltingCurve)
                   {
                      RectangleF front = new RectangleF(rectHeader.Left, rectHeader.Bottom - imageSize, imageSize, imageSize);
                      gc.DrawImage(parentControl.images.Images["Ladd" + appendColor], front);

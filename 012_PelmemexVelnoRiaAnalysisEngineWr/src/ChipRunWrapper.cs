@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using ErrorHandle;
 using Pelmemex.VelnoRia.DataModel.AnalysisDataType;
  
 
@@ -534,7 +533,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
             bool success = true;
 
             int nDim;
-            nDim = (int)pCurve.Dim;
+            nDim = pCurve.Dim.Count;
 
             int i, j, k, x, y;
 
@@ -579,7 +578,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
         {
             bool success = true;
             int nDim;
-            nDim = (int)pCurve.Dim;
+            nDim = pCurve.Dim.Count;
 
             int j, k, x, y;
 

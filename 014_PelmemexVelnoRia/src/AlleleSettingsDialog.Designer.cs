@@ -15,7 +15,7 @@ namespace Pelmemex.VelnoRia
 		private char allele1Symbol;
 		private char allele2Symbol;
 		private DataModel.AlleleAxis allele1Axis;
-		private DataModel.AlleleAxis allele2Axis = DataModel.AlleleAxis.AxisY;
+		private DataModel.AlleleAxis allele2Axis = DataModel.AlleleAxis.Y;
 
 		private Color[] callColors = new Color[6];
 		private ColorPickerButton[] colorPickerButtonsMap;
@@ -206,13 +206,13 @@ namespace Pelmemex.VelnoRia
 			int index = allele1AxisComboBox.SelectedIndex;
 			allele2AxisComboBox.SelectedIndexChanged -= new System.EventHandler(this.allele2AxisComboBox_SelectedIndexChanged);
 
-			if (index == (int) DataModel.AlleleAxis.AxisX )
+			if (index == (int) DataModel.AlleleAxis.X )
 			{
-				allele2AxisComboBox.SelectedIndex = (int) DataModel.AlleleAxis.AxisY;
+				allele2AxisComboBox.SelectedIndex = (int) DataModel.AlleleAxis.Y;
 			}
-			else if( index == (int) DataModel.AlleleAxis.AxisY )
+			else if( index == (int) DataModel.AlleleAxis.Y )
 			{
-				allele2AxisComboBox.SelectedIndex = (int) DataModel.AlleleAxis.AxisX;
+				allele2AxisComboBox.SelectedIndex = (int) DataModel.AlleleAxis.X;
 			}
 			
 			allele2AxisComboBox.SelectedIndexChanged += new System.EventHandler(this.allele2AxisComboBox_SelectedIndexChanged);
@@ -228,13 +228,13 @@ namespace Pelmemex.VelnoRia
 			int index = allele2AxisComboBox.SelectedIndex;
 			allele1AxisComboBox.SelectedIndexChanged -= new System.EventHandler(allele1AxisComboBox_SelectedIndexChanged);
 
-			if ( index == (int) DataModel.AlleleAxis.AxisX )
+			if ( index == (int) DataModel.AlleleAxis.X )
 			{
-				allele1AxisComboBox.SelectedIndex = (int) DataModel.AlleleAxis.AxisY;
+				allele1AxisComboBox.SelectedIndex = (int) DataModel.AlleleAxis.Y;
 			}
-			else if ( index == (int) DataModel.AlleleAxis.AxisY )
+			else if ( index == (int) DataModel.AlleleAxis.Y )
 			{
-				allele1AxisComboBox.SelectedIndex = (int) DataModel.AlleleAxis.AxisX;
+				allele1AxisComboBox.SelectedIndex = (int) DataModel.AlleleAxis.X;
 			}
 
 			allele1AxisComboBox.SelectedIndexChanged += new System.EventHandler(this.allele1AxisComboBox_SelectedIndexChanged);
@@ -326,12 +326,12 @@ namespace Pelmemex.VelnoRia
 			allele1Axis			= labelSetup.Allele1Axis;
 			allele2Axis			= labelSetup.Allele2Axis;
 
-			callColors[0]		= labelSetup.GetCallColor( DataModel.SNPCallDefinition.ALLELE1_ALLELE1 );
-			callColors[1]		= labelSetup.GetCallColor( DataModel.SNPCallDefinition.ALLELE1_ALLELE2 );
-			callColors[2]		= labelSetup.GetCallColor( DataModel.SNPCallDefinition.ALLELE2_ALLELE2 );
-			callColors[3]		= labelSetup.GetCallColor( DataModel.SNPCallDefinition.NO_TEMPLATE );
-			callColors[4]		= labelSetup.GetCallColor( DataModel.SNPCallDefinition.NO_CALL );
-			callColors[5]		= labelSetup.GetCallColor( DataModel.SNPCallDefinition.INVALID_CALL);
+			callColors[0]		= labelSetup.GetCallColor( DataModel.SNPCallDefinition.Allele11 );
+			callColors[1]		= labelSetup.GetCallColor( DataModel.SNPCallDefinition.Allele12 );
+			callColors[2]		= labelSetup.GetCallColor( DataModel.SNPCallDefinition.Allele22 );
+			callColors[3]		= labelSetup.GetCallColor( DataModel.SNPCallDefinition.NTC );
+			callColors[4]		= labelSetup.GetCallColor( DataModel.SNPCallDefinition.NoCall );
+			callColors[5]		= labelSetup.GetCallColor( DataModel.SNPCallDefinition.Invalid);
 
 			UpdateCallSymbol();
 			SetupAlleleSettings( labelSetup );
@@ -355,12 +355,12 @@ namespace Pelmemex.VelnoRia
 			labelSetup.Allele1Axis      = (DataModel.AlleleAxis) allele1AxisComboBox.SelectedIndex;
 			labelSetup.Allele2Axis      = (DataModel.AlleleAxis) allele2AxisComboBox.SelectedIndex;
 
-            labelSetup.SetCallColor( DataModel.SNPCallDefinition.ALLELE1_ALLELE1, allele11ColorPickerButton.SelectedColor );
-			labelSetup.SetCallColor( DataModel.SNPCallDefinition.ALLELE1_ALLELE2, allele12ColorPickerButton.SelectedColor );
-			labelSetup.SetCallColor( DataModel.SNPCallDefinition.ALLELE2_ALLELE2, allele22ColorPickerButton.SelectedColor );
-			labelSetup.SetCallColor( DataModel.SNPCallDefinition.NO_TEMPLATE, ntcColorPickerButton.SelectedColor );
-			labelSetup.SetCallColor( DataModel.SNPCallDefinition.NO_CALL, noCallColorPickerButton.SelectedColor );
-			labelSetup.SetCallColor( DataModel.SNPCallDefinition.INVALID_CALL, invalidColorPickerButton.SelectedColor );
+            labelSetup.SetCallColor( DataModel.SNPCallDefinition.Allele11, allele11ColorPickerButton.SelectedColor );
+			labelSetup.SetCallColor( DataModel.SNPCallDefinition.Allele12, allele12ColorPickerButton.SelectedColor );
+			labelSetup.SetCallColor( DataModel.SNPCallDefinition.Allele22, allele22ColorPickerButton.SelectedColor );
+			labelSetup.SetCallColor( DataModel.SNPCallDefinition.NTC, ntcColorPickerButton.SelectedColor );
+			labelSetup.SetCallColor( DataModel.SNPCallDefinition.NoCall, noCallColorPickerButton.SelectedColor );
+			labelSetup.SetCallColor( DataModel.SNPCallDefinition.Invalid, invalidColorPickerButton.SelectedColor );
 
 			labelSetup.UpdateCallBitmaps();
 

@@ -767,9 +767,9 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             //
             // Start conversion
             //
-            for (int di1 = 0; di1 < tmpSrc.Dim[2]; ++di1)
+            for (int di1 = 0; di1 < (int)tmpSrc.Dim[2]; ++di1)
             {
-                for (int di2 = 0; di2 < tmpSrc.Dim[3]; ++di2)
+                for (int di2 = 0; di2 < (int)tmpSrc.Dim[3]; ++di2)
                 {
                     C2DBoxData	subSrc = tmpSrc.m_data[di1, di2];
                     
@@ -785,9 +785,9 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                     //
                     // Computation loop
                     //
-                    for (int ri = 0; ri < subSrc.Dim[0]; ++ri)
+                    for (int ri = 0; ri < (int)subSrc.Dim[0]; ++ri)
                     {
-                        for (int ci = 0; ci < subSrc.Dim[1]; ++ci)
+                        for (int ci = 0; ci < (int)subSrc.Dim[1]; ++ci)
                         {
                             // Only the ave field of each box is carried over; the other box
                             // statistics are dropped by this conversion.

@@ -2431,7 +2431,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                     if ((nameOK == true) && (m_fw != null) && (m_fw.m_chipRun != null))
                     {
                         removeProbeTypesNecessary = false;
-                        if (m_fw.m_chipRun.ApplicationType == VelnoRiaApplications.IC50)
+                        if (m_fw.m_chipRun.ApplicationType == VelnoRiaApplications.GeneExpression)
                         {
                             if (strTk[0] == "RawData")
                             {
@@ -2444,7 +2444,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                             }
                         }
 
-                        if (m_fw.m_chipRun.ApplicationType == VelnoRiaApplications.GT96)
+                        if (m_fw.m_chipRun.ApplicationType == VelnoRiaApplications.SNP)
                         {
                             if (strTk[0] == "RawData")
                             {
@@ -2456,7 +2456,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                             }
                         }
 
-                        if (m_fw.m_chipRun.ApplicationType == VelnoRiaApplications.MC)
+                        if (m_fw.m_chipRun.ApplicationType == VelnoRiaApplications.MeltingCurve)
                         {
                             if (strTk[0] == "RawData")
                             {
@@ -2482,7 +2482,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 
                         // For genotyping, other checked objects are shown only when the classifier
                         // is used for analysis. Without classifiers they stay hidden.
-                        if (m_fw.m_chipRun.ApplicationType == VelnoRiaApplications.GenoTyping)
+                        if (m_fw.m_chipRun.ApplicationType == VelnoRiaApplications.SNP)
                         {
                             GenoTypeAppData gtd = m_fw.m_chipRun.ApplicationData as GenoTypeAppData;
                             if (strTk[0] == "TagIDs")
@@ -2506,9 +2506,9 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                 {
                     if ((nameOK == true) && (m_fw != null) && (m_fw.m_chipRun != null))
                     {
-                        if ((m_fw.m_chipRun.ApplicationType == VelnoRiaApplications.GenoTyping)
-                            || (m_fw.m_chipRun.ApplicationType == VelnoRiaApplications.MC)
-                            || (m_fw.m_chipRun.ApplicationType == VelnoRiaApplications.GT96))
+                        if ((m_fw.m_chipRun.ApplicationType == VelnoRiaApplications.SNP)
+                            || (m_fw.m_chipRun.ApplicationType == VelnoRiaApplications.MeltingCurve)
+                            || (m_fw.m_chipRun.ApplicationType == VelnoRiaApplications.SNP))
                         {
 
                             if (strTk[0] == "RawData")

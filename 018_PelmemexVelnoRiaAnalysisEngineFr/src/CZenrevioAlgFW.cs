@@ -15,7 +15,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
         public delegate bool CancellationPendingDelegate();
         public event CancellationPendingDelegate CancellationPendingEvent;
  
-        public Pelmemex.VelnoRia.DataModel.VelnoRiaApplications ApplicationType = DataModel.VelnoRiaApplications.Genotyping;
+        public Pelmemex.VelnoRia.DataModel.VelnoRiaApplications ApplicationType = DataModel.VelnoRiaApplications.SNP;
         public AnalysisEngine.WrapperNativeCpp.ChipRunWrapper m_chiprunWrapper = null;
         public DataModel.ChipRun m_chipRun = null;
 
@@ -218,7 +218,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                     DataModel.MeltingCurveAnalysis ba = mdAppData.GetAnalysisObject();
                     if (ba != null)
                     {
-                        bUseTmPresentation = ba.AnalysisType == DataModel.MeltingCurveAnalysisType.MeltingCurveAnalysisType_Tm;
+                        bUseTmPresentation = ba.AnalysisType == DataModel.MeltingCurveAnalysisType.TmAnalysis;
                     }
                 }
                 if (bUseTmPresentation)
@@ -596,7 +596,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 
                     m_Array[bx, by] = b_Array[bx, by] = 0;
 
-                    Systems.SystemConfigManager.SpectralCrossTalk.CalcSpectralCrossTalk(srcSig, readSig, out m_Array[bx, by], out b_Array[bx, by]);
+                    global::Systems.SystemConfigManager.SpectralCrossTalk.CalcSpectralCrossTalk(srcSig, readSig, out m_Array[bx, by], out b_Array[bx, by]);
 
                     slope += m_Array[bx, by];
                     offset += b_Array[bx, by];
@@ -1433,7 +1433,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                 m_chipRun.ApplicationData = mdAppData;
 
                 int originalMcaType = -1;
-                if (mdAppData.AnalysisType != DataModel.MeltingCurveAnalysisType.MeltingCurveAnalysisType_NotAssigned)
+                if (mdAppData.AnalysisType != DataModel.MeltingCurveAnalysisType.None)
                 {
                     originalMcaType = (int) mdAppData.AnalysisType;
                 }
@@ -1452,7 +1452,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                 bool bMultiDyeOrMultiBlock = (m_chipRun.GetBlockCount() > 1 || m_chipRun.probeTypeArray.Length > 1);
                 if (bMultiDyeOrMultiBlock)
                 {
-                    mdAppData.AnalysisType = DataModel.MeltingCurveAnalysisType.MeltingCurveAnalysisType_Tm;
+                    mdAppData.AnalysisType = DataModel.MeltingCurveAnalysisType.TmAnalysis;
                 }
                 else
                 {
@@ -1471,7 +1471,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                     }
                     DataModel.MeltingCurveAnalysisType ValTmp = (DataModel.MeltingCurveAnalysisType)meltingAnalysisSubtype;
 
-                    if (ValTmp == DataModel.MeltingCurveAnalysisType.MeltingCurveAnalysisType_NotAssigned)
+                    if (ValTmp == DataModel.MeltingCurveAnalysisType.None)
                     {
                         FileOpenError = "Open chip run canceled.\nYou have canceled the analysis type selection dialog.";
                         return ErrorHandle.eAnalysisERROR.ALGO_USER_CANCELLED;
@@ -1594,14 +1594,14 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             {
                 bool applyConversion = false;
                 if (Pelmemex.VelnoRia.Common.RegistryAccess.IsValueTrue(Pelmemex.VelnoRia.Common.RegistryAccess.SpecialFileProcess)
-                    && ApplicationType == DataModel.VelnoRiaApplications.Genotyping &&
-                    cprun.ApplicationType == DataModel.VelnoRiaApplications.SNPGenotyping
+                    && ApplicationType == DataModel.VelnoRiaApplications.SNP &&
+                    cprun.ApplicationType == DataModel.VelnoRiaApplications.SNP
                     && cprun.iNumOfImageData >= 90)
                 {
                     if (IsChipRunProcessed(bmlfile))
                     {
                         cprun.IsReadOnly = true;
-                        cprun.ApplicationType = DataModel.VelnoRiaApplications.Genotyping;
+                        cprun.ApplicationType = DataModel.VelnoRiaApplications.SNP;
                         cprun.ConvertSNPToGeneExpression();
                         m_bApplicationTypeConverted = true;
                         m_szApplicationTypeConvertedMsg = "The selected real-time Genotyping Chip Run is opened for viewing only.";
@@ -1973,12 +1973,12 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                     for (int i = 0; i < wblocks; i++)
                     {
                         int ii = 0;
-                        int blockX;
-                        int blockY;
-                        int flipX;
-                        int flipY;
+                        int blockX = 0;
+                        int blockY = 0;
+                        int flipX = 0;
+                        int flipY = 0;
                         int index = m_chipRun.chipDefinition.CamberInformation.PositionsOfXChambersPerBlock[i];
-                        Pelmemex.VelnoRia.Common.Utilities.RotateCoordinateIndex(index, 0, m_chipRun.chipDefinition.CamberInformation.NumOfYDetectableChambersPerBlock, 1, m_chipRun.CCDCamera.ImageRotationRelatedToChipDefinition, out blockX, out blockY, out flipX, out flipY);
+                        Pelmemex.VelnoRia.Common.Utilities.RotateCoordinateIndex(index, 0, m_chipRun.chipDefinition.CamberInformation.NumOfYDetectableChambersPerBlock, 1, m_chipRun.CCDCamera.ImageRotationRelatedToChipDefinition, ref blockX, ref blockY, ref flipX, ref flipY);
                         
                         // Depending on the flip reported by the rotation helper, the Y or the X
                         // result of the rotated index is sent.
@@ -2000,12 +2000,12 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                     for (int i = 0; i < m_chipRun.chipDefinition.CamberInformation.PositionsOfYChambersPerBlock.Length; i++)
                     {
                         int ii = 0;
-                        int blockX;
-                        int blockY;
-                        int flipX;
-                        int flipY;
+                        int blockX = 0;
+                        int blockY = 0;
+                        int flipX = 0;
+                        int flipY = 0;
                         int index = m_chipRun.chipDefinition.CamberInformation.PositionsOfYChambersPerBlock[i];
-                        Pelmemex.VelnoRia.Common.Utilities.RotateCoordinateIndex(0, index, 1, m_chipRun.chipDefinition.CamberInformation.NumOfYDetectableChambersPerBlock, m_chipRun.CCDCamera.ImageRotationRelatedToChipDefinition, out blockX, out blockY, out flipX, out flipY);
+                        Pelmemex.VelnoRia.Common.Utilities.RotateCoordinateIndex(0, index, 1, m_chipRun.chipDefinition.CamberInformation.NumOfYDetectableChambersPerBlock, m_chipRun.CCDCamera.ImageRotationRelatedToChipDefinition, ref blockX, ref blockY, ref flipX, ref flipY);
 
                         if (flipX == 1)
                             ii = blockY;
@@ -2371,7 +2371,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
         /// </summary>
         private ModuleManagement.GridResults SetOutputToGridResults(DataModel.AnalysisDataType.C2DBoxData output)
         {
-            ModuleManagement.GridResults chambers = new Pelmemex.VelnoRia.AnalysisEngine.Framework.ModuleManagement.GridResults();
+            ModuleManagement.GridResults chambers = new ModuleManagement.GridResults();
 
             int iNumChambersX = 0, iNumChambersY = 0;
             double dChamberWidth = 0.0, dChamberHeight = 0.0;

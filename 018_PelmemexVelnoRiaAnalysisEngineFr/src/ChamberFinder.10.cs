@@ -1,10 +1,9 @@
 using System;
 using Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp;
 using System.Collections;
-using PelmemexAlgorithmFramework;
 using Pelmemex.VelnoRia.DataModel;
 using System.IO;
-using Pelmemex.VelnoRia.DataModel.ChipDefinition;
+using static Pelmemex.VelnoRia.DataModel.ChipDefinition;
 using Pelmemex.VelnoRia.DataModel.Images;
 using System.Drawing;
 using Pelmemex.VelnoRia.ErrorHandle;
@@ -18,7 +17,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
     {
         /// <summary> generate a binary mask from the defined chamber and analysis region.
         /// mask is the size of the chamber </summary>
-        private byte[,] CreateMaskFromChamberInfoAD(ChipDefinition.ChamberInfoAD chinfo, Images._PixelResolution pixRes,
+        private byte[,] CreateMaskFromChamberInfoAD(ChipDefinition.ChamberInfoAD chinfo, DataModel.Images._PixelResolution pixRes,
             string typeOfMask)
         {
             // Physical chamber size is converted to pixels, rounded to nearest. For example, 120 /
@@ -337,7 +336,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             System.Drawing.Point initialPosition, System.Drawing.Point searchRadius, bool lookingForDarkArea) 
         {
             ushort[] pixData = (ushort[])bmImage.PixelData;
-            int cols = bmImage.Info.size.Width;
+            int cols = bmImage.size.Width;
 
             System.Drawing.Point optimalPoint = new System.Drawing.Point(initialPosition.X, initialPosition.Y);
             double minCorrelation;
@@ -406,7 +405,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             System.Drawing.Point initialPosition, System.Drawing.Point searchRadius)
         {
             ushort[] pixData = (ushort[])bmImage.PixelData;
-            int cols = bmImage.Info.size.Width;
+            int cols = bmImage.size.Width;
 
             System.Drawing.Point optimalPoint = new System.Drawing.Point(initialPosition.X, initialPosition.Y);
             double minCorrelation = 0;
@@ -939,7 +938,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             if (appData != null)
             {
                 MeltingCurveAnalysis analysisObject = appData.GetAnalysisObject();
-                if ((analysisObject != null) && (analysisObject.AnalysisType == MeltingCurveAnalysisType.TM))
+                if ((analysisObject != null) && (analysisObject.AnalysisType == MeltingCurveAnalysisType.TmAnalysis))
                 {
                     return true;
                 }
@@ -956,7 +955,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             if (appData != null)
             {
                 MeltingCurveAnalysis analysisObject = appData.GetAnalysisObject();
-                if ((analysisObject != null) && (analysisObject.AnalysisType == MeltingCurveAnalysisType.TM))
+                if ((analysisObject != null) && (analysisObject.AnalysisType == MeltingCurveAnalysisType.TmAnalysis))
                 {
                     MeltingCurveTMAnalysis meltingCurveTMAnalysisObj = analysisObject as MeltingCurveTMAnalysis;
                     // The cast result is not checked for null here.
@@ -980,7 +979,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             if (appData != null)
             {
                 MeltingCurveAnalysis analysisObject = appData.GetAnalysisObject();
-                if ((analysisObject != null) && (analysisObject.AnalysisType == MeltingCurveAnalysisType.Genotyping_Diploid))
+                if ((analysisObject != null) && (analysisObject.AnalysisType == MeltingCurveAnalysisType.GenotypingDiploid))
                 {
                     MeltingCurveGenotypingDiploidAnalysis meltingCurveAnalysisObject = analysisObject as MeltingCurveGenotypingDiploidAnalysis;
                     if ( (meltingCurveAnalysisObject != null)  &&

@@ -4,13 +4,11 @@ using System.Windows.Forms;
 using System.Drawing.Imaging;
 using Pelmemex.VelnoRia.Common;
 using Pelmemex.VelnoRia.Common.ImagingProcessing;
-using Pelmemex.VelnoRia.Visualization;
 using Pelmemex.VelnoRia.ErrorHandle;//This is for the error code
 using Pelmemex.VelnoRia.DataModel;
 using Pelmemex.VelnoRia.DataModel.AnalysisDataType;
 using Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp;
 using Pelmemex.VelnoRia.AnalysisEngine.Framework;
-using Pelmemex.VelnoRia.AnalysisEngine.Framework.Ct;
 
 namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 {
@@ -195,24 +193,24 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 				// the labels and confidences as initialized and still reports RET_GOOD.
 				switch(mcAnalysis.AnalysisType)
 				{
-					case MeltingCurveAnalysisType.Summary:
+					case MeltingCurveAnalysisType.TmAnalysis:
 						break;
-					case MeltingCurveAnalysisType.Genotyping:						
+					case MeltingCurveAnalysisType.GenotypingPolyploid:						
 						break;
-					case MeltingCurveAnalysisType.Melt_Curve_Features:
+					case MeltingCurveAnalysisType.GenotypingDiploid:
                         // The status returned by the clustering is discarded, so an INVALID_INPUT
                         // result from it still ends in RET_GOOD.
                         MCA_Genotyping_Diploid_Clustering(dCurves, tmArray, manualCallIndices, samples, assayRangeDataStart, assayRangeDataEnd,
 					                                      ref clusteringLabels, ref callConfidences);
 						break;
-					case MeltingCurveAnalysisType.Melt_Curve_Generic:
+					case MeltingCurveAnalysisType.MutantDetection:
 						break;
 					default:
 						break;
 				}
 			}
 
-			return eANALYSIS_RET_VALS.RET_GOOD;
+			return eAnalysisERROR.OK;
 		}//end of MeltingCurveClustering
 		
         /// <summary>
@@ -286,7 +284,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 					{
 						// Chambers that were not selected by a manual call, or that are NTC
 						// samples, take no part in clustering.
-						if((manualCalls.m_data[c].m_data[x, y] != (int)MeltingCurveCallDefinition.Chamber_Not_Selected) &&
+						if((manualCalls.m_data[c].m_data[x, y] != (int)MeltingCurveCallDefinition.NoCall) &&
 						   (sampleType.m_data[x, y] != eDNASampleType.NTC.ToString()))
 						{
 							validEntriesCount++;
@@ -376,7 +374,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                             {
                                 // The remaining excluded chambers are the manually unselected
                                 // ones. They are marked Chamber_Empty with a confidence of 0.
-                                clusteringLabels.m_data[c].m_data[x, y] = (int)MeltingCurveCallDefinition.Chamber_Empty;
+                                clusteringLabels.m_data[c].m_data[x, y] = (int)MeltingCurveCallDefinition.Blank;
                                 callConfidences.m_data[c].m_data[x, y] = 0;
                             }
                         }
@@ -384,7 +382,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 				}//for each X
 			}//for each color
 
-			return eANALYSIS_RET_VALS.RET_GOOD;
+			return eAnalysisERROR.OK;
 		}//end of MCA_Genotyping_Diploid_Clustering
 		
         /// <summary>
@@ -529,7 +527,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 				}// for each x
 			}// for each color
 
-			return eANALYSIS_RET_VALS.RET_GOOD;
+			return eAnalysisERROR.OK;
 		}//end of MeltingCurveEnumToSymbolCall
 
         /// <summary>
@@ -626,52 +624,52 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                         {
                             for (int y = top; y <= bottom; y++)
                             {
-                                if (callsEnums.m_data[color].m_data[x, y] == (int)MeltingCurveCallDefinition.Assay_Failed_No_Peak)
+                                if (callsEnums.m_data[color].m_data[x, y] == (int)MeltingCurveCallDefinition.Type3)
                                 {
                                     assayFailedNoPeakFound.m_data[color].m_data[i]++;
                                     totalPercentages.m_data[color].m_data[i]++;
                                 }
-                                else if (callsEnums.m_data[color].m_data[x, y] == (int)MeltingCurveCallDefinition.Assay_Max_Above_Temp)
+                                else if (callsEnums.m_data[color].m_data[x, y] == (int)MeltingCurveCallDefinition.Type4)
                                 {
                                     aboveTemperatureRange.m_data[color].m_data[i]++;
                                     totalPercentages.m_data[color].m_data[i]++;
                                 }
-                                else if (callsEnums.m_data[color].m_data[x, y] == (int)MeltingCurveCallDefinition.Assay_Min_Below_Temp)
+                                else if (callsEnums.m_data[color].m_data[x, y] == (int)MeltingCurveCallDefinition.Type5)
                                 {
                                     belowTemperatureRange.m_data[color].m_data[i]++;
                                     totalPercentages.m_data[color].m_data[i]++;
                                 }
-                                else if (callsEnums.m_data[color].m_data[x, y] == (int)MeltingCurveCallDefinition.Assay_Failed_Too_Noisy)
+                                else if (callsEnums.m_data[color].m_data[x, y] == (int)MeltingCurveCallDefinition.Type6)
                                 {
                                     assayFailedTooNoisy.m_data[color].m_data[i]++;
                                     totalPercentages.m_data[color].m_data[i]++;
                                 }
-                                else if (callsEnums.m_data[color].m_data[x, y] == (int)MeltingCurveCallDefinition.Assay_Failed_Low_Detection)
+                                else if (callsEnums.m_data[color].m_data[x, y] == (int)MeltingCurveCallDefinition.Type7)
                                 {
                                     assayFailedLowDetection.m_data[color].m_data[i]++;
                                     totalPercentages.m_data[color].m_data[i]++;
                                 }
-                                else if (callsEnums.m_data[color].m_data[x, y] == (int)MeltingCurveCallDefinition.Assay_Failed_Odd_Multiple_Peaks)
+                                else if (callsEnums.m_data[color].m_data[x, y] == (int)MeltingCurveCallDefinition.Type8)
                                 {
                                     assayFailedOddMultiplePeaks.m_data[color].m_data[i]++;
                                     totalPercentages.m_data[color].m_data[i]++;
                                 }
-                                else if (callsEnums.m_data[color].m_data[x, y] == (int)MeltingCurveCallDefinition.Assay_Failed_Odd_Very_Broad_Peak)
+                                else if (callsEnums.m_data[color].m_data[x, y] == (int)MeltingCurveCallDefinition.Type9)
                                 {
                                     assayFailedOddVeryBroadPeak.m_data[color].m_data[i]++;
                                     totalPercentages.m_data[color].m_data[i]++;
                                 }
-                                else if (callsEnums.m_data[color].m_data[x, y] == (int)MeltingCurveCallDefinition.Assay_Failed_Zero_Two_Peaks)
+                                else if (callsEnums.m_data[color].m_data[x, y] == (int)MeltingCurveCallDefinition.Type10)
                                 {
                                     assayFailedZeroTwoPeaks.m_data[color].m_data[i]++;
                                     totalPercentages.m_data[color].m_data[i]++;
                                 }
-                                else if (callsEnums.m_data[color].m_data[x, y] == (int)MeltingCurveCallDefinition.Specific_Target)
+                                else if (callsEnums.m_data[color].m_data[x, y] == (int)MeltingCurveCallDefinition.Type1)
                                 {
                                     specificTarget.m_data[color].m_data[i]++;
                                     totalPercentages.m_data[color].m_data[i]++;
                                 }
-                                else if (callsEnums.m_data[color].m_data[x, y] == (int)MeltingCurveCallDefinition.Primer_Dimer)
+                                else if (callsEnums.m_data[color].m_data[x, y] == (int)MeltingCurveCallDefinition.Type2)
                                 {
                                     primerDimer.m_data[color].m_data[i]++;
                                     totalPercentages.m_data[color].m_data[i]++;
@@ -681,12 +679,12 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                                     NTC.m_data[color].m_data[i]++;
                                     // no contribution per total percentage 
                                 }
-                                else if (callsEnums.m_data[color].m_data[x, y] == (int)MeltingCurveCallDefinition.Chamber_Empty)
+                                else if (callsEnums.m_data[color].m_data[x, y] == (int)MeltingCurveCallDefinition.Blank)
                                 {
                                     chamberEmpty.m_data[color].m_data[i]++;
                                     // no contribution per total percentage
                                 }
-                                else if (callsEnums.m_data[color].m_data[x, y] == (int)MeltingCurveCallDefinition.Chamber_Not_Selected)
+                                else if (callsEnums.m_data[color].m_data[x, y] == (int)MeltingCurveCallDefinition.NoCall)
                                 {
                                     chamberNotSelected.m_data[color].m_data[i]++;
                                 }
@@ -696,12 +694,12 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                                 // non-empty matches add their signal-to-noise value. NTC and
                                 // not-selected chambers are excluded.
                                 if (callsEnums.m_data[color].m_data[x, y] == correctCalls.m_data[color].m_data[x, y] ||
-                                   callsEnums.m_data[color].m_data[x, y] == (int)MeltingCurveCallDefinition.Chamber_Empty)
+                                   callsEnums.m_data[color].m_data[x, y] == (int)MeltingCurveCallDefinition.Blank)
                                 {
-                                    if (callsEnums.m_data[color].m_data[x, y] != (int)MeltingCurveCallDefinition.Chamber_Not_Selected &&
+                                    if (callsEnums.m_data[color].m_data[x, y] != (int)MeltingCurveCallDefinition.NoCall &&
                                         callsEnums.m_data[color].m_data[x, y] != (int)MeltingCurveCallDefinition.NTC)
                                     {
-                                        if (callsEnums.m_data[color].m_data[x, y] != (int)MeltingCurveCallDefinition.Chamber_Empty)
+                                        if (callsEnums.m_data[color].m_data[x, y] != (int)MeltingCurveCallDefinition.Blank)
                                         {
                                             totalConfidence.m_data[color].m_data[i] += (double)signalNoiseRatio.m_data[color].m_data[x, y];
                                         }
@@ -713,8 +711,8 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                                 }
                                 //user made specific manual call                                        
                                 else if (callsEnums.m_data[color].m_data[x, y] != correctCalls.m_data[color].m_data[x, y] &&
-                                        correctCalls.m_data[color].m_data[x, y] != (int)MeltingCurveCallDefinition.Chamber_Empty &&
-                                        correctCalls.m_data[color].m_data[x, y] != (int)MeltingCurveCallDefinition.Chamber_Not_Selected &&
+                                        correctCalls.m_data[color].m_data[x, y] != (int)MeltingCurveCallDefinition.Blank &&
+                                        correctCalls.m_data[color].m_data[x, y] != (int)MeltingCurveCallDefinition.NoCall &&
                                         correctCalls.m_data[color].m_data[x, y] != (int)MeltingCurveCallDefinition.NTC)
                                 {
                                     numCorrectCalls++;
@@ -757,52 +755,52 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                         int numCorrectCalls = 0;
                         for (int j = 0; j < num_y; j++)
                         {
-                            if (callsEnums.m_data[color].m_data[i, j] == (int)MeltingCurveCallDefinition.Assay_Failed_No_Peak)
+                            if (callsEnums.m_data[color].m_data[i, j] == (int)MeltingCurveCallDefinition.Type3)
                             {
                                 assayFailedNoPeakFound.m_data[color].m_data[i]++;
                                 totalPercentages.m_data[color].m_data[i]++;
                             }
-                            else if (callsEnums.m_data[color].m_data[i, j] == (int)MeltingCurveCallDefinition.Assay_Max_Above_Temp)
+                            else if (callsEnums.m_data[color].m_data[i, j] == (int)MeltingCurveCallDefinition.Type4)
                             {
                                 aboveTemperatureRange.m_data[color].m_data[i]++;
                                 totalPercentages.m_data[color].m_data[i]++;
                             }
-                            else if (callsEnums.m_data[color].m_data[i, j] == (int)MeltingCurveCallDefinition.Assay_Min_Below_Temp)
+                            else if (callsEnums.m_data[color].m_data[i, j] == (int)MeltingCurveCallDefinition.Type5)
                             {
                                 belowTemperatureRange.m_data[color].m_data[i]++;
                                 totalPercentages.m_data[color].m_data[i]++;
                             }
-                            else if (callsEnums.m_data[color].m_data[i, j] == (int)MeltingCurveCallDefinition.Assay_Failed_Too_Noisy)
+                            else if (callsEnums.m_data[color].m_data[i, j] == (int)MeltingCurveCallDefinition.Type6)
                             {
                                 assayFailedTooNoisy.m_data[color].m_data[i]++;
                                 totalPercentages.m_data[color].m_data[i]++;
                             }
-                            else if (callsEnums.m_data[color].m_data[i, j] == (int)MeltingCurveCallDefinition.Assay_Failed_Low_Detection)
+                            else if (callsEnums.m_data[color].m_data[i, j] == (int)MeltingCurveCallDefinition.Type7)
                             {
                                 assayFailedLowDetection.m_data[color].m_data[i]++;
                                 totalPercentages.m_data[color].m_data[i]++;
                             }
-                            else if (callsEnums.m_data[color].m_data[i, j] == (int)MeltingCurveCallDefinition.Assay_Failed_Odd_Multiple_Peaks)
+                            else if (callsEnums.m_data[color].m_data[i, j] == (int)MeltingCurveCallDefinition.Type8)
                             {
                                 assayFailedOddMultiplePeaks.m_data[color].m_data[i]++;
                                 totalPercentages.m_data[color].m_data[i]++;
                             }
-                            else if (callsEnums.m_data[color].m_data[i, j] == (int)MeltingCurveCallDefinition.Assay_Failed_Odd_Very_Broad_Peak)
+                            else if (callsEnums.m_data[color].m_data[i, j] == (int)MeltingCurveCallDefinition.Type9)
                             {
                                 assayFailedOddVeryBroadPeak.m_data[color].m_data[i]++;
                                 totalPercentages.m_data[color].m_data[i]++;
                             }
-                            else if (callsEnums.m_data[color].m_data[i, j] == (int)MeltingCurveCallDefinition.Assay_Failed_Zero_Two_Peaks)
+                            else if (callsEnums.m_data[color].m_data[i, j] == (int)MeltingCurveCallDefinition.Type10)
                             {
                                 assayFailedZeroTwoPeaks.m_data[color].m_data[i]++;
                                 totalPercentages.m_data[color].m_data[i]++;
                             }
-                            else if (callsEnums.m_data[color].m_data[i, j] == (int)MeltingCurveCallDefinition.Specific_Target)
+                            else if (callsEnums.m_data[color].m_data[i, j] == (int)MeltingCurveCallDefinition.Type1)
                             {
                                 specificTarget.m_data[color].m_data[i]++;
                                 totalPercentages.m_data[color].m_data[i]++;
                             }
-                            else if (callsEnums.m_data[color].m_data[i, j] == (int)MeltingCurveCallDefinition.Primer_Dimer)
+                            else if (callsEnums.m_data[color].m_data[i, j] == (int)MeltingCurveCallDefinition.Type2)
                             {
                                 primerDimer.m_data[color].m_data[i]++;
                                 totalPercentages.m_data[color].m_data[i]++;
@@ -812,23 +810,23 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                                 NTC.m_data[color].m_data[i]++;
                                 //no contribution per total
                             }
-                            else if (callsEnums.m_data[color].m_data[i, j] == (int)MeltingCurveCallDefinition.Chamber_Empty)
+                            else if (callsEnums.m_data[color].m_data[i, j] == (int)MeltingCurveCallDefinition.Blank)
                             {
                                 chamberEmpty.m_data[color].m_data[i]++;
                                 //no contribution per total
                             }
-                            else if (callsEnums.m_data[color].m_data[i, j] == (int)MeltingCurveCallDefinition.Chamber_Not_Selected)
+                            else if (callsEnums.m_data[color].m_data[i, j] == (int)MeltingCurveCallDefinition.NoCall)
                             {
                                 chamberNotSelected.m_data[color].m_data[i]++;
                             }
 
                             if (callsEnums.m_data[color].m_data[i, j] == correctCalls.m_data[color].m_data[i, j] ||
-                               callsEnums.m_data[color].m_data[i, j] == (int)MeltingCurveCallDefinition.Chamber_Empty)
+                               callsEnums.m_data[color].m_data[i, j] == (int)MeltingCurveCallDefinition.Blank)
                             {
-                                if (callsEnums.m_data[color].m_data[i, j] != (int)MeltingCurveCallDefinition.Chamber_Not_Selected &&
+                                if (callsEnums.m_data[color].m_data[i, j] != (int)MeltingCurveCallDefinition.NoCall &&
                                     callsEnums.m_data[color].m_data[i, j] != (int)MeltingCurveCallDefinition.NTC)
                                 {
-                                    if (callsEnums.m_data[color].m_data[i, j] != (int)MeltingCurveCallDefinition.Chamber_Empty)
+                                    if (callsEnums.m_data[color].m_data[i, j] != (int)MeltingCurveCallDefinition.Blank)
                                     {
                                         totalConfidence.m_data[color].m_data[i] += (double)signalNoiseRatio.m_data[color].m_data[i, j];
                                     }
@@ -838,8 +836,8 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                             }
                             //user made specific manual call                                        
                             else if (callsEnums.m_data[color].m_data[i, j] != correctCalls.m_data[color].m_data[i, j] &&
-                                    correctCalls.m_data[color].m_data[i, j] != (int)MeltingCurveCallDefinition.Chamber_Empty &&
-                                    correctCalls.m_data[color].m_data[i, j] != (int)MeltingCurveCallDefinition.Chamber_Not_Selected &&
+                                    correctCalls.m_data[color].m_data[i, j] != (int)MeltingCurveCallDefinition.Blank &&
+                                    correctCalls.m_data[color].m_data[i, j] != (int)MeltingCurveCallDefinition.NoCall &&
                                     correctCalls.m_data[color].m_data[i, j] != (int)MeltingCurveCallDefinition.NTC)
                             {
                                 numCorrectCalls++;
@@ -869,7 +867,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                 }
             }
 
-            return eANALYSIS_RET_VALS.RET_GOOD;
+            return eAnalysisERROR.OK;
         }//end of MeltingCurveCallStatistics
         
     }//end Class

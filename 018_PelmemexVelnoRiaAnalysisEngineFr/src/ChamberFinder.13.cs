@@ -2,22 +2,11 @@ using System;
 using System.Collections;
 using System.Windows.Forms;
 
-using HierarchicalClustering;
 
 
 using Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp;
 using Pelmemex.VelnoRia.DataModel.AnalysisDataType;
-using Pelmemex.VelnoRia.AnalysisEngine.Framework.DataLoader;
-using Pelmemex.VelnoRia.ModuleManagement.Interface;
-using Pelmemex.VelnoRia.FEW.DNA_VirusFrameWork;
-using Pelmemex.VelnoRia.MathNetNativeCpp;
 using Pelmemex.VelnoRia.ErrorHandle;
-using Pelmemex.VelnoRia.UtilityToDataModel;
-using Pelmemex.VelnoRia.SpectralCalibration;
-using Pelmemex.VelnoRia.FEW.Grid;
-using Pelmemex.VelnoRia.AnalysisEngine.GridRegistration.Algorithm;
-using Pelmemex.VelnoRia.SpectralCalibration.DataModel;
-using Pelmemex.VelnoRia.AnalysisEngine.Framework.OptTemplate;
 namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 {
     /// <summary>
@@ -288,8 +277,8 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                     if (cycleNum < endIndex - startIndex)
                         continue;
 
-                    m_chiprunWrapper.MaxDeviationFromFitting(tempY, startIndex, endIndex, fitYError);
-                    m_chiprunWrapper.MaxDeviationFromFitting(tempX, startIndex, endIndex, fitXError);
+                    m_chiprunWrapper.MaxDeviationFromFitting(tempY, startIndex, endIndex, ref fitYError);
+                    m_chiprunWrapper.MaxDeviationFromFitting(tempX, startIndex, endIndex, ref fitXError);
 
                     maxOffsetGrade = fitYError;
                     if (fitXError > maxOffsetGrade)

@@ -199,7 +199,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                             {
                                 // In endpoint genotyping runs, a well below the quality threshold
                                 // is flagged as offscale-high instead of not-used.
-                                if (m_chipRun.IsEndPointRun == true && m_chipRun.ApplicationType == VelnoRiaApplications.Genotyping)
+                                if (m_chipRun.IsEndPointRun == true && m_chipRun.ApplicationType == VelnoRiaApplications.SNP)
                                 {
 
                                     qualityFlag.m_data[j].m_data[i, jj] = (byte)QualityFlag.QFLAG_OFFSCALE_HIGH;
@@ -834,7 +834,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             }
 
             // call linear removal
-            if (m_chipRun.ApplicationType == VelnoRiaApplications.Genotyping)
+            if (m_chipRun.ApplicationType == VelnoRiaApplications.SNP)
             {
                 int index = 0;
                 // Blocks are walked row by row, so index matches the block numbering used by

@@ -557,7 +557,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework {
 			ChipIteratorOrdering ordering = cai.Ordering;
 			// Assay ordering is forced so that each item is one assay's chambers. The caller's
 			// ordering is restored afterwards, but not if the delegate throws.
-			cai.Ordering = ChipIteratorOrdering.AssayORDERING;
+			cai.Ordering = ChipIteratorOrdering.ChamberOrder;
 			int snp = 0;
 			foreach (AssayChambersIterator assayChambersIterator in cai) {
 				if (!assayDelegate(snp, assayChambersIterator)) {

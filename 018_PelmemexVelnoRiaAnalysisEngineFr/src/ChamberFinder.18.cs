@@ -3,18 +3,11 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.Diagnostics.CodeAnalysis;
-using Pelmemex.VelnoRia.Common.Native;
 using Pelmemex.VelnoRia.Common;
 using Pelmemex.VelnoRia.DataModel;
 using Pelmemex.VelnoRia.DataModel.AnalysisDataType;
-using Pelmemex.VelnoRia.Analysis.GridRegistration;
-using Pelmemex.VelnoRia.Common.Gui;
 using Pelmemex.VelnoRia.Common.ImagingProcessing;
 using Pelmemex.VelnoRia.ErrorHandle;
-using Pelmemex.VelnoRia.ModuleManager;
-using Pelmemex.VelnoRia.ModuleManager.Management;
-using Pelmemex.VelnoRia.AnalysisEngine.Native;
-using Pelmemex.VelnoRia.QualityMetric.Common;
 
 #endregion
 

@@ -400,7 +400,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                     if (snpManualCalls.m_data[chamberX, chamberY] != (int)eSNPCalls.SNP_INVALID)
                     {
                         // skip a control sample or bad chamber sample
-                        if (!sampleType.m_data[chamberX, chamberY].Equals(eDNASampleType.CONTROL.ToString())) // skip a control sample
+                        if (!sampleType.m_data[chamberX, chamberY].Equals(eDNASampleType.Control.ToString())) // skip a control sample
                         {
                             if (badChamberDataExists == false || (badChamberDataExists && (badChambers.m_data[chamberX, chamberY] == false)))
                             {
@@ -468,7 +468,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                     if (snpManualCalls.m_data[chamberX, chamberY] != (int)eSNPCalls.SNP_INVALID)
                     {
                         // skip a control sample
-                        if (sampleType.m_data[chamberX, chamberY] != eDNASampleType.CONTROL.ToString()) // skip a control sample
+                        if (sampleType.m_data[chamberX, chamberY] != eDNASampleType.Control.ToString()) // skip a control sample
                         {
                             if (badChamberDataExists == false || (badChamberDataExists && (badChambers.m_data[chamberX, chamberY] == false)))
                             {
@@ -775,7 +775,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             {
                 double[] dDoseMeters = m_fw.m_chipRun.GetCompositeChipRunAverageDoseMeterReading();
                 dDoseMeterReference = dDoseMeters[0];
-                if (cLabelSetup.Allele1Axis == AlleleAxis.VIC_X__FAM_Y)
+                if (cLabelSetup.Allele1Axis == AlleleAxis.X)
                 {
                     dDoseMeterReporterFAM = dDoseMeters[1];
                     dDoseMeterReporterVIC = dDoseMeters[2];
@@ -818,11 +818,11 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             // singleCycleData is an array, actually its sized 5, with only the first 3 being initialized, (i) is the 'page #' of the memory copy format
             // the 1th page 'assumed' to contain mean values, 2nd page being variances and 3rd values are counts (the # of points selected for mean and variance)
             // this is done like this b/c when NTC ends we do not know how many pts we have before hand though at the end of NTCs we know how many we mean value to dump into arrays.
-            C1D2DDouble singleCycleData = (C1D2DDouble)input[0];
-            C1D2DDouble snpRatioDataNormalized = (C1D2DDouble)output[0];
+            singleCycleData = (C1D2DDouble)input[0];
+            snpRatioDataNormalized = (C1D2DDouble)output[0];
             // <manual call> can be from folder specified in config file by GT_USER_CALL_FOLDER_NAME
-            C2DInt snpManualCalls = (C2DInt)input[1];
-            C2DString sampleType = (C2DString)input[2];
+            snpManualCalls = (C2DInt)input[1];
+            sampleType = (C2DString)input[2];
 
             // iterate over the assay runs
             ChipAssaysIterator assaysIterator = ChipAssaysIterator;
@@ -835,8 +835,8 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             boardInfo.Add(m_iNumYWells);
 
             // check if input has bad chamber info to identity 'special' chambers
-            bool badChamberDataExists = false;
-            C2DBool badChambers = null;
+            badChamberDataExists = false;
+            badChambers = null;
 
             if (input.Count >= 4)
             {
@@ -845,9 +845,9 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             }
 
             // handle database
-            bool useAssayDatabase = false;
+            useAssayDatabase = false;
             GenoTypeAppData appData = m_chipRun.ApplicationData as GenoTypeAppData;
-            AssayClassifiers assayDatabase = null;
+            assayDatabase = null;
             if (null != appData)
             {
                 assayDatabase = appData.ChipRunAssayClassifiers;
@@ -865,7 +865,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             }
 
             // Each assay gets one NTC centre per combined chip run. A single run uses one column.
-            int nNumCombinedChipRuns = 1;
+            nNumCombinedChipRuns = 1;
             if(null != appData && null != appData.CompositeChipRun)
             {
                 nNumCombinedChipRuns = appData.CompositeChipRun.ChipRunFileNames.Length;
@@ -1036,8 +1036,8 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                 {
                     // When alignNTCs is true, Mahalanobis distance is used. Otherwise Euclidean.
                     double distance = alignNTCs ?
-                            Clustering.MahalanobisDistance(dataPoints[i], dbSeeds[j]) :
-                            Clustering.EuclideanDistance(dataPoints[i], dbSeeds[j]);
+                            Clustering.MahalanobisDistance(dataPoints[i], dbSeeds[j], null) :
+                            Clustering.EuclideanDistance(dataPoints[i], dbSeeds[j], null);
 
                     if (distance < closest)
                     {

@@ -912,7 +912,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 			int imageSizeX = imageSize.Width;
 			int imageSizeY = imageSize.Height;
 
-			DataModel.CalculationType calculationType = DataModel.CalculationType.Normal;
+			DataModel.CalculationType calculationType = DataModel.CalculationType.Interpolation;
 
 			DataModel.SurfaceModel model = new DataModel.SurfaceModel(imageSizeX, imageSizeY, ref intensities, ref chamberCoordinates, calculationType);
 

@@ -9,8 +9,7 @@ using Pelmemex.VelnoRia.Common.ImagingProcessing;
 using Pelmemex.VelnoRia.DataModel;
 using Pelmemex.VelnoRia.DataModel.AnalysisDataType;
 using Pelmemex.VelnoRia.ErrorHandle;
-using Pelmemex.VelnoRia.ModuleManagement;
-using Pelmemex.VelnoRia.Common.Utilities;
+using static Pelmemex.VelnoRia.Common.Utilities;
 using Pelmemex.VelnoRia.AnalysisEngine.GridRegistration;
 
  
@@ -256,7 +255,7 @@ NOTE THAT DELETED CLUSTERS HAVE A -1. Systematically, all then are to be called 
         ChipIteratorOrdering chipOrderingSave = chipIterator.Ordering;
         // Ordering is switched off only for this loop and put back after it. Chamber order only
         // has to match the label order, not the chip layout.
-        chipIterator.Ordering = ChipIteratorOrdering.None;  // don't need location; use faster approach
+        chipIterator.Ordering = ChipIteratorOrdering.ChamberOrder;  // don't need location; use faster approach
 
         int assayIndex = 0;
         foreach (AssayChambersIterator assayChambersIterator in chipIterator)
@@ -477,9 +476,9 @@ NOTE THAT DELETED CLUSTERS HAVE A -1. Systematically, all then are to be called 
         double[] meanXX, double[] meanXY, double[] meanYY)
     {
             // meanXY, meanXX and meanYY are the average of the points assigned to the corresponding cluster.
-            bool missingXX = foundCenterXX[0] == ANALYSIS_CONSTANTS.NO_CLUSTER_FOUND;
-            bool missingXY = foundCenterXY[0] == ANALYSIS_CONSTANTS.NO_CLUSTER_FOUND;
-            bool missingYY = foundCenterYY[0] == ANALYSIS_CONSTANTS.NO_CLUSTER_FOUND;
+            bool missingXX = foundCenterXX[0] == (int)ANALYSIS_CONSTANTS.NO_CLUSTER_FOUND;
+            bool missingXY = foundCenterXY[0] == (int)ANALYSIS_CONSTANTS.NO_CLUSTER_FOUND;
+            bool missingYY = foundCenterYY[0] == (int)ANALYSIS_CONSTANTS.NO_CLUSTER_FOUND;
 
             // With two clusters found, only the first missing type in the order XX, YY, XY is
             // filled.
@@ -610,12 +609,12 @@ NOTE THAT DELETED CLUSTERS HAVE A -1. Systematically, all then are to be called 
         // case keeps UNAMBIGUOUS.
         for (clusterType = 0; clusterType <= 2; clusterType++)
         {
-            Clustering.QuadrantCallTypes cif = Clustering.QuadrantCallTypes.UNAMBIGUOUS;
+            Clustering.QuadrantCallTypes cif = Clustering.QuadrantCallTypes.Other;
             switch ((ANALYSIS_CONSTANTS)clusterType)
             {
-                case ANALYSIS_CONSTANTS.DNA2_0: cif = Clustering.QuadrantCallTypes.SINGLE_VALUED; break;
-                case ANALYSIS_CONSTANTS.DNA1_5: cif = Clustering.QuadrantCallTypes.HETEROZYGOUS; break;
-                case ANALYSIS_CONSTANTS.DNA1_0: cif = Clustering.QuadrantCallTypes.UNDERDROP; break;
+                case ANALYSIS_CONSTANTS.DNA2_0: cif = Clustering.QuadrantCallTypes.Call10; break;
+                case ANALYSIS_CONSTANTS.DNA1_5: cif = Clustering.QuadrantCallTypes.Call11; break;
+                case ANALYSIS_CONSTANTS.DNA1_0: cif = Clustering.QuadrantCallTypes.Call01; break;
             }
             int numClusterType = 0;
             int chamberIndex;
@@ -639,12 +638,12 @@ NOTE THAT DELETED CLUSTERS HAVE A -1. Systematically, all then are to be called 
         // in that order, and numClustersInSNP must end equal to numClusterTypes.
         for (ci = 0; ci <= 2; ci++)
         {
-            Clustering.QuadrantCallTypes cif = Clustering.QuadrantCallTypes.UNAMBIGUOUS;
+            Clustering.QuadrantCallTypes cif = Clustering.QuadrantCallTypes.Other;
             switch ((ANALYSIS_CONSTANTS)ci)
             {
-                case ANALYSIS_CONSTANTS.DNA2_0: cif = Clustering.QuadrantCallTypes.SINGLE_VALUED; break;
-                case ANALYSIS_CONSTANTS.DNA1_5: cif = Clustering.QuadrantCallTypes.HETEROZYGOUS; break;
-                case ANALYSIS_CONSTANTS.DNA1_0: cif = Clustering.QuadrantCallTypes.UNDERDROP; break;
+                case ANALYSIS_CONSTANTS.DNA2_0: cif = Clustering.QuadrantCallTypes.Call10; break;
+                case ANALYSIS_CONSTANTS.DNA1_5: cif = Clustering.QuadrantCallTypes.Call11; break;
+                case ANALYSIS_CONSTANTS.DNA1_0: cif = Clustering.QuadrantCallTypes.Call01; break;
             }
             int numClusterType = 0;
             double averageX = 0.0, averageY = 0.0;

@@ -6,16 +6,10 @@ using System.Collections.Generic;
 
 using Pelmemex.VelnoRia.DataModel;
 using Pelmemex.VelnoRia.DataModel.AnalysisDataType;
-using Pelmemex.VelnoRia.Common.Archive;
 using Pelmemex.VelnoRia.Common.ImagingProcessing;
 
-using Pelmemex.VelnoRia.Module.Progress;
-using Pelmemex.VelnoRia.HalconImage;
-using Pelmemex.VelnoRia.Common.Algorithm;
-using Pelmemex.VelnoRia.HalconImage.Algorithm;
-using Pelmemex.VelnoRia.Common.Utility;
 using Pelmemex.VelnoRia.ErrorHandle;
-using Pelmemex.VelnoRia.Common.ImagingProcessing.Clustering;
+using static Pelmemex.VelnoRia.Common.ImagingProcessing.Clustering;
 using Pelmemex.VelnoRia.AnalysisEngine.Framework;
 
 namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
@@ -296,7 +290,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 		{
 			string retString = "Unknown"; // Default
 
-			if (enumCall == (int)SNPCallDefinition.CallAllele1)
+			if (enumCall == (int)SNPCallDefinition.Allele11)
 			{
                 if( string.IsNullOrEmpty(szAllele1Name) )
                 {
@@ -305,7 +299,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                 else
     				retString = (szAllele1Name + ":" + szAllele1Name);
 			}
-			else if (enumCall == (int)SNPCallDefinition.CallAllele1Allele2)
+			else if (enumCall == (int)SNPCallDefinition.Allele12)
 			{
                 if (string.IsNullOrEmpty(szAllele1Name) && string.IsNullOrEmpty(szAllele2Name))
                 {
@@ -322,7 +316,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                 else
     			    retString = (szAllele1Name + ":" + szAllele2Name);
 			}
-			else if (enumCall == (int)SNPCallDefinition.CallAllele2)
+			else if (enumCall == (int)SNPCallDefinition.Allele22)
 			{
                 if( string.IsNullOrEmpty(szAllele2Name) )
                 {
@@ -373,27 +367,27 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 			{
 				if( isCallOrderSwitch )
 				{
-					newEnum = (int)SNPCallDefinition.CallAllele1;
+					newEnum = (int)SNPCallDefinition.Allele11;
 				}
 				else
 				{
-					newEnum = (int)SNPCallDefinition.CallAllele2;
+					newEnum = (int)SNPCallDefinition.Allele22;
 				}
 			}
 			else if( clusteringCall == (int)ClusterLabel.A1A1 )
 			{
 				if( isCallOrderSwitch )
 				{
-					newEnum = (int)SNPCallDefinition.CallAllele2;
+					newEnum = (int)SNPCallDefinition.Allele22;
 				}
 				else
 				{
-					newEnum = (int)SNPCallDefinition.CallAllele1;
+					newEnum = (int)SNPCallDefinition.Allele11;
 				}
 			}
 			else if( clusteringCall == (int)ClusterLabel.A1A2 )
 			{
-				newEnum = (int)SNPCallDefinition.CallAllele1Allele2;
+				newEnum = (int)SNPCallDefinition.Allele12;
 			}
 			else
 			{
@@ -414,7 +408,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
         /// </summary>
         private bool DyeNormalize(bool[] validNTC, double[] meanNTCXs, double[] meanNTCYs, double meanMeanNTCXs, double meanMeanNTCYs, bool bContainAnyNTCs, double scaleX, double scaleY)
         {
-            Function<int, AssayChambersIterator, bool> FirstApply =
+            Func<int, AssayChambersIterator, bool> FirstApply =
             delegate(int snpIndex, AssayChambersIterator assayChambersIterator)
             {
 
@@ -487,7 +481,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                 return true;
             };
 
-            Function<int, AssayChambersIterator, bool> SecondApply =
+            Func<int, AssayChambersIterator, bool> SecondApply =
             delegate(int snpIndex, AssayChambersIterator assayChambersIterator)
             {
 
@@ -668,7 +662,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
         private bool MultiChipNormalization(bool[,] validNTC, double[,] meanNTCXs, double[,] meanNTCYs, double meanMeanNTCXs, double meanMeanNTCYs, bool bContainAnyNTCs, double scaleX, double scaleY)
         {
 
-            Function<int, AssayChambersIterator, bool> FirstApply =
+            Func<int, AssayChambersIterator, bool> FirstApply =
             delegate(int snpIndex, AssayChambersIterator assayChambersIterator)
             {
 
@@ -762,7 +756,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                 return true;
             };
 
-            Function<int, AssayChambersIterator, bool> SecondApply =
+            Func<int, AssayChambersIterator, bool> SecondApply =
             delegate(int snpIndex, AssayChambersIterator assayChambersIterator)
             {
 
@@ -803,7 +797,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                 return true;
             };
 
-            Function<int, AssayChambersIterator, bool> ThirdApply =
+            Func<int, AssayChambersIterator, bool> ThirdApply =
               delegate (int snpIndex, AssayChambersIterator assayChambersIterator)
               {
 

@@ -10,7 +10,8 @@ using System.Windows.Forms;
 using Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp;
 using Pelmemex.VelnoRia.DataModel.AnalysisDataType;
 using Pelmemex.VelnoRia.DataModel.Images;
-using Pelmemex.VelnoRia.DataModel.ChipDefinition;
+using Pelmemex.VelnoRia.DataModel;
+using static Pelmemex.VelnoRia.DataModel.ChipDefinition;
 using Pelmemex.VelnoRia.Common.ImagingProcessing;
 
 
@@ -34,23 +35,23 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             // Synchronized accessors lock the instance, so handlers can be added or removed from
             // other threads without losing an update to the delegate chain.
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add { r += value; }
+            add { reportProgressDelegate += value; }
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { r -= value; }
+            remove { reportProgressDelegate -= value; }
         }
 
         private void OnReportProgress(int n, string s)
         {
-            if (r != null) r(n, s);
+            if (reportProgressDelegate != null) reportProgressDelegate(n, s);
         }
 
 
         public event CancellationPendingDelegate CancellationPendingEvent
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add { t += value; }
+            add { cancellationPendingDelegate += value; }
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { t -= value; }
+            remove { cancellationPendingDelegate -= value; }
         }
 
         /// <summary>
@@ -59,7 +60,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
         private bool OnCancellationPending()
         {
             bool bRtn = false;
-            if (t != null) bRtn = t();
+            if (cancellationPendingDelegate != null) bRtn = cancellationPendingDelegate();
             return bRtn;
         }
 

@@ -1,7 +1,3 @@
-using Pelmemex.UT;
-using Pelmemex.AlgFW;
-using Pelmemex.Algorithms.ChamberFinder;
-using Pelmemex.FileConversion.Dp192MHH;
 using Pelmemex.VelnoRia.DataModel.Images;
 using Pelmemex.VelnoRia.DataModel.AnalysisDataType;
 using Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp;

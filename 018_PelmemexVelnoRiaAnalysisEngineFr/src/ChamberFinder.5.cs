@@ -1,5 +1,4 @@
-using Pelmemex.VelnoRia.Common.ImagingProcessing.GridFinderManagedLayer;
-using Pelmemex.Common.Log;
+using static Pelmemex.VelnoRia.Common.ImagingProcessing.GridFinderManagedLayer;
 using System;
 using System.Collections;
 using System.Linq;
@@ -7,14 +6,10 @@ using System.Windows.Forms;
 using Pelmemex.VelnoRia.DataModel;
 using Pelmemex.VelnoRia.ErrorHandle;
 using Pelmemex.VelnoRia.DataModel.AnalysisDataType;
-using Pelmemex.VelnoRia.DataModel.Storage;
-using Pelmemex.Common.Utilities;
 using Pelmemex.VelnoRia.AnalysisEngine.GridRegistration;
 using Pelmemex.VelnoRia.DataModel.Images;
-using Pelmemex.VelnoRia.DataModel.AnalysisConfiguration;
-using Pelmemex.VelnoRia.DataModel.Rules;
 using System.Drawing;
-using Pelmemex.VelnoRia.DataModel.ChipDefinition;
+using static Pelmemex.VelnoRia.DataModel.ChipDefinition;
 
 
 namespace Pelmemex.VelnoRia.AnalysisEngine.Framework

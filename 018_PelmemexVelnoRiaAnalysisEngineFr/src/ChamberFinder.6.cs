@@ -7,9 +7,9 @@ using Pelmemex.VelnoRia.ErrorHandle;
 using Pelmemex.VelnoRia.DataModel;
 using Pelmemex.VelnoRia.DataModel.Images;
 using Pelmemex.VelnoRia.DataModel.AnalysisDataType;
-using Pelmemex.VelnoRia.DataModel.ChipDefinition;
+using static Pelmemex.VelnoRia.DataModel.ChipDefinition;
 using Pelmemex.VelnoRia.AnalysisEngine.GridRegistration;
-using Pelmemex.VelnoRia.Common.ImagingProcessing.GridFinderManagedLayer;
+using static Pelmemex.VelnoRia.Common.ImagingProcessing.GridFinderManagedLayer;
 using ModuleManagement;
 
 namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
@@ -430,9 +430,9 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 		public void SetProgress(int nPercentage, string szMessage)
 		{
 			// With no handler attached, progress reports are dropped.
-			if (this.q != null)
+			if (this.m_backendReportProgress != null)
 			{
-				this.q(this, new VelnoRiaProgressEventArgs(nPercentage, szMessage));
+				this.m_backendReportProgress(this, new VelnoRiaProgressEventArgs(nPercentage, szMessage));
 			}
 		}
 	}

@@ -3,11 +3,10 @@ using Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp;
 using Pelmemex.VelnoRia.DataModel.AnalysisDataType;
 using Pelmemex.VelnoRia.ErrorHandle;
 using Pelmemex.VelnoRia.DataModel;
-using Pelmemex.VelnoRia.DataModel.ChipDefinition;
+using static Pelmemex.VelnoRia.DataModel.ChipDefinition;
 using System.Collections;
 using DotNetMatrix;
-using ModuleManagement = Pelmemex.VelnoRia.ModuleManagement.Management;
-using Pelmemex.VelnoRia.ModuleManagement.Exceptions;
+using ModuleManagement.Exceptions;
 using Pelmemex.VelnoRia.DataModel.Images;
 using System.Drawing;
 using Pelmemex.VelnoRia.Common.ImagingProcessing;
@@ -115,11 +114,11 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                 // This counts the wells measured in this shot and drives the progress value.
                 int index = 0;
 
-                if (q != null)
+                if (m_backendReportProgress != null)
                 {
                     try
                     {
-                        q(this, new ModuleManagement.VelnoRiaProgressEventArgs(0, "Initializing Immuno Grid Finder.  This may take a while."));
+                        m_backendReportProgress(this, new ModuleManagement.VelnoRiaProgressEventArgs(0, "Initializing Immuno Grid Finder.  This may take a while."));
                     }
                     catch
                     {
@@ -189,7 +188,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 
                                     ++index;
 
-                                    if (q != null)
+                                    if (m_backendReportProgress != null)
                                     {
                                         try
                                         {
@@ -200,7 +199,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                                             if (progress > 100)
                                                 progress = 100;
 
-                                            q(this, new ModuleManagement.VelnoRiaProgressEventArgs(progress, strPrimaryMessages));
+                                            m_backendReportProgress(this, new ModuleManagement.VelnoRiaProgressEventArgs(progress, strPrimaryMessages));
                                         }
                                         catch (Exception)
                                         {
@@ -338,7 +337,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 
                             ++index;
 
-                            if (q != null)
+                            if (m_backendReportProgress != null)
                             {
                                 try
                                 {
@@ -346,7 +345,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                                     if(progress > 100)
                                         progress = 100;
                                     
-                                    q(this, new ModuleManagement.VelnoRiaProgressEventArgs(progress, strPrimaryMessages));
+                                    m_backendReportProgress(this, new ModuleManagement.VelnoRiaProgressEventArgs(progress, strPrimaryMessages));
                                 }
                                 catch (Exception)
                                 {

@@ -8,7 +8,7 @@ using Pelmemex.VelnoRia.DataModel.Images;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using ModuleManagement.Exceptions;
-using Pelmemex.VelnoRia.DataModel.ChipDefinition;
+using static Pelmemex.VelnoRia.DataModel.ChipDefinition;
 using ModuleManagement;
 
 namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
@@ -48,11 +48,11 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                 byte[,] secondaryMask = CreateMaskFromChamberInfoAD(referenceScan, pixelResolution, "ReporterCalc");
                 byte[,] speckleMask = CreateMaskFromChamberInfoAD(referenceScan, pixelResolution, "BackgroundCalc");
 
-                System.Drawing.Point tl;
+                System.Drawing.Point tl = System.Drawing.Point.Empty;
                 // Correlation uses the trimmed mask, whose origin sits at tl inside the full mask;
                 // stored well positions are relative to the full mask, so tl is added before
                 // searching and subtracted afterwards.
-                byte[,] secondaryMask2 = TrimMask(secondaryMask, out tl);
+                byte[,] secondaryMask2 = TrimMask(secondaryMask, ref tl);
                 PointF searchArea = referenceScan.AnalysisDescription.ReporterRegions[0].SearchingRange;
 
                 // The search range and chamber size are physical units; dividing by the 4.0 pixel
@@ -184,15 +184,15 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                                     // with plain masks; wells refined below are measured again and
                                     // overwritten.
                                     double stderror = -1;
-                                    ushort nret = ExtractIntensityUsingMask(cb, ripping.m_data[iShoot, iColor].m_data[ix, iy].wellx, ripping.m_data[iShoot, iColor].m_data[ix, iy].welly, secondaryMask, out stderror);
+                                    ushort nret = ExtractIntensityUsingMask(cb, ripping.m_data[iShoot, iColor].m_data[ix, iy].wellx, ripping.m_data[iShoot, iColor].m_data[ix, iy].welly, secondaryMask, ref stderror);
                                     ripping.m_data[iShoot, iColor].m_data[ix, iy].ave = (ushort)(nret);
                                     ripping.m_data[iShoot, iColor].m_data[ix, iy].stderrWell = (ushort)(stderror + 0.5);
 
-                                    nret = ExtractIntensityUsingMask(cb, ripping.m_data[iShoot, iColor].m_data[ix, iy].wellx, ripping.m_data[iShoot, iColor].m_data[ix, iy].welly, speckleMask, out stderror);
+                                    nret = ExtractIntensityUsingMask(cb, ripping.m_data[iShoot, iColor].m_data[ix, iy].wellx, ripping.m_data[iShoot, iColor].m_data[ix, iy].welly, speckleMask, ref stderror);
                                     ripping.m_data[iShoot, iColor].m_data[ix, iy].aveBg = (ushort)(nret);
                                     ripping.m_data[iShoot, iColor].m_data[ix, iy].stderrBg = (ushort)(stderror + 0.5);
 
-                                    nret = ExtractIntensityUsingMask(cb, ripping.m_data[iShoot, iColor].m_data[ix, iy].wellx, ripping.m_data[iShoot, iColor].m_data[ix, iy].welly, primaryMask, out stderror);
+                                    nret = ExtractIntensityUsingMask(cb, ripping.m_data[iShoot, iColor].m_data[ix, iy].wellx, ripping.m_data[iShoot, iColor].m_data[ix, iy].welly, primaryMask, ref stderror);
                                     ripping.m_data[iShoot, iColor].m_data[ix, iy].aveSecondDye = (ushort)(nret);
                                     ripping.m_data[iShoot, iColor].m_data[ix, iy].stderrWellSecondDye = (ushort)(stderror + 0.5);
                                 }
@@ -278,7 +278,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                                         oldX = dx;
                                         oldY = dy;
 
-                                        FindSpecklesInWell(cb, (ushort)(ripping.m_data[iShoot, iColor].m_data[ix, iy].wellx + dx), (ushort)(ripping.m_data[iShoot, iColor].m_data[ix, iy].welly + dy), secondaryMask, out bSpecklesInWell);
+                                        FindSpecklesInWell(cb, (ushort)(ripping.m_data[iShoot, iColor].m_data[ix, iy].wellx + dx), (ushort)(ripping.m_data[iShoot, iColor].m_data[ix, iy].welly + dy), secondaryMask, ref bSpecklesInWell);
                                     }
 
                                     bret = CheckForImmunoDimWell(cb, (ushort)(ripping.m_data[iShoot, iColor].m_data[ix, iy].wellx + dx), (ushort)(ripping.m_data[iShoot, iColor].m_data[ix, iy].welly + dy), speckleMask, secondaryMask, bSpecklesInWell);
@@ -305,18 +305,18 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                                         ripping.m_data[iShoot, iColor].m_data[ix, iy].welly += (ushort)dy;
 
                                         //Extract whole signal
-                                        ushort nret = ExtractIntensityUsingMaskIgnoringSpeckles(cb, ripping.m_data[iShoot, iColor].m_data[ix, iy].wellx, ripping.m_data[iShoot, iColor].m_data[ix, iy].welly, secondaryMask, bSpecklesInWell, out stderror, out fraction);
+                                        ushort nret = ExtractIntensityUsingMaskIgnoringSpeckles(cb, ripping.m_data[iShoot, iColor].m_data[ix, iy].wellx, ripping.m_data[iShoot, iColor].m_data[ix, iy].welly, secondaryMask, bSpecklesInWell, ref stderror, ref fraction);
                                         ripping.m_data[iShoot, iColor].m_data[ix, iy].ave = (ushort)(nret);
                                         ripping.m_data[iShoot, iColor].m_data[ix, iy].stderrWell = (ushort)(stderror + 0.5);
                                         ripping.m_data[iShoot, iColor].m_data[ix, iy].percentSpeckleInPrimaryWell = fraction;
 
                                         //Background
-                                        nret = ExtractIntensityUsingMask(cb, ripping.m_data[iShoot, iColor].m_data[ix, iy].wellx, ripping.m_data[iShoot, iColor].m_data[ix, iy].welly, speckleMask, out stderror);
+                                        nret = ExtractIntensityUsingMask(cb, ripping.m_data[iShoot, iColor].m_data[ix, iy].wellx, ripping.m_data[iShoot, iColor].m_data[ix, iy].welly, speckleMask, ref stderror);
                                         ripping.m_data[iShoot, iColor].m_data[ix, iy].aveBg = (ushort)(nret);
                                         ripping.m_data[iShoot, iColor].m_data[ix, iy].stderrBg = (ushort)(stderror + 0.5);
 
                                         //Primary signal
-                                        nret = ExtractIntensityUsingMask(cb, ripping.m_data[iShoot, iColor].m_data[ix, iy].wellx, ripping.m_data[iShoot, iColor].m_data[ix, iy].welly, primaryMask, out stderror);
+                                        nret = ExtractIntensityUsingMask(cb, ripping.m_data[iShoot, iColor].m_data[ix, iy].wellx, ripping.m_data[iShoot, iColor].m_data[ix, iy].welly, primaryMask, ref stderror);
                                         ripping.m_data[iShoot, iColor].m_data[ix, iy].aveSecondDye = (ushort)(nret);
                                         ripping.m_data[iShoot, iColor].m_data[ix, iy].stderrWellSecondDye = (ushort)(stderror + 0.5);
 
@@ -339,7 +339,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 
         void UpdateImmunoSecondaryRippipngProgress(int nCounter)
         {
-            if (null != q)
+            if (null != m_backendReportProgress)
             {
                 // The total counts wells once per shoot, but nCounter grows once per dye per well,
                 // so with several extra dyes the percentage passes 100 and is capped.
@@ -349,7 +349,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                     int procent = (int)(((double)nCounter / (double)ntotal) * 100);
                     if (procent > 100) { procent = 100; }
                  
-                    q(this, new VelnoRiaProgressEventArgs(procent, strSecondaryMessages));
+                    m_backendReportProgress(this, new VelnoRiaProgressEventArgs(procent, strSecondaryMessages));
                 }
                 catch (Exception)
                 {

@@ -8,15 +8,11 @@ using System.Xml.Serialization;
 using DotNetMatrix;
 using Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp;
 using Pelmemex.VelnoRia.DataModel;
-using Pelmemex.VelnoRia.DataModel.On2dModel;
 using Pelmemex.VelnoRia.DataModel.Images;
-using Pelmemex.VelnoRia.DataModel.Assay;
 using Pelmemex.VelnoRia.DataModel.AnalysisDataType;
 using Pelmemex.VelnoRia.ErrorHandle;
 using Pelmemex.VelnoRia.Common;
-using Pelmemex.VelnoRia.GR;
 using Pelmemex.VelnoRia.Common.ImagingProcessing;
-using Pelmemex.VelnoRia.Analysis.CtCurveAnalysis;
 using Pelmemex.VelnoRia.AnalysisEngine.GridRegistration;
 
 namespace Pelmemex.VelnoRia.AnalysisEngine.Framework

@@ -40,7 +40,7 @@ public partial class ChamberFinder
     /// <summary>
     /// System wide 'A-B' or 'B-A'
     /// </summary>
-    private static bool isCallOrderSwitch = SystemConfigManager.IsCallOrderSwitched;
+    private static bool isCallOrderSwitch = Pelmemex.VelnoRia.Systems.SystemConfigManager.IsCallOrderSwitched;
 
     #region Events
 
@@ -103,10 +103,10 @@ public partial class ChamberFinder
         double minDefaultRatio = (double)pars[5];
         bool use_dosemeter = GetUseDoseMeter((int)pars[6] != 0);
 
-        SystemConfigManager.SpectralCrossTalk spectralCrossTalk = null;
+        global::Systems.SystemConfigManager.SpectralCrossTalk spectralCrossTalk = null;
         if (use_dosemeter)
         {
-            spectralCrossTalk = SystemConfigManager.SpectralCrossTalk.GetChipRunSpectralCrossTalk(m_chipRun);
+            spectralCrossTalk = global::Systems.SystemConfigManager.SpectralCrossTalk.GetChipRunSpectralCrossTalk(m_chipRun);
         }
 
         double[] reporterSlopes = new double[m_iNumColors];
@@ -767,8 +767,8 @@ public partial class ChamberFinder
         //TRANSFORM1:
         double thr = 1.0 / (logRatioMax - logRatioMin);
 
-        int dimx = ratioData.m_data[0, 1].Dim.m_iWidth;
-        int dimy = ratioData.m_data[0, 1].Dim.m_iHeight;
+        int dimx = (int)ratioData.m_data[0, 1].Dim[0];
+        int dimy = (int)ratioData.m_data[0, 1].Dim[1];
 
         ArrayList ALDimension = new ArrayList();
         ALDimension.Add(m_iNumXWells);

@@ -162,7 +162,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                 return false;
             }
 
-            if (applicationData.AnalysisType != MeltingCurveAnalysisType.Attributes)
+            if (applicationData.AnalysisType != MeltingCurveAnalysisType.GenotypingDiploid)
             {
                 return true;
             }

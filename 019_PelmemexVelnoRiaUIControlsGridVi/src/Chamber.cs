@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 
-using DataModel;
 
 namespace Pelmemex.VelnoRia.UIControls.GridViewport
 {

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Diagnostics;
 using System.Drawing.Drawing2D;
 using System.Globalization;
-using DataModel;
 
 namespace Pelmemex.VelnoRia.UIControls.GridViewport
 {

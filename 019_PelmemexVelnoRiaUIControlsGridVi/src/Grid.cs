@@ -4,7 +4,6 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using System.ComponentModel;
 
-using DataModel;
 using DotNetMatrix;
 
 namespace Pelmemex.VelnoRia.UIControls.GridViewport
@@ -19,7 +18,7 @@ namespace Pelmemex.VelnoRia.UIControls.GridViewport
 		/// Share of a doubled chamber step that goes to the odd column in wide blocks when columns
 		/// are uneven; narrow blocks get the remainder.
 		/// </summary>
-		const float unevenColumnSpacingRatio = 0.39873418f;
+		internal const float unevenColumnSpacingRatio = 0.39873418f;
 		public int NumberOfBlockRows { get; set; }
 		public int NumberOfBlockColumns { get; set; }
 		int numberOfChamberRows = 1;

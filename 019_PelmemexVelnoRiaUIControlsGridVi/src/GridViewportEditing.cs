@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using Pelmemex.DataModel.AnalysisEngine.SetSelection;
 using Pelmemex.VelnoRia.UIControls.GridViewport;
 namespace Pelmemex.VelnoRia.UIControls.GridViewport
 {
@@ -44,10 +43,10 @@ namespace Pelmemex.VelnoRia.UIControls.GridViewport
 	public enum Shape :int
 	{
 		/// <summary>
-		/// Rectangle is listed first, so as the zero value it is the default for any uninitialized
+		/// Rectilinear is listed first, so as the zero value it is the default for any uninitialized
 		/// Shape field.
 		/// </summary>
-		Rectangle,
+		Rectilinear,
 		Bilinear,
 		Biquadratic
 	}

@@ -1,5 +1,4 @@
 using System.Drawing;
-using Pelmemex.DataModel.AnalysisEngine.Drawing;
 namespace Pelmemex.VelnoRia.UIControls.GridViewport
 {
 	#region Lagrange Interface rules the bilinear and biquadratic shapes.

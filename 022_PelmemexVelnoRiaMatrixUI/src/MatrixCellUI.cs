@@ -167,7 +167,7 @@ namespace Pelmemex.VelnoRia.MatrixUI
 					l += w;
 					Brush bshColor = new SolidBrush(c);
 
-					if (cell.Shape == CellShape.Square)
+					if (cell.Shape == CellShape.Rect)
 					{
 						gc.FillRectangle(bshColor, r);
 					}
@@ -205,7 +205,7 @@ namespace Pelmemex.VelnoRia.MatrixUI
 				// A shape value other than the three handled draws nothing, but the brush is still
 				// disposed.
 				Brush bsh = new SolidBrush(cellColor);
-				if (cell.Shape == CellShape.Square)
+				if (cell.Shape == CellShape.Rect)
 				{
 					gc.FillRectangle(bsh, rc);
 				}

@@ -2411,6 +2411,8 @@ namespace Pelmemex.VelnoRia.MatrixUI
                         MatrixCellUI cellUI = matrixarray[col][row][selectedmatrixdepth];
                         if ((cellUI == null) || (cellUI.Cell == null))
                         {
+                            y += cellsize.Height;
+                            drawRow++;
                             continue;
                         }
                         if (cellUI.Selected)
@@ -2618,6 +2620,8 @@ namespace Pelmemex.VelnoRia.MatrixUI
                         MatrixCellUI cellUI = matrixarray[col][row][selectedmatrixdepth];
                         if ((cellUI == null) || (cellUI.Cell == null))
                         {
+                            y += cellsize.Height;
+                            drawRow++;
                             continue;
                         }
                         cellUI.DrawLocation = new Point(drawCol, drawRow);

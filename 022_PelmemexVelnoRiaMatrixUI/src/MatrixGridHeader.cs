@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using Pelmemex.VelnoRia.UIControls;
-using Pelmemex.VelnoRia.MatrixUI.FontFit;
 
 namespace Pelmemex.VelnoRia.MatrixUI {
     public partial class MatrixGridHeader : UserControl , IMatrixGridCtrlListener {

@@ -269,7 +269,7 @@ namespace Pelmemex.VelnoRia.MatrixUI
                 return;
             }
             Brush br = new SolidBrush(clr.color);
-            if (clr.shape == CellShape.Rectangle)
+            if (clr.shape == CellShape.Rect)
             {
                 gc.FillRectangle(br, rc);
             }

@@ -15,7 +15,7 @@ namespace Pelmemex.VelnoRia.MatrixUI {
     /// every call through matrixInterface. It paints its own corner, column and row headers, and
     /// shows the legend to the right of the grid.
     /// </summary>
-    public class MatrixGridUI : UserControl, IMatrixGridCtrlListener, IMiniMapFormListener
+    public partial class MatrixGridUI : UserControl, IMatrixGridCtrlListener, IMiniMapFormListener
     {
         private TooltipForm tooltip = new TooltipForm();
         private Point ptMinimapPosition = new Point();

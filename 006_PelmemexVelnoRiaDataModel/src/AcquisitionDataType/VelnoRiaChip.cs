@@ -1184,9 +1184,9 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
 					return false;
 				}
 
-				// Gradient is the only matching method accepted. Any other valid enum name still
+				// Line is the only matching method accepted. Any other valid enum name still
 				// fails the load.
-				if(chamberInfo.AnalysisDescription.MatchingMethod != ChipDefinition.ChamberAnalysisDescription.eMatchingMethod.Gradient)
+				if(chamberInfo.AnalysisDescription.MatchingMethod != ChipDefinition.ChamberAnalysisDescription.eMatchingMethod.Line)
 				{
 					ErrorHandlingManager.ErrorLog(eAcqERROR.eERR_ACQ_XML_READ_ERROR,
 						"Method is not supported: " +

@@ -1,11 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Collections;
-using ErrorHandle;
-using Utilities;
-using Clustering;
 
-using GeneralMatrix;
 
 namespace Pelmemex.VelnoRia.DataModel.AppDataXMLWrapper
 {

@@ -99,7 +99,7 @@ namespace Pelmemex.VelnoRia.DataModel.Dispensing
       set { pipetteOrientation = value; }
       get { return pipetteOrientation; }
     }
-    private DispensingPipette pipette = null;
+    private DispensingPipette pipette;
     public DispensingPipette Pipette
     {
       set { pipette = value; }

@@ -14,7 +14,7 @@ namespace Pelmemex.VelnoRia.DataModel.Images
         private double m_DoseMeterReading;
         private double m_NormalizedDoseMeterReading;
         private double m_TC_Temperature;
-        private DateTime m_CapturedTimeStamp;
+        private long m_CapturedTimeStampTicks; // kept as ticks: Mono's SOAP reader cannot read DateTime fields back
         private int m_ProtocolSegmentIndex;
         private int m_ProtocolSegmentRepeatIndex;
         private int m_ProtocolSliceIndex;
@@ -65,8 +65,8 @@ namespace Pelmemex.VelnoRia.DataModel.Images
 
         public DateTime CapturedTimeStamp
         {
-            get { return m_CapturedTimeStamp; }
-            set { m_CapturedTimeStamp = value; }
+            get { return new DateTime(m_CapturedTimeStampTicks); }
+            set { m_CapturedTimeStampTicks = value.Ticks; }
         }
 
         public int ProtocolSegmentIndex

@@ -2,7 +2,6 @@ using System;
 using System.Drawing.Imaging;
 using System.IO;
 
-using ErrorHandle.Logger;
 using System.Diagnostics.CodeAnalysis;
 
 using System.Runtime.Serialization;

@@ -67,7 +67,7 @@ namespace Logger
             Directory.CreateDirectory(dir);
             try
                 {
-                sw = new StreamWriter(path, append);
+                sw = new StreamWriter(Path.Combine(dir, Path.GetFileName(path)), append);
                 }
             catch
                 {
@@ -82,7 +82,7 @@ namespace Logger
                 Directory.CreateDirectory(dir);
                 try
                     {
-                    sw = new StreamWriter(path, append);
+                    sw = new StreamWriter(Path.Combine(dir, Path.GetFileName(path)), append);
                     }
                 catch
                     {

@@ -15,16 +15,10 @@ namespace Logger
         VeryVerbose = 128
     }
 
-    public enum KnownLogActivations
-    {
-        None,
-        ApplicationInstance,
-        Day,
-    }
-
     public enum LogWriterConfigurationTrigger
     {
         Once, 
-        Activation
+        Activation,
+        None
     }
 }

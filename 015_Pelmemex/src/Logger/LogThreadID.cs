@@ -36,9 +36,9 @@ namespace Logger
 
         public bool Equals(LogThreadID other)
             {
-            // Equal when the IDs match or the names match, so a name-only entry with ID -1 can
-            // match a thread carrying that name.
-            return other.ID == ID || other.Name == Name;
+            // Equal when the IDs match or the (non-null) names match, so a name-only entry with
+            // ID -1 can match a thread carrying that name.
+            return other.ID == ID || (Name != null && other.Name == Name);
             }
 
         public LogThreadID(int id, string name)

@@ -121,7 +121,7 @@ namespace ModuleManagement
 			// The application XML must sit next to the entry executable. GetConfigFilePath and
 			// GetSecondaryConfigFilePath read algorithm names from it, so m_bxr has to be created
 			// before they are called.
-			szXmlFile = System.IO.Directory.GetParent(szXmlFile) + "\\Pelmemex.VelnoRia.VelnoRia.App.xml" ;
+			szXmlFile = Path.Combine(System.IO.Directory.GetParent(szXmlFile).FullName, "Pelmemex.VelnoRia.VelnoRia.App.xml") ;
 
 			m_bxr = new VelnoRiaAppXmlReader( szXmlFile );
 
@@ -143,7 +143,7 @@ namespace ModuleManagement
 		{
 			// This builds the same path as GetConfigFilePath, but uses the secondary algorithm
 			// name.
-			string separatorString = "\\";
+			string separatorString = Path.DirectorySeparatorChar.ToString();
 
 			string szStartUpPath = Application.ExecutablePath;
 
@@ -185,7 +185,7 @@ namespace ModuleManagement
 				// The result is C:\App\AnalysisConfig\<secondary algorithm>.
 				szStartUpPath = szStartUpPath.Remove(index, intValue);
 				
-				szStartUpPath = szStartUpPath + "\\AnalysisConfig\\" + m_bxr.GetSecondaryAlgorithm();
+				szStartUpPath = Path.Combine(szStartUpPath, "AnalysisConfig", m_bxr.GetSecondaryAlgorithm());
 			}
 
 			// If no backslash is left after the first cut, no folder or algorithm name is added.
@@ -196,7 +196,7 @@ namespace ModuleManagement
 
 		protected virtual string GetConfigFilePath() 
 		{
-			string separatorString = "\\";
+			string separatorString = Path.DirectorySeparatorChar.ToString();
 			
 			// Two folder levels are cut off here. For example, C:\App\bin\tool.exe gives
 			// C:\App\AnalysisConfig\<algorithm>.
@@ -235,7 +235,7 @@ namespace ModuleManagement
 				int intValue = szStartUpPath.Length - index;
 				szStartUpPath = szStartUpPath.Remove(index, intValue);
 				
-				szStartUpPath = szStartUpPath + "\\AnalysisConfig\\" + m_bxr.GetAlgorithm();
+				szStartUpPath = Path.Combine(szStartUpPath, "AnalysisConfig", m_bxr.GetAlgorithm());
 			}
 		
 			return szStartUpPath ;
@@ -1297,8 +1297,8 @@ namespace ModuleManagement
 			// Application.ExecutablePath. In both, the folder one level above holds
 			// AnalysisConfig.
 			string executeDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-			int position = executeDirectory.LastIndexOf('\\');
-			string analysisConfigDirectory = executeDirectory.Substring(0, position) + @"\AnalysisConfig\";
+			int position = executeDirectory.LastIndexOf(Path.DirectorySeparatorChar);
+			string analysisConfigDirectory = Path.Combine(executeDirectory.Substring(0, position), "AnalysisConfig") + Path.DirectorySeparatorChar;
 			
 			defaultAnalysisConfigurationFile = analysisConfigDirectory + 
 				analysisFileNameWithoutExtension + ModuleConst.ANALYSIS_CONFIG_EXTENTION_XML;

@@ -378,7 +378,7 @@ namespace ModuleManagement
         {
             string directory = string.Empty;
 
-            if (RegistryAccess.GetValue(RegistryAccess.ExportCommandDirectory, ref directory))
+            if (RegistryAccess.GetValue(RegistryAccess.ExportCommandDirectory, out directory))
             {
                 return directory;
             }

@@ -12,11 +12,6 @@ using System.Collections.ObjectModel;
 namespace ModuleManagement
 {
     /// <summary>
-    /// Raised so view modules can add their own entries to the context menu.
-    /// </summary>
-    public delegate void OnUpdateContextMenuForViewModules(object sender, OnUpdateContextMenuForViewModuleEventArgs e);
-
-    /// <summary>
     /// To define how to deal with the console where the Modules are sitting in.
     /// </summary>
     public interface IConsole

@@ -34,7 +34,7 @@ namespace ModuleManagement
 				if(m_szModuleDirectory.Length == 0 )
 				{
 					string szBaseDirectory = this.ExecutablePath;
-					m_szModuleDirectory = szBaseDirectory + "\\";
+					m_szModuleDirectory = szBaseDirectory + Path.DirectorySeparatorChar;
 				}
 
 				return m_szModuleDirectory;
@@ -63,7 +63,7 @@ namespace ModuleManagement
 			// instead.
 			get
 			{			
-				string szValue = "\\";
+				string szValue = Path.DirectorySeparatorChar.ToString();
 				string szModuleDirectory = Application.ExecutablePath.ToString();
 				
 				//determine where the last seperator is, so we can take everything up to and 
@@ -114,7 +114,7 @@ namespace ModuleManagement
 				
 				if ( di.Exists == true )
 				{
-					m_aFileInfo = di.GetFiles("PELMEMEX.*.DLL");
+					m_aFileInfo = Array.FindAll(di.GetFiles("*.*"), f => f.Name.StartsWith("PELMEMEX.", StringComparison.OrdinalIgnoreCase) && f.Name.EndsWith(".DLL", StringComparison.OrdinalIgnoreCase));
 				}
 				else
 				{

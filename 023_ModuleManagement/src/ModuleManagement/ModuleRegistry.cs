@@ -66,7 +66,7 @@ namespace ModuleManagement
                 if (m_szModuleDirectory.Length == 0)
                 {
                     String szPath = ExecutablePath;
-                    m_szModuleDirectory = szPath + @"\";
+                    m_szModuleDirectory = szPath + Path.DirectorySeparatorChar;
                 }
                 return m_szModuleDirectory;
             }
@@ -114,7 +114,7 @@ namespace ModuleManagement
         {
             get
             {
-                String szSplitChar = @"\";
+                String szSplitChar = Path.DirectorySeparatorChar.ToString();
                 String szPath = Application.ExecutablePath.ToString();
                 int nWindowLocation = -1;
                 // Finds the last backslash; everything from it on, the file name, is cut off.
@@ -173,7 +173,7 @@ namespace ModuleManagement
                 {
                     // Windows file matching here is case-insensitive, so pelmemex.foo.dll also
                     // matches.
-                    m_aFileInfo = info.GetFiles("PELMEMEX.*.DLL");
+                    m_aFileInfo = Array.FindAll(info.GetFiles("*.*"), f => f.Name.StartsWith("PELMEMEX.", StringComparison.OrdinalIgnoreCase) && f.Name.EndsWith(".DLL", StringComparison.OrdinalIgnoreCase));
                 }
                 else
                     return false;

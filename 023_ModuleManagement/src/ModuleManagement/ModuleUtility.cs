@@ -41,7 +41,7 @@ namespace ModuleManagement
 		/// </summary>
 		public static string GetFolderPath(string szFullPath)
 		{				
-			string szValue = "\\";
+			string szValue = System.IO.Path.DirectorySeparatorChar.ToString();
 				
 			//determine where the last seperator is, so we can take everything up to and 
 			//including it.

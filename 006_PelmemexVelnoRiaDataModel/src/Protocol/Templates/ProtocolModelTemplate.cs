@@ -229,7 +229,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
 						ProtocolSliceTemplate pt = (ProtocolSliceTemplate)ps.Slices[iSlices] ;
 						if (pt.ImageCaptureMode == eCaptureMode.SMART_TIME || pt.ImageCaptureMode == eCaptureMode.EXPERT_TIME)
 						{
-							if (pt.CaptureImageType == ProtocolSliceTemplate.CaptureImageInterval.AfterEachRepeat)
+							if (pt.CaptureImageType == ProtocolSliceTemplate.CaptureImageInterval.EndOfSlice)
 							{
 								return true;
 							}
@@ -364,7 +364,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
 						ProtocolSliceTemplate pt = (ProtocolSliceTemplate)ps.Slices[iSlices] ;
 						if (pt.ImageCaptureMode == eCaptureMode.SMART_TIME || pt.ImageCaptureMode == eCaptureMode.EXPERT_TIME)
 						{
-							if (pt.CaptureImageType == ProtocolSliceTemplate.CaptureImageInterval.AfterEachRepeat)
+							if (pt.CaptureImageType == ProtocolSliceTemplate.CaptureImageInterval.EndOfSlice)
 							{
 								bPCR = true;
 							}
@@ -868,7 +868,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
 			}
 			// Interpolates the slope table, keyed by rate, at the given ramp rate.
 			return Utilities.GetApproximationAtX(dRate, dSlope, arRampRates.Length,  
-				eApproximationMethod.eLinear, eApproximationMethod.eDuplicate, (double)RampRate, ref time);
+				eApproximationMethod.Linear, eApproximationMethod.NearestNeighbor, (double)RampRate, ref time);
 		}
 
 		public enum AddSegmentType {Before, After, First};

@@ -20,7 +20,6 @@ using System.Xml.Serialization;
 using System.Xml;
 
 using Pelmemex.VelnoRia;
-using DataModel;
 
 #endregion
 
@@ -467,7 +466,7 @@ namespace Pelmemex.VelnoRia
             if(!string.IsNullOrEmpty(rootNode.displayIcon))
             {
                 string szFolder = ModuleUtility.GetFolderPath(System.Reflection.Assembly.GetExecutingAssembly().Location);
-                string szFile = szFolder + "\\" + rootNode.displayIcon.ToString();
+                string szFile = Path.Combine(szFolder, rootNode.displayIcon.ToString());
                 if(System.IO.File.Exists(szFile))
                 {
                     Icon iconToDisplay = new Icon(szFile);
@@ -594,7 +593,7 @@ namespace Pelmemex.VelnoRia
                             if(!string.IsNullOrEmpty(rootNode.splitViewDef.attributeDef.displayIcon))
                             {
                                 string szFolder = ModuleUtility.GetFolderPath(System.Reflection.Assembly.GetExecutingAssembly().Location);
-                                string szFile = szFolder + "\\" + rootNode.splitViewDef.attributeDef.displayIcon.ToString();
+                                string szFile = Path.Combine(szFolder, rootNode.splitViewDef.attributeDef.displayIcon.ToString());
                                 if(System.IO.File.Exists(szFile))
                                 {
                                     iconToDisplay = new Icon(szFile);
@@ -1170,9 +1169,9 @@ namespace Pelmemex.VelnoRia
             {
                 // An icon name is tried first relative to the entry assembly's folder and then as
                 // given. If neither file exists, the console keeps its current icon.
-                if (System.IO.File.Exists(szPath + "\\" + m_bxr.GetIcon()))
+                if (System.IO.File.Exists(Path.Combine(szPath, m_bxr.GetIcon())))
                 {
-                    m_Console.ApplicationIcon = new Icon(szPath + "\\" + m_bxr.GetIcon());
+                    m_Console.ApplicationIcon = new Icon(Path.Combine(szPath, m_bxr.GetIcon()));
                 }
                 else if(System.IO.File.Exists(m_bxr.GetIcon()))
                 {
@@ -1182,9 +1181,9 @@ namespace Pelmemex.VelnoRia
 
             if (!string.IsNullOrEmpty(m_bxr.GetSplash()))
             {
-                if (System.IO.File.Exists(szPath + "\\" + m_bxr.GetSplash()))
+                if (System.IO.File.Exists(Path.Combine(szPath, m_bxr.GetSplash())))
                 {
-                    m_Console.SplashBitmapPath = szPath + "\\" + m_bxr.GetSplash();
+                    m_Console.SplashBitmapPath = Path.Combine(szPath, m_bxr.GetSplash());
                 }
                 else if (System.IO.File.Exists(m_bxr.GetSplash()))
                 {
@@ -2575,7 +2574,7 @@ namespace Pelmemex.VelnoRia
         /// </summary>
         protected virtual string GetConfigFilePath()
         {
-            string szSlash = "\\";
+            string szSlash = Path.DirectorySeparatorChar.ToString();
             string szPath = Application.ExecutablePath;
             int nIndex_Slash_LastPosition = -1;
 
@@ -2613,7 +2612,7 @@ namespace Pelmemex.VelnoRia
                     int count1 = szPath.Length - nIndex_Slash_LastPosition;
 
                     szPath = szPath.Remove(nIndex_Slash_LastPosition, count1);
-                    szPath = szPath + @"\AnalysisConfig\" + m_bxr.GetAlgorithm();
+                    szPath = Path.Combine(szPath, "AnalysisConfig", m_bxr.GetAlgorithm());
 
                 }
             }
@@ -2626,7 +2625,7 @@ namespace Pelmemex.VelnoRia
         /// </summary>
         protected virtual string GetSecondaryConfigFilePath()
         {
-            string szSlash = "\\";
+            string szSlash = Path.DirectorySeparatorChar.ToString();
             string szPath = Application.ExecutablePath;
             int nIndex_Slash_LastPosition = -1;
 
@@ -2664,7 +2663,7 @@ namespace Pelmemex.VelnoRia
                     int count1 = szPath.Length - nIndex_Slash_LastPosition;
 
                     szPath = szPath.Remove(nIndex_Slash_LastPosition, count1);
-                    szPath = szPath + @"\AnalysisConfig\" + m_bxr.GetSecondaryAlgorithm();
+                    szPath = Path.Combine(szPath, "AnalysisConfig", m_bxr.GetSecondaryAlgorithm());
 
                 }
             }

@@ -25,6 +25,10 @@ namespace Pelmemex.VelnoRia.Common
         CycleIndex,
         PeakRatioThreshold,
         DirtyAttributes,
+        UsedSampleMask,
+        PROBE_LIST,
+        CHIP_ASSAY_ATTRIBUTES,
+        TmAnalysisRanges,
     };
 
 

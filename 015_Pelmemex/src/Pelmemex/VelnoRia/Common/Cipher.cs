@@ -121,7 +121,9 @@ namespace Pelmemex.VelnoRia.Common
         public enum Scheme
         {
             TopazScheme,    //Encoded string using method Scheme1
-            VelnoriaScheme   //Encoded string using method Scheme2
+            VelnoriaScheme,  //Encoded string using method Scheme2
+            AES,
+            DES
         };
 
 
@@ -261,7 +263,7 @@ namespace Pelmemex.VelnoRia.Common
             bool eof = true;
             while (eof)
             {
-                // Reads in batches of 256 values. The only exit is the end-of-stream exception, so
+                // Reads in batches of 256 values. The exits are an unknown scheme and the end-of-stream exception, so
                 // a trailing byte count that does not fill a whole value is dropped.
                 for (int i = 0; i < 256; ++i)
                 {
@@ -294,6 +296,12 @@ namespace Pelmemex.VelnoRia.Common
                             break;
                         }
   
+                    }
+                    else
+                    {
+                        // No decoder for this scheme: nothing is read.
+                        eof = false;
+                        break;
                     }
                 }
 

@@ -105,10 +105,11 @@ namespace Pelmemex.VelnoRia.Common
             {
                 string[] parts;
 
-                if (filePathWithDriveEx.IsMatch(original))
+                if (filePathWithDriveEx.IsMatch(original) || (System.IO.Path.DirectorySeparatorChar == '/' && original.StartsWith("/")))
                 {
                     // Special case this, because any string containing a colon
-                    // will be assumed to be a keyword.
+                    // will be assumed to be a keyword. Where '/' separates folders, a leading
+                    // '/' starts a path, not an option.
                     parts = new string[]{ original };
                 }
                 else

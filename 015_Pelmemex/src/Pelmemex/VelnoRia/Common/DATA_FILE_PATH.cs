@@ -28,16 +28,16 @@ namespace Pelmemex.VelnoRia.Common
         /// These have no leading or trailing backslash. The getters insert "\" between the
         /// application folder and the fragment, so the results have no trailing backslash.
         /// </summary>
-        private const string m_HtmlReportDirectory = "ApplicationData\\HtmlReports";
-        private const string m_ChipDefinitionDirectory = "ApplicationData\\ChipDefinitions";
-        private const string m_SamplePlateDirectory = "ApplicationData\\SamplePlate";
-        private const string m_ReagentPlateDirectory = "ApplicationData\\ReagentPlate";
-        private const string m_PlateMappingDirectory = "ApplicationData\\PlateMapping";
-        private const string m_GenotypeLabelDirectory = "ApplicationData\\GenotypeLabel";
-        private const string m_MeltingCurveAnalysisDirectory = "ApplicationData\\MeltingCurveAnalysis";
-        private const string m_ProtocolDirectory = "ApplicationData\\Protocols";
-        private const string m_ColorLookupTableDirectory = "ApplicationData\\ColorLookupTable";
-        private const string m_ApplicationTemplateDirectory = "ApplicationData\\ApplicationTemplates";
+        private static readonly string m_HtmlReportDirectory = "ApplicationData" + Path.DirectorySeparatorChar + "HtmlReports";
+        private static readonly string m_ChipDefinitionDirectory = "ApplicationData" + Path.DirectorySeparatorChar + "ChipDefinitions";
+        private static readonly string m_SamplePlateDirectory = "ApplicationData" + Path.DirectorySeparatorChar + "SamplePlate";
+        private static readonly string m_ReagentPlateDirectory = "ApplicationData" + Path.DirectorySeparatorChar + "ReagentPlate";
+        private static readonly string m_PlateMappingDirectory = "ApplicationData" + Path.DirectorySeparatorChar + "PlateMapping";
+        private static readonly string m_GenotypeLabelDirectory = "ApplicationData" + Path.DirectorySeparatorChar + "GenotypeLabel";
+        private static readonly string m_MeltingCurveAnalysisDirectory = "ApplicationData" + Path.DirectorySeparatorChar + "MeltingCurveAnalysis";
+        private static readonly string m_ProtocolDirectory = "ApplicationData" + Path.DirectorySeparatorChar + "Protocols";
+        private static readonly string m_ColorLookupTableDirectory = "ApplicationData" + Path.DirectorySeparatorChar + "ColorLookupTable";
+        private static readonly string m_ApplicationTemplateDirectory = "ApplicationData" + Path.DirectorySeparatorChar + "ApplicationTemplates";
         private const string m_AnalysisConfigDirectory = "AnalysisConfig";
 
         #endregion
@@ -73,8 +73,8 @@ namespace Pelmemex.VelnoRia.Common
         /// <summary>
         /// The trailing backslash lets file names be appended directly.
         /// </summary>
-        private static string m_strDefaultCalibrationDataSubFolder = @"Cals\";
-        private static string m_strDefaultImageDataPathSubFolder = @"Data\";
+        private static string m_strDefaultCalibrationDataSubFolder = "Cals" + Path.DirectorySeparatorChar;
+        private static string m_strDefaultImageDataPathSubFolder = "Data" + Path.DirectorySeparatorChar;
         private static string m_strChipRunFileName = "ChipRun.bml";
         private static string m_strCalibrationDataPath = "";
         private static string m_strImageDataPath     = "";
@@ -157,11 +157,11 @@ namespace Pelmemex.VelnoRia.Common
             }
             //------------ set project path -------------
             
-            if (!strUserDefinedProjectPath.EndsWith("\\"))
+            if (!strUserDefinedProjectPath.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
                 // A trailing backslash is added so file and subfolder names can be appended
                 // without a separator.
-                m_strProjectPath = strUserDefinedProjectPath +  @"\";
+                m_strProjectPath = strUserDefinedProjectPath +  Path.DirectorySeparatorChar;
             }
             else
             {
@@ -227,7 +227,7 @@ namespace Pelmemex.VelnoRia.Common
         {
             get
             {
-                return (ApplicationFolderPath + "\\" + m_SamplePlateDirectory);
+                return (ApplicationFolderPath + Path.DirectorySeparatorChar + m_SamplePlateDirectory);
             }
         }
 
@@ -235,7 +235,7 @@ namespace Pelmemex.VelnoRia.Common
         {
             get
             {
-                return (ApplicationFolderPath + "\\" + m_ReagentPlateDirectory);
+                return (ApplicationFolderPath + Path.DirectorySeparatorChar + m_ReagentPlateDirectory);
             }
         }
 
@@ -243,14 +243,14 @@ namespace Pelmemex.VelnoRia.Common
         {
             get
             {
-                return (ApplicationFolderPath + "\\" + m_PlateMappingDirectory);
+                return (ApplicationFolderPath + Path.DirectorySeparatorChar + m_PlateMappingDirectory);
             }
         }
         public static string DefaultGenoTypeLabelDirectory
         {
             get
             {
-                return (ApplicationFolderPath + "\\" + m_GenotypeLabelDirectory);
+                return (ApplicationFolderPath + Path.DirectorySeparatorChar + m_GenotypeLabelDirectory);
             }
         }
 
@@ -258,7 +258,7 @@ namespace Pelmemex.VelnoRia.Common
         {
             get
             {
-                return (ApplicationFolderPath + "\\" + m_MeltingCurveAnalysisDirectory);
+                return (ApplicationFolderPath + Path.DirectorySeparatorChar + m_MeltingCurveAnalysisDirectory);
             }
         }
 
@@ -266,7 +266,7 @@ namespace Pelmemex.VelnoRia.Common
         {
             get
             {
-                return (ApplicationFolderPath + "\\" + m_SamplePlateDirectory);
+                return (ApplicationFolderPath + Path.DirectorySeparatorChar + m_SamplePlateDirectory);
             }
         }
 
@@ -274,7 +274,7 @@ namespace Pelmemex.VelnoRia.Common
         {
             get
             {
-                return (ApplicationFolderPath + "\\" + m_ReagentPlateDirectory);
+                return (ApplicationFolderPath + Path.DirectorySeparatorChar + m_ReagentPlateDirectory);
             }
         }
 
@@ -282,7 +282,7 @@ namespace Pelmemex.VelnoRia.Common
         {
             get
             {
-                return (ApplicationFolderPath + "\\" + m_ProtocolDirectory);
+                return (ApplicationFolderPath + Path.DirectorySeparatorChar + m_ProtocolDirectory);
             }
         }
 
@@ -290,7 +290,7 @@ namespace Pelmemex.VelnoRia.Common
         {
             get
             {
-                return (ApplicationFolderPath + "\\" + m_ChipDefinitionDirectory);
+                return (ApplicationFolderPath + Path.DirectorySeparatorChar + m_ChipDefinitionDirectory);
             }
         }
 
@@ -298,7 +298,7 @@ namespace Pelmemex.VelnoRia.Common
         {
             get
             {
-                return (ApplicationFolderPath + "\\" + m_AnalysisConfigDirectory);
+                return (ApplicationFolderPath + Path.DirectorySeparatorChar + m_AnalysisConfigDirectory);
             }
         }
 
@@ -306,7 +306,7 @@ namespace Pelmemex.VelnoRia.Common
         {
             get
             {
-                return (ApplicationFolderPath + "\\" + m_ColorLookupTableDirectory);
+                return (ApplicationFolderPath + Path.DirectorySeparatorChar + m_ColorLookupTableDirectory);
             }
         }
 
@@ -314,7 +314,7 @@ namespace Pelmemex.VelnoRia.Common
         {
             get
             {
-                return (ApplicationFolderPath + "\\" + m_HtmlReportDirectory);
+                return (ApplicationFolderPath + Path.DirectorySeparatorChar + m_HtmlReportDirectory);
             }
         }
        
@@ -322,7 +322,7 @@ namespace Pelmemex.VelnoRia.Common
         {
             get
             {
-                return (ApplicationFolderPath + "\\" + m_ApplicationTemplateDirectory);
+                return (ApplicationFolderPath + Path.DirectorySeparatorChar + m_ApplicationTemplateDirectory);
             }
         }
 
@@ -334,7 +334,7 @@ namespace Pelmemex.VelnoRia.Common
         {
             get
             {
-                return (ApplicationFolderPath + "\\" + m_HtmlReportDirectory + "\\" + m_szChipPreparationReportTemplate);
+                return (ApplicationFolderPath + Path.DirectorySeparatorChar + m_HtmlReportDirectory + Path.DirectorySeparatorChar + m_szChipPreparationReportTemplate);
             }
         }
 
@@ -342,7 +342,7 @@ namespace Pelmemex.VelnoRia.Common
         {
             get
             {
-                return (ApplicationFolderPath + "\\" + m_HtmlReportDirectory + "\\" + m_szChipPreparationGenoTypingReportTemplate);
+                return (ApplicationFolderPath + Path.DirectorySeparatorChar + m_HtmlReportDirectory + Path.DirectorySeparatorChar + m_szChipPreparationGenoTypingReportTemplate);
             }
         }
 
@@ -350,7 +350,7 @@ namespace Pelmemex.VelnoRia.Common
         {
             get
             {
-                return (ApplicationFolderPath + "\\" + m_HtmlReportDirectory + "\\" + m_szChipPreparationGenoTypingReportTemplate);
+                return (ApplicationFolderPath + Path.DirectorySeparatorChar + m_HtmlReportDirectory + Path.DirectorySeparatorChar + m_szChipPreparationGenoTypingReportTemplate);
             }
         }
 
@@ -358,7 +358,7 @@ namespace Pelmemex.VelnoRia.Common
         {
             get
             {
-                return (ApplicationFolderPath + "\\" + m_HtmlReportDirectory + "\\" + m_szInstallPCRTestReportTemplate);
+                return (ApplicationFolderPath + Path.DirectorySeparatorChar + m_HtmlReportDirectory + Path.DirectorySeparatorChar + m_szInstallPCRTestReportTemplate);
             }
         }
 
@@ -366,7 +366,7 @@ namespace Pelmemex.VelnoRia.Common
         {
             get
             {
-                return (ApplicationFolderPath + "\\" + m_HtmlReportDirectory + "\\" + m_szGenoTypingChipRunReportTemplate);
+                return (ApplicationFolderPath + Path.DirectorySeparatorChar + m_HtmlReportDirectory + Path.DirectorySeparatorChar + m_szGenoTypingChipRunReportTemplate);
             }
         }
 
@@ -374,7 +374,7 @@ namespace Pelmemex.VelnoRia.Common
         {
             get
             {
-                return (ApplicationFolderPath + "\\" + m_HtmlReportDirectory + "\\" + m_szInstallMeltingCurveTestReportTemplate);
+                return (ApplicationFolderPath + Path.DirectorySeparatorChar + m_HtmlReportDirectory + Path.DirectorySeparatorChar + m_szInstallMeltingCurveTestReportTemplate);
             }
         }
 
@@ -383,7 +383,7 @@ namespace Pelmemex.VelnoRia.Common
         {
             get
             {
-                return (ApplicationFolderPath + "\\" + m_HtmlReportDirectory + "\\" + m_szDAChipRunReportTemplate);
+                return (ApplicationFolderPath + Path.DirectorySeparatorChar + m_HtmlReportDirectory + Path.DirectorySeparatorChar + m_szDAChipRunReportTemplate);
             }
         }
 
@@ -391,7 +391,7 @@ namespace Pelmemex.VelnoRia.Common
         {
             get
             {
-                return (ApplicationFolderPath + "\\" + m_HtmlReportDirectory + "\\" + m_szDAChipPreparationReportTemplate);
+                return (ApplicationFolderPath + Path.DirectorySeparatorChar + m_HtmlReportDirectory + Path.DirectorySeparatorChar + m_szDAChipPreparationReportTemplate);
             }
         }
 
@@ -399,7 +399,7 @@ namespace Pelmemex.VelnoRia.Common
         {
             get
             {
-                return (ApplicationFolderPath + "\\" + m_HtmlReportDirectory + "\\" + m_szChipPreparationReportCss);
+                return (ApplicationFolderPath + Path.DirectorySeparatorChar + m_HtmlReportDirectory + Path.DirectorySeparatorChar + m_szChipPreparationReportCss);
             }
         }
         #endregion
@@ -410,7 +410,7 @@ namespace Pelmemex.VelnoRia.Common
         /// <summary>
         /// This is relative to the current working directory, not to ApplicationFolderPath.
         /// </summary>
-        private static string strDataPrefixPath = "..\\Data\\";
+        private static string strDataPrefixPath = ".." + Path.DirectorySeparatorChar + "Data" + Path.DirectorySeparatorChar;
 
         /// <summary>
         /// Static fields are initialised in textual order, so strDataPrefixPath must stay above

@@ -233,9 +233,9 @@ namespace Pelmemex.VelnoRia.Common
             // find the ParameterStore node
 			try
 			{
-                // ParameterStore is looked up as a direct child of the document element. If it is
-                // absent the method returns null.
-                XmlNode paramsNode = doc.DocumentElement.SelectSingleNode("ParameterStore");
+                // ParameterStore is the document element (as SaveXmlToFile writes it) or a direct
+                // child of it. If it is absent the method returns null.
+                XmlNode paramsNode = doc.DocumentElement.Name == "ParameterStore" ? doc.DocumentElement : doc.DocumentElement.SelectSingleNode("ParameterStore");
                 if (paramsNode != null)
                 {
                     return ParameterCollection.ReadXmlNode(paramsNode);

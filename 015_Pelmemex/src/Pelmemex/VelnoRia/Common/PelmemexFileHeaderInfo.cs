@@ -40,4 +40,23 @@ namespace Pelmemex.VelnoRia.Common
         Focus_Wavelength_Offsets,
         Monitor,
     };
+    /// <summary>
+    /// The attributes of the &lt;Info&gt; header element of a configuration XML (see
+    /// CXMLParser.ReadHeaderInfo); unread attributes stay null.
+    /// </summary>
+    [Serializable()]
+    public class PelmemexXmlHeaderInfo
+    {
+        public string SystemID;
+        public string Company;
+        public string Doc_Name;
+        public string Purpose;
+        public string Created_Date;
+        public string Created_By;
+        public string Modified_Date;
+        public string Modified_by;
+        public string File_Type;
+        public string Version;
+        public string Comment;
+    }
 }

@@ -56,7 +56,8 @@ namespace Pelmemex.VelnoRia.Common
 		public enum DataExportKeys
 		{
 			ExportPathSelection, 
-			ExportUserPath
+			ExportUserPath,
+			Userdefined
 		}
 
 		public static string SystemConfigFileName		= "SystemConfigFileName";

@@ -20,7 +20,8 @@ namespace Pelmemex.VelnoRia.Common
             STAMP_TIME,
             STAMP_DATE,
             STAMP_DATETIME,
-            STAMP_NONE
+            STAMP_NONE,
+            eTimeStampAtFront
         };
 
         public Utilities()
@@ -128,6 +129,9 @@ namespace Pelmemex.VelnoRia.Common
                     break;
                 case eTimeStamp.STAMP_NONE:
                     break;
+                case eTimeStamp.eTimeStampAtFront:
+                    strBuffer = Utilities.GetDate() + "-" + Utilities.GetTime() + (strBuffer.Length > 0 ? "_" + strBuffer.Substring(0, strBuffer.Length - 1) : "");
+                    break;
             }
 
             if (null != strPostfix && 0 < strPostfix.Length)
@@ -232,7 +236,7 @@ namespace Pelmemex.VelnoRia.Common
         /// Column letter then number, e.g. "B12" gives row 2, column 12, both 1-based. Outputs are
         /// -1 on failure.
         /// </summary>
-        static public bool ParsePlatePosition(string szPosition, out int nRow, out int nColumn)
+        static public bool ParsePlatePosition(string szPosition, ref int nRow, ref int nColumn)
         {
             nRow = nColumn = -1;
 

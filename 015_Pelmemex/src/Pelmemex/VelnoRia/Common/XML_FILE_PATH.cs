@@ -26,11 +26,11 @@ namespace Pelmemex.VelnoRia.Common
         /// These fragments carry both a leading and a trailing backslash, so they are appended
         /// directly to a folder path that has no trailing backslash.
         /// </summary>
-        private static string strAppDataPath = "\\ApplicationData\\General\\";
-        private static string strProtocolsPath = "\\ApplicationData\\Protocols\\";
-        private static string strChipDefinitionsPath = "\\ApplicationData\\ChipDefinitions\\";
-        private static string strLogPrefixPath = "\\Log\\";
-        private static string strConfigPrefixPath = "\\SystemConfig\\";
+        private static string strAppDataPath = Path.DirectorySeparatorChar + "ApplicationData" + Path.DirectorySeparatorChar + "General" + Path.DirectorySeparatorChar;
+        private static string strProtocolsPath = Path.DirectorySeparatorChar + "ApplicationData" + Path.DirectorySeparatorChar + "Protocols" + Path.DirectorySeparatorChar;
+        private static string strChipDefinitionsPath = Path.DirectorySeparatorChar + "ApplicationData" + Path.DirectorySeparatorChar + "ChipDefinitions" + Path.DirectorySeparatorChar;
+        private static string strLogPrefixPath = Path.DirectorySeparatorChar + "Log" + Path.DirectorySeparatorChar;
+        private static string strConfigPrefixPath = Path.DirectorySeparatorChar + "SystemConfig" + Path.DirectorySeparatorChar;
 
         public static string strSystemXmlFile
         {

@@ -126,19 +126,19 @@ namespace Pelmemex.VelnoRia.Common
         {
             // These two keys use the typed overloads, while the post-export keys below are stored
             // as strings.
-            RegistryAccess.GetValue(RegistryAccess.DataExportKeys.Userdefined.ToString(), ref userDefined);
-            RegistryAccess.GetValue(RegistryAccess.DataExportKeys.ExportUserPath.ToString(), ref exportUserPath);
+            RegistryAccess.GetValue(RegistryAccess.DataExportKeys.Userdefined.ToString(), out userDefined);
+            RegistryAccess.GetValue(RegistryAccess.DataExportKeys.ExportUserPath.ToString(), out exportUserPath);
             
             string keyValue = string.Empty;
             string keyName = Enum.GetName(typeof(UsePostExportCommandKeys), UsePostExportCommandKeys.UsePostExportCommand);
-            if (RegistryAccess.GetValue(keyName, ref keyValue))
+            if (RegistryAccess.GetValue(keyName, out keyValue))
             {
                 usePostExportCommand = (keyValue == "True");
             }
             
             keyValue = string.Empty;
             keyName = Enum.GetName(typeof(UsePostExportCommandKeys), UsePostExportCommandKeys.CommandFilePath);
-            if (RegistryAccess.GetValue(keyName, ref keyValue))
+            if (RegistryAccess.GetValue(keyName, out keyValue))
             {
                 commandFilePath = keyValue;
             }
@@ -149,14 +149,14 @@ namespace Pelmemex.VelnoRia.Common
 
             keyValue = string.Empty;
             keyName = Enum.GetName(typeof(UsePostExportCommandKeys), UsePostExportCommandKeys.Arguments);
-            if (RegistryAccess.GetValue(keyName, ref keyValue))
+            if (RegistryAccess.GetValue(keyName, out keyValue))
             {
                 arguments = keyValue;
             }
             
             keyValue = string.Empty;
             keyName = Enum.GetName(typeof(UsePostExportCommandKeys), UsePostExportCommandKeys.PromptForConfirmation);
-            if (RegistryAccess.GetValue(keyName, ref keyValue))
+            if (RegistryAccess.GetValue(keyName, out keyValue))
             {
                 promptForConfirmation = (keyValue == "True");
             }

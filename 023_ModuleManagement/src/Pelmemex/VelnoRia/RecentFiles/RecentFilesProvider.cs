@@ -221,6 +221,10 @@ namespace Pelmemex.VelnoRia.RecentFiles
                 // file and goes to the reset prompt.
                 this.ResetUserConfigurationFile();
             }
+            catch (NotImplementedException)
+            {
+                // Mono has no GetPreviousVersion, so there is no earlier list to take over.
+            }
             catch (Exception)
             {
                 this.ResetUserConfigurationFile();

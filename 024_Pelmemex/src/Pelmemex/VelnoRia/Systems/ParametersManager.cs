@@ -268,7 +268,6 @@ namespace Pelmemex.VelnoRia.Systems
             lock (syncLock)
             {
                 instance = null;
-                syncLock = null;
             }
         }
         #endregion

@@ -739,7 +739,6 @@ namespace Pelmemex.VelnoRia.Systems
                 instance = null;
                 // The lock object is cleared as well. Locking on null throws, so after this call
                 // GetSingleton fails whenever it reaches its lock, and a second release fails too.
-                syncLock = null;
             }
         }
     }

@@ -377,13 +377,12 @@ namespace Pelmemex.VelnoRia.Systems
                 return false;
             }
 
-            // The name must exactly match the enum name, case included, for example "LINEAR". Only
-            // NEAREST and LINEAR are accepted here, even if eApproximationMethod defines other
-            // members.
-            if (String.Compare(strTemp, eApproximationMethod.NEAREST.ToString()) == 0)
-                m_FocusWavelengthOffsets.InterpolationMethod = eApproximationMethod.NEAREST;
-            else if (String.Compare(strTemp, eApproximationMethod.LINEAR.ToString()) == 0)
-                m_FocusWavelengthOffsets.InterpolationMethod = eApproximationMethod.LINEAR;
+            // The text must be exactly "NEAREST" or "LINEAR", case included; they map to
+            // NearestNeighbor and Linear.
+            if (String.Compare(strTemp, "NEAREST") == 0)
+                m_FocusWavelengthOffsets.InterpolationMethod = eApproximationMethod.NearestNeighbor;
+            else if (String.Compare(strTemp, "LINEAR") == 0)
+                m_FocusWavelengthOffsets.InterpolationMethod = eApproximationMethod.Linear;
             else
             {
                 Logger.Log.AppendError(eAcqERROR.ACQ_CONFIG_FILE_READING_ERROR,
@@ -402,10 +401,10 @@ namespace Pelmemex.VelnoRia.Systems
                 return false;
             }
 
-            if (String.Compare(strTemp, eApproximationMethod.NEAREST.ToString()) == 0)
-                m_FocusWavelengthOffsets.ExtrapolationMethod = eApproximationMethod.NEAREST;
-            else if (String.Compare(strTemp, eApproximationMethod.LINEAR.ToString()) == 0)
-                m_FocusWavelengthOffsets.ExtrapolationMethod = eApproximationMethod.LINEAR;
+            if (String.Compare(strTemp, "NEAREST") == 0)
+                m_FocusWavelengthOffsets.ExtrapolationMethod = eApproximationMethod.NearestNeighbor;
+            else if (String.Compare(strTemp, "LINEAR") == 0)
+                m_FocusWavelengthOffsets.ExtrapolationMethod = eApproximationMethod.Linear;
             else
             {
                 Logger.Log.AppendError(eAcqERROR.ACQ_CONFIG_FILE_READING_ERROR,
@@ -707,6 +706,16 @@ namespace Pelmemex.VelnoRia.Systems
         private static object instance = null;
 
         /// <summary>
+        /// System wide 'A-B' or 'B-A' order of the SNP calls.
+        /// </summary>
+        private static bool bCallOrderSwitched = false;
+        public static bool IsCallOrderSwitched
+        {
+            get { return bCallOrderSwitched; }
+            set { bCallOrderSwitched = value; }
+        }
+
+        /// <summary>
         /// This uses double-checked locking: the first test skips the lock once an instance exists,
         /// and the second test inside the lock stops two threads from both constructing one. The
         /// field is typed object, so the result is cast back.
@@ -726,16 +735,14 @@ namespace Pelmemex.VelnoRia.Systems
         }
 
         /// <summary>
-        /// This method sets syncLock to null. After that, a later GetSingleton call that finds
-        /// instance null locks on null and throws ArgumentNullException. The static log controls
-        /// are also null after this, so their getters return null.
+        /// Clears the shared instance so the next GetSingleton builds a new one. The static log
+        /// controls are also null after this, so their getters return null.
         /// </summary>
         public static void ReleaseSingleton()
         {
             lock (syncLock)
             {
                 instance = null;
-                syncLock = null;
                 m_SystemLogControl = null;
                 m_ErrorLogControl = null;
             }

@@ -719,7 +719,7 @@ namespace Pelmemex.VelnoRia.Common.CopyPasteManager
                     for (int h = 0; h < csvBlock.NumberOfHeaders; h++)
                     {
                         string szHeader = "";
-                        csvBlock.GetHeaderItem(h, 0, out szHeader);
+                        csvBlock.GetHeaderItem(h, 0, ref szHeader);
 
                         DataBlock dataBlock = new DataBlock();
                         dataBlock.szLabel = szHeader;

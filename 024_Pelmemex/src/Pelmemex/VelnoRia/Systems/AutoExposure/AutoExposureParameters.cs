@@ -142,7 +142,6 @@ namespace Pelmemex.VelnoRia.Systems.AutoExposure
             lock (syncLock)
             {
                 instance = null;
-                syncLock = null;
             }
         }
         #endregion

@@ -205,7 +205,6 @@ namespace Pelmemex.VelnoRia.Systems.AutoFocus
             lock (syncLock)
             {
                 instance = null;
-                syncLock = null;
             }
         }
         #endregion

@@ -1,0 +1,160 @@
+using System.Collections;
+using ModuleManagement;
+using ModuleManagement.Commands;
+using ModuleManagement.Interfaces;
+using Pelmemex.VelnoRia.DataModel;
+
+namespace Pelmemex.VelnoRia
+{
+    /// <summary>
+    /// The engine module: opens, saves and closes chip runs through ChipRunControl and answers the
+    /// data keys the framework asks for. Values given through SetData are kept and handed back by
+    /// GetData.
+    /// </summary>
+    [ModuleIdentity(ChipRunEngine.GUID, "Chip Run Engine", "Chip run files and framework data", "VelnoRia", ModuleType.Engine)]
+    public class ChipRunEngine : IEngineModule
+    {
+        public const string GUID = "FE2E3EA4-3B4A-4F49-819F-26BBC28F1F1B";
+
+        private IApplicationModule m_ApplicationModule;
+        private Hashtable m_Data = new Hashtable();
+        private bool m_bFileOpen;
+
+        public event UpdateViewTaskModuleEvent UpdateModules;
+        public event OnVelnoRiaReportProgress BackendReportProgress;
+        public event OnVelnoRiaReportProgressCancelled BackendReportProgressCancelled;
+        public event OnVelnoRiaReportProgress FileReportProgress;
+        public event ReportProgressDelegate ReportProgressEvent;
+        public event CancellationPendingDelegate CancellationPendingEvent;
+
+        public IApplicationModule ApplicationModule
+        {
+            get { return m_ApplicationModule; }
+            set { m_ApplicationModule = value; }
+        }
+
+        // nothing in the engine changes a chip run yet
+        public bool IsFileModified(string szFileName)
+        {
+            return false;
+        }
+
+        public bool IsFileValid(string szFileName)
+        {
+            return System.IO.File.Exists(szFileName);
+        }
+
+        public int InitializeEngine()
+        {
+            ChipRunControl.GetSingleton();
+            return 0;
+        }
+
+        public int DeinitializeEngine()
+        {
+            m_bFileOpen = false;
+            ChipRunControl.ReleaseSingleton();
+            return 0;
+        }
+
+        public int LoadFile(string szFileName, out string szError)
+        {
+            szError = null;
+            ChipRunControl control = ChipRunControl.GetSingleton();
+            if (!control.LoadSerialization(szFileName))
+            {
+                szError = control.ErrorString;
+                control.CreateChipRun();
+                m_bFileOpen = false;
+                return -1;
+            }
+            m_bFileOpen = true;
+            return 0;
+        }
+
+        public int CloseFile()
+        {
+            ChipRunControl.GetSingleton().CreateChipRun();
+            m_bFileOpen = false;
+            return 0;
+        }
+
+        public int SaveFile(string szFileName)
+        {
+            return ChipRunControl.GetSingleton().WriteSerialization(szFileName) ? 0 : -1;
+        }
+
+        public int SaveFileAs(string szFileName, string szBarcode)
+        {
+            if (!string.IsNullOrEmpty(szBarcode))
+            {
+                ChipRunControl.GetSingleton().Barcode = szBarcode;
+            }
+            return SaveFile(szFileName);
+        }
+
+        public bool CreateReport(int nReportType, ref string szLine)
+        {
+            return false;
+        }
+
+        public int GetDataAt(string szData, string szDataKey, string szModuleGUID, out object o)
+        {
+            o = null;
+            switch (szData)
+            {
+                case CommonCommand.CMD_GetViewCanBeRemoved:
+                    // every view named in the application XML is shown
+                    o = false;
+                    return 0;
+                case "GetAttributeNodeText":
+                    // no replacement text: the tree keeps the attribute name
+                    return 0;
+            }
+            return (int)EngineResult.Fail;
+        }
+
+        public int GetData(string szData, string szModuleGUID, out object o)
+        {
+            o = null;
+            switch (szData)
+            {
+                case CommonCommand.CMD_GetChipRunBarcode:
+                    if (m_bFileOpen)
+                    {
+                        o = ChipRunControl.GetSingleton().Barcode;
+                    }
+                    return 0;
+                case CommonCommand.CMD_GetChipRunObject:
+                    if (m_bFileOpen)
+                    {
+                        o = ChipRunControl.GetSingleton().GetCurrentChipRun();
+                    }
+                    return 0;
+            }
+            if (!m_Data.ContainsKey(szData))
+            {
+                return (int)EngineResult.Fail;
+            }
+            o = m_Data[szData];
+            return 0;
+        }
+
+        public int SetData(string szData, string szModuleGUID, object o)
+        {
+            m_Data[szData] = o;
+            return 0;
+        }
+
+        // the engine keeps no per-key data of the chip run yet
+        public int SetDataAt(string szData, string szDataKey, string szModuleGUID, object o)
+        {
+            return (int)EngineResult.Fail;
+        }
+
+        public int UpdateDataAt(string szData, string szDataKey, string szModuleGUID, object o)
+        {
+            return (int)EngineResult.Fail;
+        }
+    }
+}
