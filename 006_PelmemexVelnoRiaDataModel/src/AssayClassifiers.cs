@@ -906,6 +906,10 @@ namespace Pelmemex.VelnoRia.DataModel
 			this.CurrentNormInfor.transA1 = NormInfor.transA1;
 			this.CurrentNormInfor.transA2 = NormInfor.transA2;
 		}
+		public void ResetNormalization()
+		{
+			this.CurrentNormInfor = new NormalizationInfo();
+		}
 		/// <summary>
 		/// CurrentNormInfor is not changed here.
 		/// </summary>
