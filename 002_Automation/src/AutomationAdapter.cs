@@ -16,13 +16,16 @@ namespace Automation {
 		private string relativeAddress;
         private string guid;
         private string address;
+        private string host;
 
         /// <summary>
 		/// Constructor.
 		/// </summary>
-        public AutomationAdapter(string relativeAddress, int port) {
+        /// <param name="host">The local address to listen on and to give the server for events (null: every address, the first host IP given)</param>
+        public AutomationAdapter(string relativeAddress, int port, string host = null) {
             this.relativeAddress = relativeAddress;
             this.port = port;
+            this.host = host;
             Build();
             guid = System.Guid.NewGuid().ToString();
 		}
@@ -41,6 +44,8 @@ namespace Automation {
             System.Collections.IDictionary props = new System.Collections.Hashtable();
 
             props["port"] = port;
+            props["name"] = ""; // unnamed, so a server and a client can share one process
+            if (host != null) props["bindTo"] = host;
 
             // Channel with properties
 
@@ -92,6 +97,8 @@ namespace Automation {
 		/// retrieve the local channel address of the client remoting object
 		/// </summary>
         public string GetAddress() {
+            if (host != null)
+                return String.Format("http://{0}:{1}/{2}", host, port, relativeAddress);
             // get first
             string name = Dns.GetHostName();
             IPAddress[] ias = Dns.GetHostAddresses(name);

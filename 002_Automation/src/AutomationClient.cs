@@ -18,15 +18,17 @@ namespace Automation {
 		private int port;
 		private string relativeAddress;
         private string guid;
+        private string host;
         public IAutomationServer Server {
             get { return server; }
         }
 		/// <summary>
 		/// Constructor.
 		/// </summary>
-        public AutomationClient(string relativeAddress, int port) {
+        public AutomationClient(string relativeAddress, int port, string host = null) {
             this.relativeAddress = relativeAddress;
             this.port = port;
+            this.host = host;
 			RemotingConfiguration.CustomErrorsMode = CustomErrorsModes.Off;
 			// Client provider
 			BinaryClientFormatterSinkProvider clientProvider = new BinaryClientFormatterSinkProvider();
@@ -39,6 +41,8 @@ namespace Automation {
 			System.Collections.IDictionary props = new System.Collections.Hashtable();
 
 			props["port"] = port;
+			props["name"] = ""; // unnamed, so a server and a client can share one process
+			if (host != null) props["bindTo"] = host;
 
 			// Channel with properties
 
@@ -88,6 +92,8 @@ namespace Automation {
             isAlive = false;
         }
         public virtual string GetAddress() {
+            if (host != null)
+                return String.Format("http://{0}:{1}/{2}", host, port, relativeAddress);
             // get first
             string name = Dns.GetHostName();
             IPAddress[] ias = Dns.GetHostAddresses(name);

@@ -151,7 +151,8 @@ namespace Automation {
 		/// </summary>
 		/// <param name="relativeaddress">The channel relative address</param>
 		/// <param name="port">The channel port</param>
-		public AutomationServer(string relativeaddress, int port) {
+		/// <param name="host">The local address to listen on (null: every address)</param>
+		public AutomationServer(string relativeaddress, int port, string host = null) {
 			dispatchCallback = new WaitCallback(DispatchEventCallback);
 			relativeAddress = relativeaddress;
 			this.port = port;
@@ -168,6 +169,8 @@ namespace Automation {
 
 			System.Collections.IDictionary props = new System.Collections.Hashtable();
 			props["port"] = port;
+			props["name"] = ""; // unnamed, so a server and a client can share one process
+			if (host != null) props["bindTo"] = host;
 
 			// Channel with properties
 

@@ -17,19 +17,23 @@ namespace Automation {
             get { return HttpListener.IsSupported; }
         }
 
-        public AutomationStatusHttpHandler(string relativeAddress) {
+        /// <param name="host">The address to answer on (null: the first host IP)</param>
+        public AutomationStatusHttpHandler(string relativeAddress, string host = null, int port = 80) {
             if (relativeAddress == null) {
                 throw new ArgumentNullException();
             }
+            localAddress = host;
+            if (host == null) {
             // get first
             string name = Dns.GetHostName();
             IPAddress[] ias = Dns.GetHostAddresses(name);
             if (ias.Length == 0)
                 throw new ApplicationException("No IP address found for client");
             localAddress = ias[0].ToString();
+            }
 
             listener = new HttpListener();
-            listener.Prefixes.Add(String.Format("http://{0}/{1}/",localAddress, relativeAddress));
+            listener.Prefixes.Add(String.Format("http://{0}:{2}/{1}/",localAddress, relativeAddress, port));
             memory = new MemoryStream();
         }
         /// <summary>

@@ -317,7 +317,7 @@ namespace Pelmemex.VelnoRia.DataModel
 
                     // read the uniformity normalization
                     string sFolder = System.IO.Path.GetDirectoryName(m_ObjCurrentChipRun.Filename);
-                    string sUniformityFileName = "Data\\" + m_ObjCurrentChipRun.SystemID + "_uniformityNormalization.bin";
+                    string sUniformityFileName = System.IO.Path.Combine("Data", m_ObjCurrentChipRun.SystemID + "_uniformityNormalization.bin");
                     string sPath = System.IO.Path.Combine(sFolder, sUniformityFileName);
                     if (System.IO.File.Exists(sPath))
                     {

@@ -9,6 +9,7 @@ namespace Pelmemex.VelnoRia.DataModel
         /// The kinds of container samples come from.
         /// </summary>
         SBSPlate,
-        FICC
+        FICC,
+        ET_STRIPTUBE
     }
 }

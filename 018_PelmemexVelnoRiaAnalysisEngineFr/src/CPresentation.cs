@@ -447,8 +447,8 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
         }
 
         /// <summary>
-        /// The config path must contain a backslash. The presentation file is looked up in that
-        /// same folder, so "C:\cfg\App.xml" with "Presentation.xml" gives
+        /// The presentation file is looked up in the config file's
+        /// folder, so "C:\cfg\App.xml" with "Presentation.xml" gives
         /// "C:\cfg\Presentation.xml".
         /// </summary>
         public eAnalysisERROR InitPresentation(string strPresentationXml)
@@ -456,9 +456,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             if (m_app == null)
                 return eAnalysisERROR.APPIsNothingStage;
             string strXMLConfig = m_fw.ConfigXMLFile;
-            int nLastSlashIndex = strXMLConfig.LastIndexOf('\\');
-            string strXMLPresentation = strXMLConfig.Substring(0, nLastSlashIndex);
-            strXMLPresentation = strXMLPresentation + @"\" + strPresentationXml;
+            string strXMLPresentation = Path.Combine(Path.GetDirectoryName(strXMLConfig), strPresentationXml);
             m_strXMLPresentationFile = strXMLPresentation;
             m_strXMLPresentationFileName = strPresentationXml;
 

@@ -2110,11 +2110,11 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
         /// </summary>
         private ErrorHandle.eAnalysisERROR InitChipRunWrapper_fromBMLFile()
         {
-            int index = m_strDataFile.LastIndexOf('\\');
+            int index = m_strDataFile.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
             m_chiprunWrapper.m_strBMLFolder = m_strDataFile.Substring(0, index);
-            m_chiprunWrapper.m_strBMLFolder += @"\";
+            m_chiprunWrapper.m_strBMLFolder += System.IO.Path.DirectorySeparatorChar;
 
-            m_chiprunWrapper.m_strDataFolder = m_chiprunWrapper.m_strBMLFolder + @"Data\";
+            m_chiprunWrapper.m_strDataFolder = m_chiprunWrapper.m_strBMLFolder + "Data" + System.IO.Path.DirectorySeparatorChar;
             if (!System.IO.Directory.Exists(m_chiprunWrapper.m_strDataFolder))
             {
                 m_chiprunWrapper.m_strDataFolder = m_chiprunWrapper.m_strBMLFolder;
@@ -3107,7 +3107,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             try
             {
                 System.IO.FileInfo szFInfo = new System.IO.FileInfo(szBMLFileName);
-                bRetVal = System.IO.File.Exists(szFInfo.DirectoryName + @"\" + "ChipRun.Processed.bin");
+                bRetVal = System.IO.File.Exists(System.IO.Path.Combine(szFInfo.DirectoryName, "ChipRun.Processed.bin"));
             }
             catch
             {

@@ -12,7 +12,7 @@ namespace Pelmemex.VelnoRia
     /// GetData.
     /// </summary>
     [ModuleIdentity(ChipRunEngine.GUID, "Chip Run Engine", "Chip run files and framework data", "VelnoRia", ModuleType.Engine)]
-    public class ChipRunEngine : IEngineModule
+    public partial class ChipRunEngine : IEngineModule
     {
         public const string GUID = "FE2E3EA4-3B4A-4F49-819F-26BBC28F1F1B";
 
