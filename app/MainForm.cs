@@ -71,6 +71,7 @@ namespace Pelmemex.VelnoRia.VelnoRia
             m_OpenMultipleItem = AddItem(m_FileMenu, "Open &Multiple...", OnOpenMultiple);
             m_SaveItem = AddItem(m_FileMenu, "&Save", delegate { m_App.OnFileSave(m_szFileName); });
             m_SaveAsItem = AddItem(m_FileMenu, "Save &As...", OnSaveAs);
+            ToolStripMenuItem exportItem = AddItem(m_FileMenu, "&Export...", OnExport);
             m_ConvertToMoreSampleItem = AddItem(m_FileMenu, "Convert to More Samples...", OnConvertToMoreSample);
             m_SaveToEndPointItem = AddItem(m_FileMenu, "Save to End Point...", OnSaveToEndPoint);
             m_CloseItem = AddItem(m_FileMenu, "&Close", delegate { CloseFile(); });
@@ -81,6 +82,7 @@ namespace Pelmemex.VelnoRia.VelnoRia
             m_FileMenu.DropDownOpening += delegate
             {
                 m_SaveItem.Enabled = m_SaveAsItem.Enabled = m_CloseItem.Enabled = (m_szFileName != null);
+                exportItem.Enabled = (m_szFileName != null);
                 m_SaveAsItem.Enabled &= m_App.CanFileSaveAs() && !m_App.IsFileReadOnly();
             };
 
@@ -552,6 +554,35 @@ namespace Pelmemex.VelnoRia.VelnoRia
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// File > Export: the engine's export types, the barcode as name, the folder chosen in the
+        /// options (the run's folder by default); ExportCSV runs the post-export command.
+        /// </summary>
+        private void OnExport(object sender, EventArgs e)
+        {
+            using (SaveFileDialog dlg = new SaveFileDialog())
+            {
+                int nDefault;
+                dlg.Filter = m_App.ExportOptions(out nDefault);
+                dlg.FilterIndex = nDefault;
+                dlg.FileName = m_App.DefaultExportFileName();
+                Pelmemex.VelnoRia.Common.ExportDataPrefs prefs = new Pelmemex.VelnoRia.Common.ExportDataPrefs();
+                dlg.InitialDirectory = prefs.UserDefined ? prefs.ExportUserPath : Path.GetDirectoryName(Path.GetFullPath(m_szFileName));
+                if (dlg.ShowDialog(this) != DialogResult.OK)
+                {
+                    return;
+                }
+                try
+                {
+                    m_App.ExportCSV(m_szFileName, dlg.FileName, dlg.FilterIndex);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(this, ex.Message, ApplicationTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
+            }
         }
 
         private void OnOptions(object sender, EventArgs e)

@@ -35,6 +35,7 @@ namespace Automation {
 
             // Client provider
             BinaryClientFormatterSinkProvider clientProvider = new BinaryClientFormatterSinkProvider();
+            clientProvider.Next = new ResponseBufferSinkProvider();
             // Server provider 
             BinaryServerFormatterSinkProvider serverProvider = new BinaryServerFormatterSinkProvider();
             serverProvider.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Full;

@@ -32,6 +32,7 @@ namespace Automation {
 			RemotingConfiguration.CustomErrorsMode = CustomErrorsModes.Off;
 			// Client provider
 			BinaryClientFormatterSinkProvider clientProvider = new BinaryClientFormatterSinkProvider();
+			clientProvider.Next = new ResponseBufferSinkProvider();
 			// Server provider 
 			BinaryServerFormatterSinkProvider serverProvider = new BinaryServerFormatterSinkProvider();
 			serverProvider.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Full;

@@ -161,6 +161,7 @@ namespace Automation {
 
 			// Client provider
 			BinaryClientFormatterSinkProvider clientProvider = new BinaryClientFormatterSinkProvider();
+			clientProvider.Next = new ResponseBufferSinkProvider();
 			// Server provider 
 			BinaryServerFormatterSinkProvider serverProvider = new BinaryServerFormatterSinkProvider();
 			serverProvider.TypeFilterLevel = TypeFilterLevel.Full;

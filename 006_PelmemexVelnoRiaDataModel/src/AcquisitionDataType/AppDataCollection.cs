@@ -50,7 +50,7 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
                 string appAssemblyFullPath = Assembly.GetEntryAssembly().Location;
                 string appDirectory = Path.GetDirectoryName(appAssemblyFullPath);
                 string strAppParentDir = Path.GetDirectoryName(appDirectory);
-                string strXmlPath = strAppParentDir + "\\" + XML_FILE_PATH.strAppDataXmlfile;
+                string strXmlPath = strAppParentDir + Path.DirectorySeparatorChar + XML_FILE_PATH.strAppDataXmlfile;
                 bResult = m_XmlParser.ParseXMLFile(strXmlPath, XML_FILE_PATH.strAppDataRoot);
             }
 

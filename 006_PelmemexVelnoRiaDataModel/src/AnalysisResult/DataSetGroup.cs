@@ -3,7 +3,6 @@ using System.Collections;
 using Pelmemex.VelnoRia.DataModel.numerics;
 using Pelmemex.VelnoRia.DataModel.RexDyeNormalization;
 using Pelmemex.VelnoRia.DataModel.DatasetTransform;
-using Pelmemex.VelnoRia.DataModel.ValueTransform;
 using Pelmemex.VelnoRia.DataModel.DataAnalysis;
 
 namespace Pelmemex.VelnoRia.DataModel.AnalysisResult

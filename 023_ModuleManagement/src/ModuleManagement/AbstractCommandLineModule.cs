@@ -1483,10 +1483,10 @@ namespace ModuleManagement
 				}
 				if (optionString == ModuleConst.REAGENT)
 				{
-					WireTap("Load Sample Definition .csv file.");
+					WireTap("Load Reagent Definition .csv file.");
 					if (!chipRun.LoadReagentContainerFromCSV(filename))
 					{
-						szMessage = "Can't load sample plate definition file (in .csv).";
+						szMessage = "Can't load reagent plate definition file (in .csv).";
 						WireTap(szMessage);
 						return false;
 					}

@@ -33,12 +33,6 @@ namespace Pelmemex.VelnoRia
             set { m_ApplicationModule = value; }
         }
 
-        // nothing in the engine changes a chip run yet
-        public bool IsFileModified(string szFileName)
-        {
-            return false;
-        }
-
         public bool IsFileValid(string szFileName)
         {
             return System.IO.File.Exists(szFileName);
@@ -79,9 +73,19 @@ namespace Pelmemex.VelnoRia
             return 0;
         }
 
+        // an empty name (the command line's save) saves the open chip run to its own file
         public int SaveFile(string szFileName)
         {
-            return ChipRunControl.GetSingleton().WriteSerialization(szFileName) ? 0 : -1;
+            if (string.IsNullOrEmpty(szFileName))
+            {
+                szFileName = ChipRunControl.GetSingleton().GetCurrentChipRun().Filename;
+            }
+            if (!ChipRunControl.GetSingleton().WriteSerialization(szFileName))
+            {
+                return -1;
+            }
+            ChipRunControl.GetSingleton().GetCurrentChipRun().IsModified = false;
+            return 0;
         }
 
         public int SaveFileAs(string szFileName, string szBarcode)
@@ -91,11 +95,6 @@ namespace Pelmemex.VelnoRia
                 ChipRunControl.GetSingleton().Barcode = szBarcode;
             }
             return SaveFile(szFileName);
-        }
-
-        public bool CreateReport(int nReportType, ref string szLine)
-        {
-            return false;
         }
 
         public int GetDataAt(string szData, string szDataKey, string szModuleGUID, out object o)
@@ -110,6 +109,10 @@ namespace Pelmemex.VelnoRia
                 case "GetAttributeNodeText":
                     // no replacement text: the tree keeps the attribute name
                     return 0;
+            }
+            if (szData != null && szData.StartsWith(DATA_PREFIX))
+            {
+                return GetDataAtUserValue(szData, szDataKey, out o);
             }
             return (int)EngineResult.Fail;
         }
@@ -144,12 +147,6 @@ namespace Pelmemex.VelnoRia
         {
             m_Data[szData] = o;
             return 0;
-        }
-
-        // the engine keeps no per-key data of the chip run yet
-        public int SetDataAt(string szData, string szDataKey, string szModuleGUID, object o)
-        {
-            return (int)EngineResult.Fail;
         }
 
         public int UpdateDataAt(string szData, string szDataKey, string szModuleGUID, object o)

@@ -1680,7 +1680,7 @@ namespace Pelmemex.VelnoRia
             {
                 taskAttr.AttributeID = mi.ViewModuleInterface.AttributeID;
                 taskAttr.AttributeName = mi.ViewModuleInterface.AttributeName;
-                taskAttr.Tag1 = mi.ViewModuleInterface.Tag2;
+                taskAttr.Tag1 = mi.ViewModuleInterface.Tag1;
                 taskAttr.Tag2 = mi.ViewModuleInterface.Tag2;
             }
 
@@ -2052,9 +2052,9 @@ namespace Pelmemex.VelnoRia
             {
                 // Existing files are overwritten. A missing template is reported to the user
                 // instead of being thrown, but other IO errors still propagate.
-                System.IO.File.Copy(DATA_FILE_PATH.DefaultReportTemplateCss, szFolderName + @"\ChipPrepReportTemplate.css", true);
+                System.IO.File.Copy(DATA_FILE_PATH.DefaultReportTemplateCss, Path.Combine(szFolderName, "ChipPrepReportTemplate.css"), true);
                 // copy logo image file to exported file directory
-                System.IO.File.Copy(DATA_FILE_PATH.DefaultReportTemplateDirectory + @"\velnoria-logo.jpg", szFolderName + @"\velnoria-logo.jpg", true);
+                System.IO.File.Copy(Path.Combine(DATA_FILE_PATH.DefaultReportTemplateDirectory, "velnoria-logo.jpg"), Path.Combine(szFolderName, "velnoria-logo.jpg"), true);
             }
             catch (FileNotFoundException)
             {
@@ -2067,13 +2067,13 @@ namespace Pelmemex.VelnoRia
             string szFolderName = ModuleUtility.GetFolderPath(szPath);
             // The subfolder is expected to exist already, because File.Copy does not create
             // folders.
-            szFolderName = szFolderName + @"\" + szSubDir;
+            szFolderName = Path.Combine(szFolderName, szSubDir);
             // copy css file to new directory
             try
             {
-                System.IO.File.Copy(DATA_FILE_PATH.DefaultReportTemplateCss, szFolderName + @"\ChipPrepReportTemplate.css", true);
+                System.IO.File.Copy(DATA_FILE_PATH.DefaultReportTemplateCss, Path.Combine(szFolderName, "ChipPrepReportTemplate.css"), true);
                 // copy logo image file to exported file directory
-                System.IO.File.Copy(DATA_FILE_PATH.DefaultReportTemplateDirectory + @"\velnoria-logo.jpg", szFolderName + @"\velnoria-logo.jpg", true);
+                System.IO.File.Copy(Path.Combine(DATA_FILE_PATH.DefaultReportTemplateDirectory, "velnoria-logo.jpg"), Path.Combine(szFolderName, "velnoria-logo.jpg"), true);
             }
             catch (FileNotFoundException)
             {

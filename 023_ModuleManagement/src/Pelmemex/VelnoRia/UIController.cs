@@ -918,13 +918,11 @@ namespace Pelmemex.VelnoRia
         /// </summary>
         public void UndoCall()
         {
-            if (m_undoMemento == null)
+            if (m_undoMemento == null || m_undoMemento.UndoStack.Count == 0)
             {
                 return;
             }
 
-            // Stack.Pop throws on an empty stack. The timestamp overloads check Count first, but
-            // this overload does not.
             ModuleManagement.ViewNavigationState vns = m_undoMemento.UndoStack.Pop();
             if (vns != null)
             {
@@ -964,7 +962,7 @@ namespace Pelmemex.VelnoRia
         /// </summary>
         public void RedoCall()
         {
-            if (m_undoMemento == null)
+            if (m_undoMemento == null || m_undoMemento.RedoStack.Count == 0)
             {
                 return;
             }
@@ -1084,7 +1082,7 @@ namespace Pelmemex.VelnoRia
                 }
 
                 string szViewType = string.Empty;
-                string szGuid = ModuleManagement.ModuleUtility.ModuleGUID(mdlInstance);
+                string szGuid = ModuleManagement.ModuleUtility.ModuleGUID(mdlInstance.ModuleObject);
 
                 // The view type is left empty. The module behind the node can add its own view
                 // data through IPopulateViewNavigationState.

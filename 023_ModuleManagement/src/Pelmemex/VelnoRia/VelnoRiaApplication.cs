@@ -1,6 +1,7 @@
 using System.Windows.Forms;
 using ModuleManagement;
 using ModuleManagement.Commands;
+using ModuleManagement.Constants;
 
 namespace Pelmemex.VelnoRia
 {
@@ -33,6 +34,54 @@ namespace Pelmemex.VelnoRia
                     return null;
                 }
                 return dlg.FileName;
+            }
+        }
+
+        // the engine tells whether the run still waits for its analysis (as for the batch module)
+        protected override bool NeedBackgroundWorker()
+        {
+            object oData;
+            Engine.GetData(GlobalDataGroupNames.RUN_TASK__NEED_BACKGROUND_WORKER, ModuleUtility.ModuleGUID(this), out oData);
+            return oData is bool && (bool)oData;
+        }
+
+        public override bool IsReportEnable(int nReportType)
+        {
+            object run;
+            Engine.GetData(CommonCommand.CMD_GetChipRunObject, ModuleUtility.ModuleGUID(this), out run);
+            return run != null && (nReportType == ChipRunEngine.REPORT_CHIP_PREPARATION || nReportType == ChipRunEngine.REPORT_INSTALL_PCR_TEST);
+        }
+
+        /// <summary>
+        /// Asks where to write the HTML report, has the engine write it, copies the style sheet and
+        /// logo beside it and opens it.
+        /// </summary>
+        public override bool OnCreateReport(int nReportType)
+        {
+            using (SaveFileDialog dlg = new SaveFileDialog())
+            {
+                dlg.Filter = "HTML Report (*.htm)|*.htm";
+                dlg.FileName = DefaultExportFileName();
+                if (dlg.ShowDialog() != DialogResult.OK)
+                {
+                    return false;
+                }
+                string szTarget = dlg.FileName;
+                if (!Engine.CreateReport(nReportType, ref szTarget))
+                {
+                    MessageBox.Show("The report could not be created.", AboutTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return false;
+                }
+                CopyReportCssAndImage(szTarget);
+                try
+                {
+                    System.Diagnostics.Process.Start(szTarget);
+                }
+                catch (System.ComponentModel.Win32Exception)
+                {
+                    MessageBox.Show("The report was written to " + szTarget + ".", AboutTitle);
+                }
+                return true;
             }
         }
     }

@@ -174,9 +174,8 @@ namespace Pelmemex.VelnoRia.Common
             XmlDocument ratesDoc = new XmlDocument();
 
             // Built from ModelName, so this must come after the system file is read. For example,
-            // model M1 gives "<prefix>\M1_RampRates.xml".
-            string strConfig = String.Format(@"{0}\{1}_RampRates.xml",
-                XML_FILE_PATH.ConfigPrefixPath, this.ModelName);
+            // model M1 gives "<prefix>M1_RampRates.xml".
+            string strConfig = Path.Combine(XML_FILE_PATH.ConfigPrefixPath, this.ModelName + "_RampRates.xml");
 
             string strPath;
             if (File.Exists(strConfig))
