@@ -101,7 +101,6 @@ namespace Pelmemex.VelnoRia.VelnoRia
 
             m_ToolsMenu = AddMenu("&Tools");
             AddItem(m_ToolsMenu, "&Options...", OnOptions);
-            AddItem(m_ToolsMenu, "&Stress Test...", delegate { new StressTestForm((UIController)m_App.Controller, this, m_App.Engine).Show(this); });
             m_ReportsMenu = AddMenu("&Reports");
 
             ToolStripMenuItem helpMenu = AddMenu("&Help");
@@ -482,7 +481,8 @@ namespace Pelmemex.VelnoRia.VelnoRia
 
         public void CreateAndAttachToolsMenuItem(int nID, string szName, string szPath)
         {
-            AddItem(m_ToolsMenu, szName, delegate { System.Diagnostics.Process.Start(szPath); });
+            // a relative path is taken from the program's folder
+            AddItem(m_ToolsMenu, szName, delegate { System.Diagnostics.Process.Start(Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), szPath)); });
         }
 
         public void CreateAndAttachToolsMenuItemForExternalSingleton(int nID, string szName, string szPath)
@@ -585,6 +585,11 @@ namespace Pelmemex.VelnoRia.VelnoRia
             }
         }
 
+        /// <summary>
+        /// The options dialog: one tab per page of GetOptionsDialogPages. OK and Apply hand over to
+        /// the pages, which keep their values (the registry); a page that refuses OK keeps the
+        /// dialog open on its tab.
+        /// </summary>
         private void OnOptions(object sender, EventArgs e)
         {
             ArrayList pages;
@@ -593,35 +598,63 @@ namespace Pelmemex.VelnoRia.VelnoRia
             {
                 TabControl tabs = new TabControl();
                 tabs.Dock = DockStyle.Fill;
+                FlowLayoutPanel buttons = new FlowLayoutPanel();
+                buttons.Dock = DockStyle.Bottom;
+                buttons.FlowDirection = FlowDirection.RightToLeft;
+                buttons.Height = 34;
                 Button ok = new Button();
                 ok.Text = "OK";
-                ok.Dock = DockStyle.Bottom;
-                ok.DialogResult = DialogResult.OK;
+                Button cancel = new Button();
+                cancel.Text = "Cancel";
+                cancel.DialogResult = DialogResult.Cancel;
+                Button apply = new Button();
+                apply.Text = "&Apply";
+                apply.Enabled = false;
+                buttons.Controls.AddRange(new Control[] { apply, cancel, ok });
                 dlg.Text = "Options";
                 dlg.Size = new Size(640, 520);
+                dlg.StartPosition = FormStartPosition.CenterParent;
                 dlg.Controls.Add(tabs);
-                dlg.Controls.Add(ok);
+                dlg.Controls.Add(buttons);
                 dlg.AcceptButton = ok;
+                dlg.CancelButton = cancel;
                 foreach (IOptionsDialogPage page in pages)
                 {
                     TabPage tab = new TabPage(page.Label());
                     ((Control)page).Dock = DockStyle.Fill;
                     tab.Controls.Add((Control)page);
                     tabs.TabPages.Add(tab);
+                    page.PageChangedEvent += delegate { apply.Enabled = true; };
                     IAccessOptionsDialog access = page as IAccessOptionsDialog;
                     if (access != null)
                     {
                         access.MainDialog = dlg;
                     }
                 }
-                bool bOK = dlg.ShowDialog(this) == DialogResult.OK;
-                foreach (IOptionsDialogPage page in pages)
+                ok.Click += delegate
                 {
-                    if (bOK)
+                    for (int i = 0; i < pages.Count; i++)
                     {
-                        page.OnButtonOK();
+                        if (((IOptionsDialogPage)pages[i]).OnButtonOK() != DialogResult.OK)
+                        {
+                            tabs.SelectedIndex = i;
+                            return;
+                        }
                     }
-                    else
+                    dlg.DialogResult = DialogResult.OK;
+                };
+                apply.Click += delegate
+                {
+                    bool bApplied = true;
+                    foreach (IOptionsDialogPage page in pages)
+                    {
+                        bApplied &= page.OnButtonApply();
+                    }
+                    apply.Enabled = !bApplied;
+                };
+                if (dlg.ShowDialog(this) != DialogResult.OK)
+                {
+                    foreach (IOptionsDialogPage page in pages)
                     {
                         page.OnButtonCancel();
                     }

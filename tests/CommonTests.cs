@@ -11,6 +11,7 @@ using Xunit;
 
 namespace Pelmemex.VelnoRia.Tests
 {
+    [Collection("AppPaths")]
     public class CommonTests
     {
         private static string NewTempDir()

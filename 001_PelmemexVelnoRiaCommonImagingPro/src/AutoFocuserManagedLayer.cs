@@ -40,14 +40,13 @@ namespace Pelmemex.VelnoRia.Common.ImagingProcessing
             {
                 VelnoRiaGridFinderBlockOutputs* t;
 
-                // The pointer is not cleared after deletion, so a second Dispose(true) would
-                // destroy and delete it again.
                 t = ArrayOfGridFinderBlockOutputs;
                 if (t != null)
                 {
                     Module1.DestroyGridFinderBlockOutputs(t);
                     Module1.delete(t);
                 }
+                ArrayOfGridFinderBlockOutputs = null;
             }
             else
             {
@@ -75,6 +74,7 @@ namespace Pelmemex.VelnoRia.Common.ImagingProcessing
                 Module1.DestroyGridFinderBlockOutputs(t);
                 Module1.delete(t);
             }
+            ArrayOfGridFinderBlockOutputs = null;
         }
 
         /* enum */
@@ -403,8 +403,7 @@ namespace Pelmemex.VelnoRia.Common.ImagingProcessing
                                [MarshalAs(UnmanagedType.U1)] bool wellUniformityExpected,
                                ref double recommendExpTime)
         {
-            // BestFocusIndex is used as given, so it must already point at a filled slot in the
-            // stack; the stack constructor never sets it, leaving it at zero.
+            // BestFocusIndex is used as given: RunWithImageStack sets it; without that call it is zero.
             int fImageIndx = BestFocusIndex;
             return GetRecommendedExposureTime(BMImageStack[fImageIndx], givenExpTime, true,
                    targetIntensityLow, targetIntensityDesired, targetIntensityHigh, wellUniformityExpected, ref recommendExpTime);

@@ -515,6 +515,27 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             return m_bDataProcessed;
         }
 
+        /// <summary>
+        /// Runs every step of the configuration in list order on the opened run (after Init*FrameWork),
+        /// saves the results where InitInfo restores them from and rebuilds the presentation.
+        /// </summary>
+        public ErrorHandle.eAnalysisERROR PerformAnalysis()
+        {
+            ErrorHandle.eAnalysisERROR err = m_appDefinition.ExcuteCommandList();
+            if (err != ErrorHandle.eAnalysisERROR.ALGO_NO_ERROR)
+                return err;
+            m_bDataProcessed = true;
+            err = SaveProcessedData();
+            if (err != ErrorHandle.eAnalysisERROR.ALGO_NO_ERROR || m_presentation == null)
+                return err;
+            return UpdatePresentation();
+        }
+
+        public ErrorHandle.eAnalysisERROR SaveProcessedData()
+        {
+            return Pelmemex.VelnoRia.DataModel.AnalysisDataType.ZenrevioDataSrialization.Write(m_strDAResultsOutputFilename, m_appDefinition);
+        }
+
 
         /// <summary>
         /// The corner is boxed into obj as a Point. InitCorners guarantees the array exists;

@@ -12,6 +12,21 @@ namespace Pelmemex.VelnoRia
     public class VelnoRiaApplication : UIApplication
     {
         public const string GUID = "DD1CFC3C-03EC-4623-9EC5-21836E023761";
+        public const int APP_MENU_STRESS_TEST = 1;
+
+        public VelnoRiaApplication()
+        {
+            EventHub.AddHandler(FrameworkEvent.AppMenuItemClicked, new AppMenuItemClickedEvent(OnAppMenuItemClicked));
+        }
+
+        // App.xml's application menus: the debug menu's stress test
+        private void OnAppMenuItemClicked(object sender, AppMenuItemClickedEventArgs ea)
+        {
+            if (ea.ID == APP_MENU_STRESS_TEST)
+            {
+                new StressTestForm((UIController)Controller, Console, Engine).Show();
+            }
+        }
 
         /// <summary>
         /// Asks for the new file name and saves the open chip run there under its barcode; null
