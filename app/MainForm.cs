@@ -83,6 +83,8 @@ namespace Pelmemex.VelnoRia.VelnoRia
             {
                 m_SaveItem.Enabled = m_SaveAsItem.Enabled = m_CloseItem.Enabled = (m_szFileName != null);
                 exportItem.Enabled = (m_szFileName != null);
+                m_ConvertToMoreSampleItem.Enabled = (m_szFileName != null);
+                m_SaveToEndPointItem.Enabled = (m_szFileName != null) && ((IConvertToEndPoint)m_App).CanConvertToEndPoint();
                 m_SaveAsItem.Enabled &= m_App.CanFileSaveAs() && !m_App.IsFileReadOnly();
             };
 
@@ -92,6 +94,7 @@ namespace Pelmemex.VelnoRia.VelnoRia
             ToolStripMenuItem viewMenu = AddMenu("&View");
             AddItem(viewMenu, "&Back", delegate { ((INavigationMomentoNavigate)m_App.Controller).NavigateBack(); });
             AddItem(viewMenu, "&Forward", delegate { ((INavigationMomentoNavigate)m_App.Controller).NavigateForward(); });
+            AddItem(viewMenu, "&Log Window", delegate { Pelmemex.VelnoRia.Logging.FormLogManager.GetSingleton().Show(); });
             viewMenu.DropDownOpening += delegate
             {
                 ViewNavigationMemento memento = ((INavigationMomentoNavigate)m_App.Controller).NavigationMemento;

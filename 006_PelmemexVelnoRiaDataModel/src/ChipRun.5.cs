@@ -41,7 +41,7 @@ namespace Pelmemex.VelnoRia.DataModel
             }
 
             // choose output path, test it.
-            string outputFilePath = szOutputDirectory + "\\ChipRun.bml";
+            string outputFilePath = System.IO.Path.Combine(szOutputDirectory, "ChipRun.bml");
             if (bSucceedTest)
             {
                 if (System.IO.File.Exists(outputFilePath))
@@ -51,7 +51,7 @@ namespace Pelmemex.VelnoRia.DataModel
                 }
             }
 
-            string outputDataDirectory = szOutputDirectory + "\\Data";
+            string outputDataDirectory = System.IO.Path.Combine(szOutputDirectory, "Data");
             if (bSucceedTest)
             {
                 if (!System.IO.Directory.Exists(szOutputDirectory))
@@ -67,12 +67,12 @@ namespace Pelmemex.VelnoRia.DataModel
             if (bSucceedTest)
             {
                 // Copy ImageData
-                string inputDataDirectory = System.IO.Path.GetDirectoryName(this.Filename) + "\\Data";
+                string inputDataDirectory = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(this.Filename), "Data");
                 for (int j = 0; j < numImageToSave; j++)
                 {
                     BMImage image = (BMImage)ImageDataArrayList[j];
-                    string srcFilePath = inputDataDirectory + "\\" + image.FileName;
-                    string destFilePath = outputDataDirectory + "\\" + image.FileName;
+                    string srcFilePath = System.IO.Path.Combine(inputDataDirectory, image.FileName);
+                    string destFilePath = System.IO.Path.Combine(outputDataDirectory, image.FileName);
                     System.IO.File.Copy(srcFilePath, destFilePath);
                 }
             }
@@ -558,14 +558,14 @@ namespace Pelmemex.VelnoRia.DataModel
                     System.IO.Directory.Delete(outputDataDirectory);
                 }
                 {
-                    string outputFilePath = szOutputDirectory + "\\ChipRun.bml";
+                    string outputFilePath = System.IO.Path.Combine(szOutputDirectory, "ChipRun.bml");
                     if (System.IO.File.Exists(outputFilePath))
                     {
                         System.IO.File.Delete(outputFilePath);
                     }
                 }
                 {
-                    string outputFilePath = szOutputDirectory + "\\ChipRun.Processed.bin";
+                    string outputFilePath = System.IO.Path.Combine(szOutputDirectory, "ChipRun.Processed.bin");
                     if (System.IO.File.Exists(outputFilePath))
                     {
                         System.IO.File.Delete(outputFilePath);

@@ -362,6 +362,11 @@ namespace Pelmemex.VelnoRia.DataModel
             }
 
             GenoTypeAppData myAppData = compositeChipRun.ApplicationData as GenoTypeAppData;
+            if (myAppData == null)
+            {
+                myAppData = new GenoTypeAppData();
+                compositeChipRun.ApplicationData = myAppData;
+            }
             myAppData.CompositeChipRun = newCompInfo;
 
             compositeChipRun.Description = "This chip run was combined from the " +

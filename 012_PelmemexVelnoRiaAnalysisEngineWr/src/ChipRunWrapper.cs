@@ -324,14 +324,14 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
                 pFWP->XWellNum = (Int32)pars[4];
                 pFWP->YWellNum = (Int32)pars[5];
                 pFWP->ChipModelType = (Int32)pars[6];
-                pFWP->XBlockNum = (Int32)pars[7];
-                pFWP->YBlockNum = (Int32)pars[8];
+                pFWP->XBlockNum = (Int32)pars[15];
+                pFWP->YBlockNum = (Int32)pars[16];
                 pFWP->TailOfChannel = (Int32)pars[9];
                 pFWP->StartOfChannel = (Int32)pars[10];
 
                 pFWP->XChipCornerPosition = 0;
                 pFWP->YChipCornerPosition = 0;
-                pFWP->XChipCornerRegionSize = (Int32)pars[7];// so that they are set as XBlockNum
+                pFWP->XChipCornerRegionSize = (Int32)pars[7];// the chamber box size, used as the well width
                 pFWP->YChipCornerRegionSize = (Int32)pars[8];
 
                 pFWP->WellXSize = (Int32)pars[13];
@@ -339,8 +339,8 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
 
                 pFWP->WellBodyShiftInX = 0;
                 pFWP->WellBodyShiftInY = 0;
-                pFWP->XOffsetToWellBodyLeft = (Int32)pars[15];
-                pFWP->YOffsetToWellBodyTop = (Int32)pars[16];
+                pFWP->XOffsetToWellBodyLeft = 0;
+                pFWP->YOffsetToWellBodyTop = 0;
 
                 m_iNumXWells = pFWP->XWellNum;
                 m_iNumYWells = pFWP->YWellNum;

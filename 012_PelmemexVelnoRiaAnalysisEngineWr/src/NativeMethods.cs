@@ -180,10 +180,10 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
             p->NumCorners = n;
         }
 
-        // Four points per block, blocks X-major; the prerequisite list carries the block counts in the body-offset slots.
+        // Four points per block, blocks X-major; the block counts are the well-mapping numbers.
         public static void CDAPrerequisite_SetChipCornerPositions(CDAPrerequisite* p, CPoint* corners)
         {
-            SetCorners(p, corners, 4 * Math.Max(1, p->XOffsetToWellBodyLeft) * Math.Max(1, p->YOffsetToWellBodyTop));
+            SetCorners(p, corners, 4 * Math.Max(1, p->XWellMapping) * Math.Max(1, p->YWellMapping));
         }
 
         // The chip's four outer corners: top-left, bottom-left, top-right, bottom-right.
@@ -194,7 +194,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
 
         public static void CDAPrerequisite_AssignRegions(CDAPrerequisite* p)
         {
-            AssignRegions(p, p->NumCorners / 4 == 1 ? 1 : Math.Max(1, p->XOffsetToWellBodyLeft), p->NumCorners / 4 == 1 ? 1 : Math.Max(1, p->YOffsetToWellBodyTop));
+            AssignRegions(p, p->NumCorners / 4 == 1 ? 1 : Math.Max(1, p->XWellMapping), p->NumCorners / 4 == 1 ? 1 : Math.Max(1, p->YWellMapping));
         }
 
         public static void CDAPrerequisite_AssignRegions(CDAPrerequisite* p, int mode)

@@ -1823,7 +1823,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             m_appDefinition.m_iNumYBlocks = m_iNumYBlocks;
 
             System.Reflection.Assembly thisExe;
-            thisExe = System.Reflection.Assembly.GetEntryAssembly();
+            thisExe = System.Reflection.Assembly.GetEntryAssembly() ?? System.Reflection.Assembly.GetExecutingAssembly();
             System.Version sysver = thisExe.GetName().Version;
 
             string verInfo, buildInfo;

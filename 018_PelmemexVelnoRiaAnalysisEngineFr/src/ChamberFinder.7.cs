@@ -166,13 +166,12 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                                 for (int n = 0; n < m_iNumYWells; n++)
                                 {
                                     o.m_data[i, 0].m_data[m, n] = new CTwoDyeBoxData();
-                                    // The grid finder returns chamber centres. Half the chamber
-                                    // offset (integer division, so 25 gives 12) is taken off to
-                                    // get the corner the masks are anchored at. The position
+                                    // The grid finder returns the chambers' top-left pixels,
+                                    // where the chamber-sized masks are anchored. The position
                                     // arrays are indexed [y, x], while the output is indexed [x,
                                     // y].
-                                    o.m_data[i, 0].m_data[m, n].wellx = (UInt16)(outputresults.WellXPositions[n, m] - ptChamberOffset.X / 2);
-                                    o.m_data[i, 0].m_data[m, n].welly = (UInt16)(outputresults.WellYPositions[n, m] - ptChamberOffset.Y / 2);
+                                    o.m_data[i, 0].m_data[m, n].wellx = (UInt16)(outputresults.WellXPositions[n, m]);
+                                    o.m_data[i, 0].m_data[m, n].welly = (UInt16)(outputresults.WellYPositions[n, m]);
                                     double stdev = -1;
                                     // The same stdev variable is reused by all three extractions.
                                     // Each result is rounded to UInt16 straight after its call,
@@ -225,8 +224,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                         if (objPt != null)
                             corners[p] = (Point)objPt;
 
-                        // Corners are shifted from centre to mask origin, the same way as the
-                        // grid-finder positions.
+                        // Corners are shifted from centre to mask origin.
                         corners[p].X -= ptChamberOffset.X / 2;
                         corners[p].Y -= ptChamberOffset.Y / 2;
 

@@ -225,7 +225,7 @@ namespace Pelmemex.VelnoRia.UIControls.GridViewport
 			this.BlockSize = blockSize;
 			// Blocks must exist before the chamber design locations are set, because that step
 			// writes into each block's chambers.
-			this.InitializeChildElements();
+			this.InitializeChildElements(unevenColumns);
 
 			this.SetDesignLocationsForUniformLagrangeInterpolatedMaterialConfiguration(unevenColumns);
 		}
@@ -421,7 +421,7 @@ namespace Pelmemex.VelnoRia.UIControls.GridViewport
 		/// <summary>
 		/// Initializes the child elements of the grid -- the blocks
 		/// </summary>
-		void InitializeChildElements()
+		void InitializeChildElements(bool unevenColumns)
 		{
 			ILagrange lagrange = null;
 
@@ -438,14 +438,11 @@ namespace Pelmemex.VelnoRia.UIControls.GridViewport
 			}
 
 
-			// Blocks are placed at the design centers mapped through the current handles. Each
-			// block is built with unevenColumns set to true, whatever the grid was told.
+			// Blocks are placed at the design centers mapped through the current handles.
 			this.blocks = new Block[this.NumberOfBlockRows, this.NumberOfBlockColumns];
 			RectangleF designElementUnitCell = this.CalculateDesignElementUnitCell();
 
 			float angle = 0.0f;
-
-			bool unevenColumns = true;
 
 			for (int row = 0; row < this.NumberOfBlockRows; row++)
 			{

@@ -278,6 +278,11 @@ namespace Pelmemex.VelnoRia.Logging {
             }
         }
         private void FormLogManager_FormClosing(object sender, FormClosingEventArgs e) {
+            // The window is a singleton shown again from the menu: closing it by the user only hides it.
+            if (e.CloseReason == CloseReason.UserClosing) {
+                e.Cancel = true;
+                Hide();
+            }
         }
 
         private void button_BrowseFile_Click(object sender, EventArgs e) {

@@ -93,6 +93,17 @@ namespace Pelmemex.VelnoRia
             run.IsModified = true;
         }
 
+        // a removal key names an application (VelnoRiaApplications): the view goes when the open run is of another
+        private bool IsViewRemoved(string szRemovalKey)
+        {
+            VelnoRiaApplications application;
+            if (!m_bFileOpen || !Enum.TryParse(szRemovalKey, true, out application))
+            {
+                return false;
+            }
+            return (ChipRunControl.GetSingleton().GetCurrentChipRun().ApplicationType & application) == 0;
+        }
+
         #region IRecordUndoableEvents
 
         public void BeginRecordingUndoableEvents()

@@ -63,6 +63,7 @@ namespace Pelmemex.VelnoRia
                 return -1;
             }
             m_bFileOpen = true;
+            OpenAnalysis(szFileName);
             return 0;
         }
 
@@ -70,6 +71,7 @@ namespace Pelmemex.VelnoRia
         {
             ChipRunControl.GetSingleton().CreateChipRun();
             m_bFileOpen = false;
+            m_Analysis = null;
             return 0;
         }
 
@@ -103,11 +105,16 @@ namespace Pelmemex.VelnoRia
             switch (szData)
             {
                 case CommonCommand.CMD_GetViewCanBeRemoved:
-                    // every view named in the application XML is shown
-                    o = false;
+                    o = IsViewRemoved(szDataKey);
                     return 0;
                 case "GetAttributeNodeText":
                     // no replacement text: the tree keeps the attribute name
+                    return 0;
+                case CMD_GetHeatMapData:
+                case CMD_GetImage:
+                case CMD_GetInletChamberKeys:
+                case CommonCommand.CMD_GetToolTip:
+                    GetViewDataAt(szData, szDataKey, out o);
                     return 0;
             }
             if (szData != null && szData.StartsWith(DATA_PREFIX))
@@ -134,6 +141,22 @@ namespace Pelmemex.VelnoRia
                         o = ChipRunControl.GetSingleton().GetCurrentChipRun();
                     }
                     return 0;
+                case CommonCommand.CMD_GetGridLocations:
+                case CommonCommand.CMD_GetChamberSize:
+                case GECommand.CMD_GetProtocolObject:
+                case CommonCommand.CMD_GetBannerData:
+                case CMD_GetHeatMapDataNames:
+                case CMD_GetImageNames:
+                case CMD_GetChipLayout:
+                    GetViewData(szData, out o);
+                    return 0;
+                case GECommand.CMD_NeedBackgroundWalker:
+                case GECommand.CMD_NeedToPerformAnalysis:
+                case GECommand.CMD_IsDataProcessed:
+                case GECommand.CMD_CanDataBeProcessed:
+                case GECommand.CMD_GetFrameWorkObject:
+                    GetAnalysisData(szData, out o);
+                    return 0;
             }
             if (!m_Data.ContainsKey(szData))
             {
@@ -145,6 +168,8 @@ namespace Pelmemex.VelnoRia
 
         public int SetData(string szData, string szModuleGUID, object o)
         {
+            SetViewData(szData, o);
+            SetAnalysisData(szData, o);
             m_Data[szData] = o;
             return 0;
         }

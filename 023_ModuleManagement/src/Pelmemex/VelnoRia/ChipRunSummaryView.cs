@@ -18,6 +18,7 @@ namespace Pelmemex.VelnoRia
         private IEngineModule m_Engine;
         private IApplicationModule m_ApplicationModule;
         private Label m_Summary = new Label();
+        private Pelmemex.VelnoRia.UIControls.BannerControl m_Banner = new Pelmemex.VelnoRia.UIControls.BannerControl();
         private Image m_Image = SystemIcons.Information.ToBitmap();
 
         public ChipRunSummaryView()
@@ -26,6 +27,8 @@ namespace Pelmemex.VelnoRia
             m_Summary.Dock = DockStyle.Fill;
             m_Summary.Padding = new Padding(12);
             Controls.Add(m_Summary);
+            m_Banner.Dock = DockStyle.Top;
+            Controls.Add(m_Banner);
         }
 
         public Image Image { get { return m_Image; } }
@@ -69,6 +72,7 @@ namespace Pelmemex.VelnoRia
         public void ClearView()
         {
             m_Summary.Text = string.Empty;
+            m_Banner.ClearBanner();
         }
 
         public void OnUpdateViewTaskModuleEvent(object sender, UpdateViewTaskModuleEventArgs ea)
@@ -93,6 +97,12 @@ namespace Pelmemex.VelnoRia
                 m_Engine.GetData(CommonCommand.CMD_GetChipRunObject, ModuleUtility.ModuleGUID(this), out obj);
             }
             ChipRun chipRun = obj as ChipRun;
+            m_Banner.ClearBanner();
+            if (m_Engine != null && chipRun != null)
+            {
+                m_Engine.GetData(CommonCommand.CMD_GetBannerData, ModuleUtility.ModuleGUID(this), out obj);
+                m_Banner.SetBanner(obj as BannerData);
+            }
             if (chipRun == null)
             {
                 m_Summary.Text = "No chip run is open.";

@@ -811,9 +811,12 @@ namespace Pelmemex.VelnoRia
             {
                 return szSelectionProvider;
             }
-            // IndexOf returns -1 for a name that was never registered, and indexing with -1 throws
-            // ArgumentOutOfRangeException. The provider must be registered before this is called.
+            // a provider that has had no selection yet has no table
             int index = m_szSelectionProviders.IndexOf(szSelectionProvider);
+            if (index < 0)
+            {
+                return null;
+            }
             szSelectionProvider = m_szSelectionProviders[index];
             if (string.IsNullOrEmpty(szSelectionProvider))
             {
@@ -850,9 +853,11 @@ namespace Pelmemex.VelnoRia
             {
                 return m_keyHashtable;
             }
-            // As in GetSelectionProviderName, an unregistered non-empty provider name makes the
-            // list lookup throw rather than fall back to m_keyHashtable.
             int index = m_szSelectionProviders.IndexOf(szSelectionProvider);
+            if (index < 0)
+            {
+                return m_keyHashtable;
+            }
             szSelectionProvider = m_szSelectionProviders[index];
             if (string.IsNullOrEmpty(szSelectionProvider))
             {

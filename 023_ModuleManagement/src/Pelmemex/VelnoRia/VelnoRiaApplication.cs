@@ -9,7 +9,7 @@ namespace Pelmemex.VelnoRia
     /// The application module of the GUI program: UIApplication with Save As through the engine.
     /// </summary>
     [ModuleIdentity(VelnoRiaApplication.GUID, "VelnoRia Application", "Application module of the GUI program", "VelnoRia", ModuleType.Application)]
-    public class VelnoRiaApplication : UIApplication
+    public partial class VelnoRiaApplication : UIApplication
     {
         public const string GUID = "DD1CFC3C-03EC-4623-9EC5-21836E023761";
         public const int APP_MENU_STRESS_TEST = 1;

@@ -1,0 +1,161 @@
+using System.IO;
+using ModuleManagement;
+using ModuleManagement.Commands;
+using ModuleManagement.Constants;
+using Pelmemex.VelnoRia.AnalysisEngine.Framework;
+using Pelmemex.VelnoRia.DataModel;
+using Pelmemex.VelnoRia.ErrorHandle;
+
+namespace Pelmemex.VelnoRia
+{
+    /// <summary>
+    /// The analysis of the open run through the framework (CZenrevioAlgFW) with the configuration UIApplication hands
+    /// in; a run whose results were saved (ChipRun.Processed.bin) gets them back when it is opened.
+    /// </summary>
+    public partial class ChipRunEngine : IEngineAccessAnalysis
+    {
+        private CZenrevioAlgFW m_Analysis;
+        private bool m_bAnalysisFlag;
+        private bool m_bForceManualCornerFinding;
+
+        public bool InitializeManualThresholdAlgorithm { get; set; }
+
+        partial void GetExportAppDefinition(ref CZenrevioAppDefinition app)
+        {
+            app = (m_Analysis == null) ? null : m_Analysis.APP;
+        }
+
+        // on open: the framework restores the saved results of an analysed run
+        private void OpenAnalysis(string szFileName)
+        {
+            m_Analysis = null;
+            if (File.Exists(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(szFileName)), ModuleConst.PROCESS_BIN_FILENAME)))
+            {
+                StartAnalysis(szFileName);
+            }
+        }
+
+        private eAnalysisERROR StartAnalysis(string szFileName)
+        {
+            VelnoRiaApplications type = ChipRunControl.GetSingleton().ApplicationType;
+            CZenrevioAlgFW fw = new CZenrevioAlgFW(GetAnalysisConfigFile(type), szFileName);
+            eAnalysisERROR err = InitFrameWork(fw, type);
+            if (err != eAnalysisERROR.ALGO_NO_ERROR)
+            {
+                return err;
+            }
+            fw.APP.BackendReportProgress -= OnAnalysisProgress;
+            fw.APP.BackendReportProgress += OnAnalysisProgress;
+            ChamberFinder.chamberFinder.CancellationPendingEvent -= OnAnalysisCancellationPending;
+            ChamberFinder.chamberFinder.CancellationPendingEvent += OnAnalysisCancellationPending;
+            m_Analysis = fw;
+            return err;
+        }
+
+        private void OnAnalysisProgress(object sender, VelnoRiaProgressEventArgs e)
+        {
+            if (BackendReportProgress != null)
+            {
+                BackendReportProgress(this, e);
+            }
+        }
+
+        private bool OnAnalysisCancellationPending()
+        {
+            return CancellationPendingEvent != null && CancellationPendingEvent();
+        }
+
+        // Returns 0 no error, 1 user cancelled, 2 error
+        public int PerformAnalysis()
+        {
+            eAnalysisERROR err = eAnalysisERROR.ALGO_NO_ERROR;
+            if (m_Analysis == null)
+            {
+                err = StartAnalysis(ChipRunControl.GetSingleton().GetCurrentChipRun().Filename);
+            }
+            if (err == eAnalysisERROR.ALGO_NO_ERROR)
+            {
+                err = m_Analysis.PerformAnalysis();
+            }
+            if (err == eAnalysisERROR.ALGO_NO_ERROR)
+            {
+                m_bAnalysisFlag = false;
+                return 0;
+            }
+            return (err == eAnalysisERROR.ALGO_USER_CANCELLED) ? 1 : 2;
+        }
+
+        public EngineResult SetForceManualCornerFinding(bool force)
+        {
+            m_bForceManualCornerFinding = force;
+            return EngineResult.Success;
+        }
+
+        // the flag asks for the analysis again although the run holds results
+        public void ResetAnalysisFlag()
+        {
+            m_bAnalysisFlag = false;
+        }
+
+        public void SetAnalysisFlag()
+        {
+            m_bAnalysisFlag = true;
+        }
+
+        public bool IsDataProcessed()
+        {
+            return m_Analysis != null && m_Analysis.IsProcessed();
+        }
+
+        public bool NeedToPerformAnalysis()
+        {
+            return m_bFileOpen && (m_bAnalysisFlag || !IsDataProcessed());
+        }
+
+        public bool SupportsAlgorithm(string name)
+        {
+            return m_Analysis != null && m_Analysis.APP.GetAlgoirthmIndexFromName(name) >= 0;
+        }
+
+        // GetData of the analysis keys
+        private void GetAnalysisData(string szData, out object o)
+        {
+            switch (szData)
+            {
+                case GECommand.CMD_NeedBackgroundWalker:
+                case GECommand.CMD_NeedToPerformAnalysis:
+                    o = NeedToPerformAnalysis();
+                    break;
+                case GECommand.CMD_IsDataProcessed:
+                    o = IsDataProcessed();
+                    break;
+                case GECommand.CMD_CanDataBeProcessed:
+                    o = m_bFileOpen;
+                    break;
+                default:
+                    o = m_Analysis;
+                    break;
+            }
+        }
+
+        // SetData of the analysis keys: after an analysis the views show the new results
+        private void SetAnalysisData(string szData, object o)
+        {
+            switch (szData)
+            {
+                case GECommand.CMD_SetDataPresentation:
+                    if (UpdateModules != null)
+                    {
+                        UpdateModules(this, new UpdateViewTaskModuleEventArgs());
+                    }
+                    break;
+                case GECommand.CMD_ResetAnalysisFlag:
+                    ResetAnalysisFlag();
+                    break;
+                case CommonCommand.CMD_SetForceManualCornerFinding:
+                    SetForceManualCornerFinding(o is bool && (bool)o);
+                    break;
+            }
+        }
+    }
+}

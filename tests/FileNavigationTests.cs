@@ -1,0 +1,169 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using ModuleManagement;
+using Pelmemex.VelnoRia.DataModel;
+using Xunit;
+
+namespace Pelmemex.VelnoRia.Tests
+{
+    /// <summary>
+    /// Save As, Back/Forward and edits with Undo/Redo through the engine and controller modules of the GUI program,
+    /// joined as UIApplication joins them (the controller gets the engine and a console
+    /// whose tree nodes carry the view instances).
+    /// </summary>
+    public class FileNavigationTests : IDisposable
+    {
+        private const string Call = "DATA::MANUAL SNP CALLS";
+        private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "FileNavigationTests-" + Guid.NewGuid().ToString("N"));
+        private readonly ChipRunEngine m_Engine = new ChipRunEngine();
+        private readonly VelnoRiaController m_Controller = new VelnoRiaController();
+        private readonly Console m_Console = new Console();
+
+        public FileNavigationTests()
+        {
+            Directory.CreateDirectory(m_Folder);
+            ChipRunControl control = new ChipRunControl();
+            control.Barcode = "FILE-0001";
+            Assert.True(control.WriteSerialization(Path.Combine(m_Folder, "ChipRun.bml")), control.ErrorString);
+            m_Engine.InitializeEngine();
+            string szError;
+            Assert.Equal(0, m_Engine.LoadFile(Path.Combine(m_Folder, "ChipRun.bml"), out szError));
+            m_Controller.InitModule();
+            m_Controller.AddEngineInterface(m_Engine);
+            m_Controller.AddConsole(m_Console);
+        }
+
+        public void Dispose()
+        {
+            m_Controller.UninitModule();
+            m_Engine.DeinitializeEngine();
+            Directory.Delete(m_Folder, true);
+        }
+
+        [Fact]
+        public void EditSavedUnderNewNameIsThereWhenReopened()
+        {
+            Assert.Equal(0, m_Engine.SetDataAt(Call, "2,3", ChipRunEngine.GUID, 1));
+            Assert.True(m_Engine.IsFileModified(null));
+            string copy = Path.Combine(m_Folder, "Copy.bml");
+            Assert.Equal(0, m_Engine.SaveFileAs(copy, "FILE-0002"));
+            Assert.False(m_Engine.IsFileModified(null));
+            m_Engine.CloseFile();
+
+            string szError;
+            Assert.Equal(0, m_Engine.LoadFile(copy, out szError));
+            object value;
+            m_Engine.GetDataAt(Call, "2,3", ChipRunEngine.GUID, out value);
+            Assert.Equal(1, value);
+        }
+
+        [Fact]
+        public void BackAndForwardReturnToTheViewsSeen()
+        {
+            TreeNode a = m_Console.AddView("Summary A");
+            TreeNode b = m_Console.AddView("Summary B");
+            m_Console.Select(a);
+            m_Console.Select(b);
+
+            Assert.Equal(ChipRunSummaryView.GUID, m_Controller.NavigationMemento.PeekBackState().Guid);
+            m_Controller.NavigateBack();
+            Assert.Same(a, m_Console.TreeView.SelectedNode);
+            m_Controller.NavigateForward();
+            Assert.Same(b, m_Console.TreeView.SelectedNode);
+            Assert.Equal(0, m_Controller.NavigationMemento.CountForward);
+        }
+
+        [Fact]
+        public void SelectionIsReflectedAndAnEditIsUndoneAndRedone()
+        {
+            m_Console.Select(m_Console.AddView("Summary A"));
+            List<SelectionEventArgs> reflected = new List<SelectionEventArgs>();
+            ChangeSelectionEvent onReflect = delegate(object sender, SelectionEventArgs ea) { reflected.Add(ea); };
+            EventHub.AddHandler(FrameworkEvent.SelectionChangedReflect, onReflect);
+            List<KeyData> keys = new List<KeyData> { new KeyData("2,3"), new KeyData("4,1") };
+            EventHub.Fire(this, FrameworkEvent.ChangeSelection, new SelectionEventArgs("Details", keys));
+            Assert.Equal("Details", reflected[0].SelectionProvider);
+            Assert.Equal(2, m_Controller.GetKeyHashtable("Details").Count);
+
+            EventHub.Fire(this, FrameworkEvent.ChangeUserCall, new UserCallEventArgs(2, "MANUAL SNP CALLS") { Keys = keys });
+            Assert.Equal(2, Value("4,1"));
+            m_Controller.UndoCall();
+            Assert.Null(Value("4,1"));
+            Assert.Null(Value("2,3"));
+            m_Controller.UndoCall();
+            m_Controller.RedoCall();
+            Assert.Equal(2, Value("2,3"));
+            EventHub.RemoveHandler(FrameworkEvent.SelectionChangedReflect, onReflect);
+        }
+
+        private object Value(string szKey)
+        {
+            object value;
+            m_Engine.GetDataAt(Call, szKey, ChipRunEngine.GUID, out value);
+            return value;
+        }
+
+        // the console as the shell acts for these jobs: a tree of view instances, ViewChanging fired before a selection
+        private class Console : IConsole
+        {
+            private readonly TreeView m_Tree = new TreeView();
+
+            public TreeNode AddView(string szName)
+            {
+                TreeNode node = new TreeNode(szName);
+                node.Tag = new ModuleInstance(Guid.NewGuid().ToString(), null, new ChipRunSummaryView());
+                m_Tree.Nodes.Add(node);
+                return node;
+            }
+
+            public void Select(TreeNode node)
+            {
+                EventHub.Fire(this, FrameworkEvent.ViewChanging, EventArgs.Empty);
+                m_Tree.SelectedNode = node;
+            }
+
+            public int ChangeTreeNode(string szTreeNodeName)
+            {
+                foreach (TreeNode node in m_Tree.Nodes)
+                {
+                    if (node.Text == szTreeNodeName)
+                    {
+                        Select(node);
+                        return 0;
+                    }
+                }
+                return -1;
+            }
+
+            public int ChangeTreeNode(string szTreeNodeName, string szModuleGUID, object objData) { return ChangeTreeNode(szTreeNodeName); }
+            public TreeView TreeView { get { return m_Tree; } }
+            public string ApplicationTitle { get; set; }
+            public string ExplorerTitle { get; set; }
+            public string FileFilter { get; set; }
+            public Icon ApplicationIcon { set { } }
+            public BackgroundWorker ProgresBarShortTask { get { return null; } }
+            public BackgroundWorker ProgresBarLongTask { get { return null; } }
+            public Cursor ApplicationCursor { get; set; }
+            public bool ShowOpenMultipleFileMenuItem { get; set; }
+            public bool ShowConvertToMoreSampleFileMenuItem { get; set; }
+            public bool ShowSaveToEndPointFileMenuItem { get; set; }
+            public string SplashBitmapPath { get; set; }
+            public event OnUpdateContextMenuForViewModules UpdateContextMenuForViewModules { add { } remove { } }
+            public void OnOpenFileBridge(object sender, EventArgs e) { }
+            public void OnCreateNewFileBridge(object sender, EventArgs e) { }
+            public void UpdateEditMenu() { }
+            public void CreateAndAttachToolsMenuItem(int nID, string szName, string szPath) { }
+            public void CreateAndAttachToolsMenuItemForExternalSingleton(int nID, string szName, string szPath) { }
+            public void CreateAndAttachReportMenuItem(int nID, string szName) { }
+            public void CreateAndAttachApplicationMenuItems(Collection<AppMenuGroup> arMenuGroups) { }
+            public void ShowApplicationMenu(string menuName, bool show) { }
+            public void EditContextMenuItemClick(string szGuid) { }
+            public void ReloadChipRun() { }
+        }
+    }
+}

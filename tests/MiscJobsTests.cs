@@ -1,0 +1,212 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using ModuleManagement;
+using Pelmemex.VelnoRia.DataModel;
+using Pelmemex.VelnoRia.Instrument;
+using Xunit;
+
+namespace Pelmemex.VelnoRia.Tests
+{
+    /// <summary>
+    /// Chip run conversions (J26) through 006's own code on runs written by the instrument stand-in, and the
+    /// stress test (J27) with the shell's part (FileOpen / CloseOpenFile to the engine) played here.
+    /// </summary>
+    public class MiscJobsTests
+    {
+        private static string NewFolder(string name)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "MiscJobsTests", name);
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+            return folder;
+        }
+
+        // J26: the end-point run keeps the last cycle's images and opens from its new folder
+        [Fact]
+        public void EndPointConversionWritesARunWithTheLastCycleThatOpens()
+        {
+            string bml = InstrumentRun.Write(new RunParameters { Cycles = 3 }, NewFolder("ge"));
+            string target = NewFolder("ge-endpoint");
+            ChipRun run = ChipRun.Open(bml);
+            string error = "";
+            Assert.True(run.ConvertToEndPoint(target, ref error), error);
+
+            ChipRun converted = ChipRun.Open(Path.Combine(target, "ChipRun.bml"));
+            Assert.Equal(2, converted.iNumOfImageData);
+            Assert.Equal("FAM_003.tif", ((Pelmemex.VelnoRia.DataModel.Images.BMImage)converted.ImageDataArrayList[1]).FileName);
+            Assert.True(File.Exists(Path.Combine(target, "Data", "ROX_003.tif")));
+            Assert.False(converted.ConvertToEndPoint(NewFolder("again"), ref error));
+        }
+
+        // J26: samples named with two tags and assays in two tagged copies become twice the samples, half the assays
+        [Fact]
+        public void MoreSamplesConversionDoublesTheSamplesOfATaggedRun()
+        {
+            string bml = InstrumentRun.Write(new RunParameters { Cycles = 1 }, NewFolder("cms"));
+            ChipRun run = ChipRun.Open(bml);
+            for (int i = 1; i <= 12; i++)
+            {
+                run.GetSampleByInlet(i).Name = "A" + i + "<T1>;B" + i + "<T2>";
+                run.GetReagentMixByInlet(i).ReagentArray[0].Name = "Gene" + ((i + 1) / 2) + "<T" + (2 - i % 2) + ">";
+            }
+            // the conversion takes the chip's sample axis as the image rows: a camera turned by 90 degrees
+            run.CCDCamera.ImageRotationRelatedToChipDefinition = 90;
+            ChipRun.SaveAs(run, bml);
+
+            ChipRun org = ChipRun.Open(bml), cms = ChipRun.Open(bml);
+            int tags = 0;
+            int[] layout = null;
+            string[] tagLayout = null, tagIDs = null;
+            Assert.True(org.GetMoreSampleLayout(ref tags, ref layout, ref tagLayout, ref tagIDs));
+            Assert.True(cms.FormatMoreSampleAndReagentContainer(tags, layout, tagIDs, org));
+            string file = Path.Combine(NewFolder("cms-converted"), "ChipRun.bml");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            ChipRun.SaveAs(cms, file);
+
+            ChipRun converted = ChipRun.Open(file);
+            Assert.True(converted.IsConvertedMoreSampleChipRun());
+            Assert.Equal(24, converted.chipDefinition.sampleContainer.iNumberOfWells);
+            Assert.Equal(6, converted.chipDefinition.reagentContainer.iNumberOfWells);
+            Assert.Equal("Gene1", converted.GetReagentMixByInlet(1).ReagentArray[0].Name);
+        }
+
+        // J26: two SNP runs of one instrument merge into one run with the samples of both
+        [Fact]
+        public void MergedSnpRunHoldsTheSamplesOfBothRuns()
+        {
+            string[] files = new string[2];
+            for (int r = 0; r < 2; r++)
+            {
+                RunParameters p = new RunParameters { Application = VelnoRiaApplications.SNP, ReporterDyes = new[] { "FAM", "VIC" }, Cycles = 1 };
+                files[r] = InstrumentRun.Write(p, NewFolder("snp" + r));
+                ChipRun run = ChipRun.Open(files[r]);
+                for (int i = 1; i <= 12; i++)
+                {
+                    run.GetSampleByInlet(i).Name = "Run" + r + "Sample" + i;
+                    run.GetReagentMixByInlet(i).Name = "Assay" + i;
+                }
+                ChipRun.SaveAs(run, files[r]);
+            }
+            string error;
+            ChipRun merged = ChipRun.CreatedCompositeSNPChipRun(files, out error);
+            Assert.True(merged != null, error);
+            string file = Path.Combine(NewFolder("snp-merged"), "ChipRun.bml");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            ChipRun.SaveAs(merged, file);
+
+            ChipRun opened = ChipRun.Open(file);
+            Assert.Equal(24, opened.chipDefinition.sampleContainer.iNumberOfWells);
+            Assert.Equal("Run1Sample12", opened.GetSampleByInlet(24).Name);
+            Assert.Equal(2, ((GenoTypeAppData)opened.ApplicationData).CompositeChipRun.ChipRunNames.Length);
+        }
+
+        // J27: one pass closes and reopens the run through the event hub and copies both memory figures
+        [Fact(Skip = "Under Mono the worker's completion goes to the thread of the first window the test run made; alone it passes")]
+        public void StressTestPassReopensTheRunAndCopiesTheMemoryFigures()
+        {
+            string bml = InstrumentRun.Write(new RunParameters { Cycles = 1 }, NewFolder("stress"));
+            ChipRunEngine engine = new ChipRunEngine();
+            engine.InitializeEngine();
+            string error;
+            Assert.Equal(0, engine.LoadFile(bml, out error));
+            List<string> calls = new List<string>();
+            OpenFileEvent onOpen = (s, e) => { calls.Add("open " + e.Data); engine.LoadFile(e.Data, out error); };
+            EventHubEvent onClose = (s, e) => { calls.Add("close"); engine.CloseFile(); };
+            EventHub.AddHandler(FrameworkEvent.FileOpen, onOpen);
+            EventHub.AddHandler(FrameworkEvent.CloseOpenFile, onClose);
+            string copied = null;
+            Exception failure = null;
+            Thread sta = new Thread(() =>
+            {
+                // all windows on this thread: Mono hands the worker's completion to the thread of the first one
+                VelnoRiaController controller = new VelnoRiaController();
+                controller.InitModule();
+                controller.AddConsole(new Console());
+                StressTestForm form = new StressTestForm(controller, null, engine);
+                ((NumericUpDown)Field(form, "numIter")).Value = 1;
+                ((BackgroundWorker)Field(form, "backgroundWorker1")).RunWorkerCompleted += delegate
+                {
+                    calls.Add("completed");
+                    copied = Clipboard.GetText();
+                    form.Close();
+                };
+                form.Shown += delegate
+                {
+                    calls.Add("shown");
+                    try
+                    {
+                        form.GetType().GetMethod("button1_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
+                    }
+                    catch (Exception ex)
+                    {
+                        failure = ex;
+                        form.Close();
+                    }
+                };
+                Application.Run(form);
+                controller.UninitModule();
+            });
+            sta.SetApartmentState(ApartmentState.STA);
+            sta.IsBackground = true;
+            try
+            {
+                sta.Start();
+                Assert.True(sta.Join(60000), "The stress test did not end: " + string.Join(", ", calls) + failure);
+            }
+            finally
+            {
+                EventHub.RemoveHandler(FrameworkEvent.FileOpen, onOpen);
+                EventHub.RemoveHandler(FrameworkEvent.CloseOpenFile, onClose);
+            }
+
+            Assert.Null(failure);
+            Assert.Equal(new[] { "shown", "close", "open " + bml, "completed" }, calls);
+            string[] lines = copied.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+            Assert.True(long.Parse(lines[0]) > 0 && long.Parse(lines[3]) > 0, copied);
+            Assert.Equal("", lines[1] + lines[2]);
+        }
+
+        private static object Field(object o, string name)
+        {
+            return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+        }
+
+        // the console as the shell is for the stress test: a tree with no view selected
+        private class Console : IConsole
+        {
+            private readonly TreeView m_Tree = new TreeView();
+            public int ChangeTreeNode(string szTreeNodeName) { return -1; }
+            public int ChangeTreeNode(string szTreeNodeName, string szModuleGUID, object objData) { return -1; }
+            public TreeView TreeView { get { return m_Tree; } }
+            public string ApplicationTitle { get; set; }
+            public string ExplorerTitle { get; set; }
+            public string FileFilter { get; set; }
+            public Icon ApplicationIcon { set { } }
+            public BackgroundWorker ProgresBarShortTask { get { return null; } }
+            public BackgroundWorker ProgresBarLongTask { get { return null; } }
+            public Cursor ApplicationCursor { get; set; }
+            public bool ShowOpenMultipleFileMenuItem { get; set; }
+            public bool ShowConvertToMoreSampleFileMenuItem { get; set; }
+            public bool ShowSaveToEndPointFileMenuItem { get; set; }
+            public string SplashBitmapPath { get; set; }
+            public event OnUpdateContextMenuForViewModules UpdateContextMenuForViewModules { add { } remove { } }
+            public void OnOpenFileBridge(object sender, EventArgs e) { }
+            public void OnCreateNewFileBridge(object sender, EventArgs e) { }
+            public void UpdateEditMenu() { }
+            public void CreateAndAttachToolsMenuItem(int nID, string szName, string szPath) { }
+            public void CreateAndAttachToolsMenuItemForExternalSingleton(int nID, string szName, string szPath) { }
+            public void CreateAndAttachReportMenuItem(int nID, string szName) { }
+            public void CreateAndAttachApplicationMenuItems(Collection<AppMenuGroup> arMenuGroups) { }
+            public void ShowApplicationMenu(string menuName, bool show) { }
+            public void EditContextMenuItemClick(string szGuid) { }
+            public void ReloadChipRun() { }
+        }
+    }
+}
