@@ -43,9 +43,14 @@ namespace Pelmemex.VelnoRia
             ShowData();
         }
 
+        // the choice stays while the list stays; a new list (Ct and quality after the analysis) starts at its first item
         internal static void FillCombo(ToolStripComboBox combo, List<string> items)
         {
             object selected = combo.SelectedItem;
+            if (items == null || combo.Items.Count != items.Count || (items.Count > 0 && !items[0].Equals(combo.Items[0])))
+            {
+                selected = null;
+            }
             combo.Items.Clear();
             if (items != null)
             {
