@@ -133,5 +133,27 @@ namespace Pelmemex.VelnoRia.Tests
                 Assert.Equal(expected[block], counts.m_data[1, run.GetBlockIndex(block % 2 * 10, block / 2 * 10)]);
             Assert.True(fw.m_poissonStatistics.CalculatePoissonCorrectedCount(expected[0]) > expected[0]);
         }
+
+        // Immuno: the well intensity of each chamber follows the level drawn into it, per row and column.
+        [Fact(Skip = "Open: SecondaryRippingM1Immuno returns ErrorReadImage on the stand-in's reporter image")]
+        public void ImmunoWellIntensitiesFollowTheLevels()
+        {
+            RunParameters p = new RunParameters { ChipType = "I48.48", Application = VelnoRiaApplications.ImmunoMatrix, ReporterDyes = new[] { "FAM" }, Cycles = 1 };
+            for (int x = 0; x < 48; x++)
+                for (int y = 0; y < 48; y++)
+                    p.Chamber(x, y).Level = (x + y) % 2 == 0 ? 3000 : 500;
+            string bml;
+            ChipRun run = WriteRun("immuno", p, out bml);
+
+            CZenrevioAlgFW fw = new CZenrevioAlgFW(ConfigFile("ImmunoMatrix"), run, bml);
+            fw.ApplicationType = VelnoRiaApplications.ImmunoMatrix;
+            Assert.Equal(eAnalysisERROR.ALGO_NO_ERROR, fw.InitImmunoMatrixFrameWork());
+            Assert.Equal(eAnalysisERROR.ALGO_NO_ERROR, fw.PerformAnalysis());
+
+            C2DInt well = ((C1D2DInt)Result(fw, "ImmunoWell")).m_data[0];
+            for (int x = 0; x < 47; x++)
+                for (int y = 0; y < 48; y++)
+                    Assert.True((well.m_data[x, y] > well.m_data[x + 1, y] + 1000) == ((x + y) % 2 == 0), x + "," + y);
+        }
     }
 }

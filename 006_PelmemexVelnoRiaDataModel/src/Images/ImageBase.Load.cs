@@ -29,7 +29,9 @@ namespace Pelmemex.VelnoRia.DataModel.Images
             m_size = new Size(width, height);
             m_BitsPerColorPlane = bitsPerPixel;
             m_ElementSizeInbytes = bitsPerPixel / 8;
-            m_FileName = strFileName;
+            // a run's image keeps the name the run finds it by
+            if (string.IsNullOrEmpty(m_FileName))
+                m_FileName = strFileName;
             m_bIsGainBiasCorrected = m_AmplifierParamsArray != null && m_NumberOfXAmplifier > 0 && m_NumberOfYAmplifier > 0
                 && PerformGainBiasCorrection();
             return true;

@@ -14,6 +14,8 @@ namespace Pelmemex.VelnoRia
     public partial class ChipRunEngine : IRecordUndoableEvents
     {
         public const string DATA_PREFIX = "DATA::";
+        // the user's manual quality call of a chamber (GECommand.CMD_SetManualQuality): false fails it
+        public const string CALL_MANUAL_QUALITY = "ManualQuality";
 
         private List<object> m_UndoRecording;
 

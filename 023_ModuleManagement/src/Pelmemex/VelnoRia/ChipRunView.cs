@@ -23,6 +23,17 @@ namespace Pelmemex.VelnoRia
         {
             TreeNodeName = szName;
             EventHub.AddHandler(FrameworkEvent.SelectionChangedReflect, new SelectionChangedReflect(OnSelectionReflect));
+            EventHub.AddHandler(FrameworkEvent.UserCallChanged, new UserCallChangedEvent(OnUserCallChanged));
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                EventHub.RemoveHandler(FrameworkEvent.SelectionChangedReflect, new SelectionChangedReflect(OnSelectionReflect));
+                EventHub.RemoveHandler(FrameworkEvent.UserCallChanged, new UserCallChangedEvent(OnUserCallChanged));
+            }
+            base.Dispose(disposing);
         }
 
         public Image Image { get { return m_Image; } }
@@ -150,6 +161,26 @@ namespace Pelmemex.VelnoRia
             {
                 m_bReflecting = false;
             }
+        }
+
+        // an edit, or its undo / redo, changes what the view shows
+        private void OnUserCallChanged(object sender, UserCallEventArgs ea)
+        {
+            OnUpdateViewTaskModuleEvent(sender, null);
+        }
+
+        // a user call on chambers: the controller has the engine store it as one undoable edit
+        internal void FireUserCall(object call, string szName, List<KeyData> keys)
+        {
+            if (keys.Count > 0)
+            {
+                EventHub.Fire(this, FrameworkEvent.ChangeUserCall, new UserCallEventArgs(call, szName) { Keys = keys });
+            }
+        }
+
+        internal bool IsFailedByUser(string szKey)
+        {
+            return false.Equals(GetAt(ChipRunEngine.DATA_PREFIX + ChipRunEngine.CALL_MANUAL_QUALITY, szKey));
         }
 
         // shows the run (null: none)

@@ -5,6 +5,8 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 using ModuleManagement;
 using ModuleManagement.Commands;
+using ModuleManagement.Toolbar;
+using Pelmemex.VelnoRia.Common.CopyPasteManager;
 using Pelmemex.VelnoRia.DataModel;
 using Pelmemex.VelnoRia.MatrixUI;
 
@@ -20,6 +22,21 @@ namespace Pelmemex.VelnoRia
         protected MatrixGridUI m_Grid = new MatrixGridUI();
         private ChipRun m_Run;
         private Dictionary<string, MatrixCell> m_Cells = new Dictionary<string, MatrixCell>();
+        private Dictionary<string, Point> m_Positions = new Dictionary<string, Point>();
+
+        public const string GUID_Copy = "5E0B7C1A-2F43-4D8E-9A61-0C3B8F2D7E11", GUID_Paste = "5E0B7C1A-2F43-4D8E-9A61-0C3B8F2D7E12";
+        public const string GUID_Fail = "5E0B7C1A-2F43-4D8E-9A61-0C3B8F2D7E13", GUID_Pass = "5E0B7C1A-2F43-4D8E-9A61-0C3B8F2D7E14";
+        // the column of a copied table that holds the chambers' calls
+        internal const string CALL_LABEL = "Call", CALL_FAIL = "Fail", CALL_PASS = "Pass";
+
+        [ViewModuleToolbar2EditMenu(true, GUID_Copy, "OnCopy")]
+        protected VelnoRiaToolbar m_CopyItem = EditItem("&Copy");
+        [ViewModuleToolbar2EditMenu(true, GUID_Paste, "OnPaste")]
+        protected VelnoRiaToolbar m_PasteItem = EditItem("&Paste Calls");
+        [ViewModuleToolbar2EditMenu(true, GUID_Fail, "OnFail")]
+        protected VelnoRiaToolbar m_FailItem = EditItem("&Fail Chambers");
+        [ViewModuleToolbar2EditMenu(true, GUID_Pass, "OnPass")]
+        protected VelnoRiaToolbar m_PassItem = EditItem("Pa&ss Chambers");
 
         public HeatMapView() : base("Heat Map")
         {
@@ -32,6 +49,11 @@ namespace Pelmemex.VelnoRia
             m_Grid.ComboBox2SelectionChanged += delegate { ShowData(); };
             m_Grid.ShowLegend();
             m_Grid.CellSelectionChanged += delegate { FireSelection(SelectedKeys(m_Grid.GetSelection())); };
+            m_CopyItem.click = OnCopy;
+            m_PasteItem.click = OnPaste;
+            m_FailItem.click = OnFail;
+            m_PassItem.click = OnPass;
+            m_Grid.AppendApplicationContextMenu(EditContextMenu(m_CopyItem, m_PasteItem, m_FailItem, m_PassItem));
             Controls.Add(m_Grid);
         }
 
@@ -69,6 +91,7 @@ namespace Pelmemex.VelnoRia
         {
             string szKey = HeatMapKey(m_Grid.ComboBox1, m_Grid.ComboBox2);
             HeatMapData map = (m_Run == null || szKey == null) ? null : GetAt(ChipRunEngine.CMD_GetHeatMapData, szKey) as HeatMapData;
+            List<string> selected = KeysOf(SelectedKeys(m_Grid.GetSelection()));
             m_Cells.Clear();
             if (map == null)
             {
@@ -78,7 +101,7 @@ namespace Pelmemex.VelnoRia
             }
             HeatMapLayoutInfo layout = map.LayoutInfo;
             m_Grid.InitMatrixArray(layout.NumberOfColumns, layout.NumberOfRows);
-            FillCells(map, m_Cells, (c, r, cell) => m_Grid.SetCell(c, r, cell));
+            FillCells(map, m_Cells, m_Positions, IsFailedByUser, (c, r, cell) => m_Grid.SetCell(c, r, cell));
             for (int x = 0; x < layout.NumberOfColumns; x++)
             {
                 m_Grid.SetColumnLabel(x, layout.ColumnHeaderLabels[x]);
@@ -96,12 +119,130 @@ namespace Pelmemex.VelnoRia
             m_Grid.LoadColorTableFromGenerator(ColorTable(map));
             m_Grid.RefreshGrid();
             m_Grid.FitToHeight();
+            KeepSelection(selected);
+        }
+
+        // the selection stays when an edit reloads the data
+        private void KeepSelection(List<string> keys)
+        {
+            m_bReflecting = true;
+            try
+            {
+                ShowSelection(keys);
+            }
+            finally
+            {
+                m_bReflecting = false;
+            }
+        }
+
+        private void OnCopy(object sender, System.EventArgs e)
+        {
+            Copy(m_Grid.GetSelection(), m_Cells, m_Positions, m_Grid.MatrixGridSize, m_Grid.ComboBox1.SelectedItem as string, IsFailedByUser);
+        }
+
+        private void OnPaste(object sender, System.EventArgs e)
+        {
+            Paste(this, m_Grid.GetSelection(), m_Positions, m_Grid.MatrixGridSize);
+        }
+
+        private void OnFail(object sender, System.EventArgs e)
+        {
+            FireUserCall(false, ChipRunEngine.CALL_MANUAL_QUALITY, SelectedKeys(m_Grid.GetSelection()));
+        }
+
+        private void OnPass(object sender, System.EventArgs e)
+        {
+            FireUserCall(null, ChipRunEngine.CALL_MANUAL_QUALITY, SelectedKeys(m_Grid.GetSelection()));
+        }
+
+        internal static VelnoRiaToolbar EditItem(string szCaption)
+        {
+            VelnoRiaToolbar item = new VelnoRiaToolbar();
+            item.Caption = szCaption;
+            item.Enabled = true;
+            return item;
+        }
+
+        // the grid's right-click menu offers the view's Edit menu items
+        internal static ContextMenuStrip EditContextMenu(params VelnoRiaToolbar[] items)
+        {
+            ContextMenuStrip menu = new ContextMenuStrip();
+            foreach (VelnoRiaToolbar item in items)
+            {
+                menu.Items.Add(item.Caption, null, item.click);
+            }
+            return menu;
+        }
+
+        // the selected chambers' shown values and calls as a table on the clipboard (015 CopyPasteHandler)
+        internal static void Copy(ArrayList selection, Dictionary<string, MatrixCell> cells, Dictionary<string, Point> positions, Size size, string szData, System.Predicate<string> isFailed)
+        {
+            CopyPasteHandler handler = NewHandler(size);
+            DataItem values = handler.AddDataItem(szData ?? "Value"), calls = handler.GetDataItem(CALL_LABEL);
+            List<Point> points = new List<Point>();
+            foreach (KeyData key in SelectedKeys(selection))
+            {
+                Point p = positions[key.Key];
+                points.Add(p);
+                values.DataArray[p.Y, p.X] = cells[key.Key].ValueLabel;
+                calls.DataArray[p.Y, p.X] = isFailed(key.Key) ? CALL_FAIL : CALL_PASS;
+            }
+            handler.CopyDataItemsToClipboard(points);
+        }
+
+        // the calls of a copied table go to the chambers from the selection's corner on: one edit for the failed, one for the passed
+        internal static void Paste(ChipRunView view, ArrayList selection, Dictionary<string, Point> positions, Size size)
+        {
+            CopyPasteHandler handler = NewHandler(size);
+            List<Point> points = new List<Point>();
+            foreach (KeyData key in SelectedKeys(selection))
+            {
+                points.Add(positions[key.Key]);
+            }
+            if (handler.ProcessClipboard(points) != PasteHandlerResult.eSuccess)
+            {
+                return;
+            }
+            object[,] calls = handler.GetDataItem(CALL_LABEL).DataArray;
+            List<KeyData> failed = new List<KeyData>(), passed = new List<KeyData>();
+            foreach (KeyValuePair<string, Point> kv in positions)
+            {
+                object call = calls[kv.Value.Y, kv.Value.X];
+                if (CALL_FAIL.Equals(call))
+                {
+                    failed.Add(new KeyData(kv.Key));
+                }
+                else if (CALL_PASS.Equals(call))
+                {
+                    passed.Add(new KeyData(kv.Key));
+                }
+            }
+            view.FireUserCall(false, ChipRunEngine.CALL_MANUAL_QUALITY, failed);
+            view.FireUserCall(null, ChipRunEngine.CALL_MANUAL_QUALITY, passed);
+        }
+
+        // a table of other columns than the call pastes nothing and asks nothing
+        private static CopyPasteHandler NewHandler(Size size)
+        {
+            CopyPasteHandler handler = new CopyPasteHandler();
+            handler.MaxDataGridSize = size;
+            handler.PromptUserSelectUnknownDataItem = false;
+            handler.AddDataItem(CALL_LABEL);
+            return handler;
+        }
+
+        internal static List<string> KeysOf(List<KeyData> keys)
+        {
+            return keys.ConvertAll(k => k.Key);
         }
 
         internal delegate void SetCellCall(int col, int row, MatrixCell cell);
 
-        internal static void FillCells(HeatMapData map, Dictionary<string, MatrixCell> cells, SetCellCall setCell)
+        // a chamber the user failed shows as invalid
+        internal static void FillCells(HeatMapData map, Dictionary<string, MatrixCell> cells, Dictionary<string, Point> positions, System.Predicate<string> isFailed, SetCellCall setCell)
         {
+            positions.Clear();
             int columns = map.LayoutInfo.NumberOfColumns;
             for (int i = 0; i < map.HeatMapDataItems.Count; i++)
             {
@@ -109,7 +250,7 @@ namespace Pelmemex.VelnoRia
                 MatrixCell cell = new MatrixCell();
                 cell.Value = (float)(double)item.Value;
                 cell.ValueLabel = item.ValueLabel as string;
-                cell.InvalidOverride = !item.IsPassed;
+                cell.InvalidOverride = !item.IsPassed || isFailed(item.Key as string);
                 cell.Tag = item.Key;
                 cell.Name = item.Key as string;
                 cell.AddTooltip(item.Key + ": " + map.DataType + " " + item.ValueLabel);
@@ -117,7 +258,12 @@ namespace Pelmemex.VelnoRia
                 {
                     cell.AddTooltip(label);
                 }
+                if (isFailed(cell.Name))
+                {
+                    cell.AddTooltip("Failed by the user");
+                }
                 cells[cell.Name] = cell;
+                positions[cell.Name] = new Point(i % columns, i / columns);
                 setCell(i % columns, i / columns, cell);
             }
         }

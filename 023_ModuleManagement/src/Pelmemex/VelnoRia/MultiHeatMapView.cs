@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 using ModuleManagement;
 using ModuleManagement.Commands;
+using ModuleManagement.Toolbar;
 using Pelmemex.VelnoRia.DataModel;
 using Pelmemex.VelnoRia.MatrixUI;
 
@@ -19,6 +20,16 @@ namespace Pelmemex.VelnoRia
         private MatrixMultiGridUI m_Grid = new MatrixMultiGridUI();
         private ChipRun m_Run;
         private Dictionary<string, MatrixCell> m_Cells = new Dictionary<string, MatrixCell>();
+        private Dictionary<string, Point> m_Positions = new Dictionary<string, Point>();
+
+        [ViewModuleToolbar2EditMenu(true, HeatMapView.GUID_Copy, "OnCopy")]
+        protected VelnoRiaToolbar m_CopyItem = HeatMapView.EditItem("&Copy");
+        [ViewModuleToolbar2EditMenu(true, HeatMapView.GUID_Paste, "OnPaste")]
+        protected VelnoRiaToolbar m_PasteItem = HeatMapView.EditItem("&Paste Calls");
+        [ViewModuleToolbar2EditMenu(true, HeatMapView.GUID_Fail, "OnFail")]
+        protected VelnoRiaToolbar m_FailItem = HeatMapView.EditItem("&Fail Chambers");
+        [ViewModuleToolbar2EditMenu(true, HeatMapView.GUID_Pass, "OnPass")]
+        protected VelnoRiaToolbar m_PassItem = HeatMapView.EditItem("Pa&ss Chambers");
 
         public MultiHeatMapView() : base("Block Heat Map")
         {
@@ -30,6 +41,10 @@ namespace Pelmemex.VelnoRia
             m_Grid.ComboBox1SelectionChanged += delegate { ShowData(); };
             m_Grid.ComboBox2SelectionChanged += delegate { ShowData(); };
             m_Grid.CellSelectionChanged += delegate { FireSelection(HeatMapView.SelectedKeys(m_Grid.MultiGrid.Selection)); };
+            m_CopyItem.click = OnCopy;
+            m_PasteItem.click = OnPaste;
+            m_FailItem.click = OnFail;
+            m_PassItem.click = OnPass;
             Controls.Add(m_Grid);
         }
 
@@ -45,6 +60,7 @@ namespace Pelmemex.VelnoRia
         {
             string szKey = HeatMapView.HeatMapKey(m_Grid.ComboBox1, m_Grid.ComboBox2);
             HeatMapData map = (m_Run == null || szKey == null) ? null : GetAt(ChipRunEngine.CMD_GetHeatMapData, szKey) as HeatMapData;
+            List<string> selected = HeatMapView.KeysOf(HeatMapView.SelectedKeys(m_Grid.MultiGrid.Selection));
             m_Cells.Clear();
             if (map == null)
             {
@@ -63,8 +79,9 @@ namespace Pelmemex.VelnoRia
             blocksY = System.Math.Max(1, blocksY);
             m_Grid.MultiGrid.GridSize = new Size(columns / blocksX, rows / blocksY);
             m_Grid.CreateGridMatrix(new Size(blocksX, blocksY));
+            m_Grid.MultiGrid.AppendToApplicationContextMenu(HeatMapView.EditContextMenu(m_CopyItem, m_PasteItem, m_FailItem, m_PassItem));
             m_Grid.MultiGrid.InitMatrixArray(columns, rows);
-            HeatMapView.FillCells(map, m_Cells, m_Grid.MultiGrid.SetCell);
+            HeatMapView.FillCells(map, m_Cells, m_Positions, IsFailedByUser, m_Grid.MultiGrid.SetCell);
             for (int i = 0; i < m_Grid.NumberOfGrids; i++)
             {
                 m_Grid.MultiGrid.GetMatrixGrid(i).GridTitle = "Block " + (i + 1);
@@ -87,6 +104,35 @@ namespace Pelmemex.VelnoRia
             m_Grid.LoadColorTableFromGenerator(HeatMapView.ColorTable(map));
             m_Grid.MultiGrid.LayoutHeaders();
             m_Grid.MultiGrid.RefreshGrid();
+            m_bReflecting = true;
+            try
+            {
+                ShowSelection(selected);
+            }
+            finally
+            {
+                m_bReflecting = false;
+            }
+        }
+
+        private void OnCopy(object sender, System.EventArgs e)
+        {
+            HeatMapView.Copy(m_Grid.MultiGrid.Selection, m_Cells, m_Positions, m_Grid.MultiGrid.MatrixSize, m_Grid.ComboBox1.SelectedItem as string, IsFailedByUser);
+        }
+
+        private void OnPaste(object sender, System.EventArgs e)
+        {
+            HeatMapView.Paste(this, m_Grid.MultiGrid.Selection, m_Positions, m_Grid.MultiGrid.MatrixSize);
+        }
+
+        private void OnFail(object sender, System.EventArgs e)
+        {
+            FireUserCall(false, ChipRunEngine.CALL_MANUAL_QUALITY, HeatMapView.SelectedKeys(m_Grid.MultiGrid.Selection));
+        }
+
+        private void OnPass(object sender, System.EventArgs e)
+        {
+            FireUserCall(null, ChipRunEngine.CALL_MANUAL_QUALITY, HeatMapView.SelectedKeys(m_Grid.MultiGrid.Selection));
         }
 
         protected override void ShowSelection(List<string> keys)
