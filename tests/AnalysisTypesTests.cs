@@ -100,6 +100,7 @@ namespace Pelmemex.VelnoRia.Tests
                 for (int y = 0; y < 12; y++)
                     Assert.Equal((int)expected, calls.m_data[x, y]);
             }
+            Assert.Equal("XY", ((C2DString)Result(fw, "SNPSymbolCalls")).m_data[5, 0]);
         }
 
         // J10: hits per block follow the chambers drawn with an amplification curve; the Poisson correction counts more.

@@ -534,13 +534,13 @@ namespace Pelmemex.VelnoRia.DataModel
 
     public static bool SaveAsDefault(GenoTypeLabelingSetup objLabelSetup)
     {
-      string szDefaultLabelFile = Pelmemex.VelnoRia.Common.DATA_FILE_PATH.DefaultGenoTypeLabelDirectory + "\\" + "DefaultLabelSetup.dft";
+      string szDefaultLabelFile = Path.Combine(Pelmemex.VelnoRia.Common.DATA_FILE_PATH.DefaultGenoTypeLabelDirectory, "DefaultLabelSetup.dft");
       return SaveAs(objLabelSetup, szDefaultLabelFile);
     }
 
     public static GenoTypeLabelingSetup GetDefault()
     {
-      string szDefaultLabelFile = Pelmemex.VelnoRia.Common.DATA_FILE_PATH.DefaultGenoTypeLabelDirectory + "\\" + "DefaultLabelSetup.dft";
+      string szDefaultLabelFile = Path.Combine(Pelmemex.VelnoRia.Common.DATA_FILE_PATH.DefaultGenoTypeLabelDirectory, "DefaultLabelSetup.dft");
       return GenoTypeLabelingSetup.Open(szDefaultLabelFile);
     }
 

@@ -99,6 +99,13 @@ namespace Pelmemex.VelnoRia.Instrument
                 appData.AnalysisType = MeltingCurveAnalysisType.TmAnalysis;
                 run.ApplicationData = appData;
             }
+            if (p.Application == VelnoRiaApplications.SNP && run.probeTypeArray.Length == 2)
+            {
+                // the allele labels, from the saved default label setup when it matches the two probe types
+                GenoTypeAppData snpData = new GenoTypeAppData();
+                snpData.LabelSetup = new GenoTypeLabelingSetup(run.probeTypeArray[0].Name, run.probeTypeArray[1].Name);
+                run.ApplicationData = snpData;
+            }
             run.Name = run.Barcode = p.Barcode;
             run.Description = "Written by the instrument stand-in";
             run.SystemID = p.SystemID;

@@ -98,6 +98,12 @@ namespace Pelmemex.VelnoRia
                 case CMD_GetChipLayout:
                     o = MakeChipLayout(run);
                     return true;
+                case CommonCommand.CMD_GetCalibratorListStates:
+                    o = CalibratorStates(run);
+                    return true;
+                case CommonCommand.CMD_IsCalibratorAvailable:
+                    o = CalibratorLabels(run).Count > 0;
+                    return true;
             }
             return false;
         }

@@ -148,6 +148,8 @@ namespace Pelmemex.VelnoRia
                 case CMD_GetHeatMapDataNames:
                 case CMD_GetImageNames:
                 case CMD_GetChipLayout:
+                case CommonCommand.CMD_GetCalibratorListStates:
+                case CommonCommand.CMD_IsCalibratorAvailable:
                     GetViewData(szData, out o);
                     return 0;
                 case GECommand.CMD_NeedBackgroundWalker:

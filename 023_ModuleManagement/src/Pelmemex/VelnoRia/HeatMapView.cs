@@ -23,6 +23,9 @@ namespace Pelmemex.VelnoRia
         private ChipRun m_Run;
         private Dictionary<string, MatrixCell> m_Cells = new Dictionary<string, MatrixCell>();
         private Dictionary<string, Point> m_Positions = new Dictionary<string, Point>();
+        // the run's calibrator wells: a ticked row is included in the calibration (a user call, undoable)
+        private MatrixCalibratorSelector m_Calibrators = new MatrixCalibratorSelector();
+        private List<string> m_CalibratorKeys = new List<string>();
 
         public const string GUID_Copy = "5E0B7C1A-2F43-4D8E-9A61-0C3B8F2D7E11", GUID_Paste = "5E0B7C1A-2F43-4D8E-9A61-0C3B8F2D7E12";
         public const string GUID_Fail = "5E0B7C1A-2F43-4D8E-9A61-0C3B8F2D7E13", GUID_Pass = "5E0B7C1A-2F43-4D8E-9A61-0C3B8F2D7E14";
@@ -55,6 +58,10 @@ namespace Pelmemex.VelnoRia
             m_PassItem.click = OnPass;
             m_Grid.AppendApplicationContextMenu(EditContextMenu(m_CopyItem, m_PasteItem, m_FailItem, m_PassItem));
             Controls.Add(m_Grid);
+            m_Calibrators.Dock = DockStyle.Bottom;
+            m_Calibrators.Height = 160;
+            m_Calibrators.ListStates = new System.ComponentModel.BindingList<System.Windows.Forms.VisualStyles.CheckBoxState>();
+            Controls.Add(m_Calibrators);
         }
 
         protected override void LoadRun(ChipRun run)
@@ -63,6 +70,47 @@ namespace Pelmemex.VelnoRia
             FillCombo(m_Grid.ComboBox1, Get(ChipRunEngine.CMD_GetHeatMapDataNames) as List<string>);
             FillCombo(m_Grid.ComboBox2, run == null ? null : new List<string>(run.GetProbeTypeNames()));
             ShowData();
+            ShowCalibrators(run);
+        }
+
+        private void ShowCalibrators(ChipRun run)
+        {
+            Dictionary<string, System.Windows.Forms.VisualStyles.CheckBoxState> states = (run == null) ? null
+                : Get(CommonCommand.CMD_GetCalibratorListStates) as Dictionary<string, System.Windows.Forms.VisualStyles.CheckBoxState>;
+            bool bShow = states != null && true.Equals(Get(CommonCommand.CMD_IsCalibratorAvailable));
+            m_Calibrators.Visible = bShow;
+            if (!bShow)
+            {
+                return;
+            }
+            Dictionary<string, string> labels = ChipRunEngine.CalibratorLabels(run);
+            m_CalibratorKeys = new List<string>(states.Keys);
+            m_Calibrators.ListStates = new System.ComponentModel.BindingList<System.Windows.Forms.VisualStyles.CheckBoxState>(new List<System.Windows.Forms.VisualStyles.CheckBoxState>(states.Values));
+            m_Calibrators.CheckBoxListChanged += OnCalibratorChecked;
+            m_Calibrators.InitMatrixArray(1, m_CalibratorKeys.Count);
+            m_Calibrators.SetColumnLabel(0, "Calibration");
+            for (int y = 0; y < m_CalibratorKeys.Count; y++)
+            {
+                bool bIncluded = states[m_CalibratorKeys[y]] == System.Windows.Forms.VisualStyles.CheckBoxState.CheckedNormal;
+                MatrixCell cell = new MatrixCell();
+                cell.ValueLabel = bIncluded ? "Included" : "Left out";
+                cell.InvalidOverride = !bIncluded;
+                m_Calibrators.SetCell(0, y, cell);
+                m_Calibrators.SetRowLabel(y, labels[m_CalibratorKeys[y]]);
+            }
+            m_Calibrators.RowHeader = "Calibrator";
+            m_Calibrators.ShowHeaderLabels = true;
+            m_Calibrators.Refresh();
+        }
+
+        // a ticked calibrator is included again (no call), an unticked one is left out
+        private void OnCalibratorChecked(object sender, System.ComponentModel.ListChangedEventArgs e)
+        {
+            if (e.ListChangedType == System.ComponentModel.ListChangedType.ItemChanged && e.NewIndex < m_CalibratorKeys.Count)
+            {
+                bool bIncluded = m_Calibrators.ListStates[e.NewIndex] == System.Windows.Forms.VisualStyles.CheckBoxState.CheckedNormal;
+                FireUserCall(bIncluded ? null : (object)false, ChipRunEngine.CALL_CALIBRATOR, new List<KeyData> { new KeyData(m_CalibratorKeys[e.NewIndex]) });
+            }
         }
 
         // the choice stays while the list stays; a new list (Ct and quality after the analysis) starts at its first item
