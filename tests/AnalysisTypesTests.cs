@@ -136,7 +136,7 @@ namespace Pelmemex.VelnoRia.Tests
         }
 
         // Immuno: the well intensity of each chamber follows the level drawn into it, per row and column.
-        [Fact(Skip = "Open: SecondaryRippingM1Immuno returns ErrorReadImage on the stand-in's reporter image")]
+        [Fact]
         public void ImmunoWellIntensitiesFollowTheLevels()
         {
             RunParameters p = new RunParameters { ChipType = "I48.48", Application = VelnoRiaApplications.ImmunoMatrix, ReporterDyes = new[] { "FAM" }, Cycles = 1 };
@@ -151,7 +151,8 @@ namespace Pelmemex.VelnoRia.Tests
             Assert.Equal(eAnalysisERROR.ALGO_NO_ERROR, fw.InitImmunoMatrixFrameWork());
             Assert.Equal(eAnalysisERROR.ALGO_NO_ERROR, fw.PerformAnalysis());
 
-            C2DInt well = ((C1D2DInt)Result(fw, "ImmunoWell")).m_data[0];
+            // ImmunoWarpingCorrection puts the chambers' mean intensities into ImmunoBackground (slot 1: the reporter) and their stdevs into ImmunoWell
+            C2DInt well = ((C1D2DInt)Result(fw, "ImmunoBackground")).m_data[1];
             for (int x = 0; x < 47; x++)
                 for (int y = 0; y < 48; y++)
                     Assert.True((well.m_data[x, y] > well.m_data[x + 1, y] + 1000) == ((x + y) % 2 == 0), x + "," + y);

@@ -121,6 +121,8 @@ namespace Pelmemex.VelnoRia.Instrument
             int[] xs = Positions(ci.NumOfBlocks.X, ci.NumOfChambersPerBlock.X, ci.Inter_Block_Spacing.dX, ci.Intra_Block_ChamberSpacing.dX, pixel);
             int[] ys = Positions(ci.NumOfBlocks.Y, ci.NumOfChambersPerBlock.Y, ci.Inter_Block_Spacing.dY, ci.Intra_Block_ChamberSpacing.dY, pixel);
             Rectangle well = Well(ci, pixel);
+            // the reference dye fills the whole chamber, so the grid finder finds the chambers' top-left pixels
+            Rectangle chamber = new Rectangle(0, 0, (int)Math.Round(ci.ChamberSize.dX / pixel), (int)Math.Round(ci.ChamberSize.dY / pixel));
             Size size = new Size(xs[nx - 1] + (int)Math.Round(ci.ChamberSize.dX / pixel) + 2 * Margin, ys[ny - 1] + (int)Math.Round(ci.ChamberSize.dY / pixel) + 2 * Margin);
 
             CameraBase camera = new CameraBase();
@@ -158,8 +160,9 @@ namespace Pelmemex.VelnoRia.Instrument
                             ChamberCurve c;
                             p.Curves.TryGetValue(new Point(cx, cy), out c);
                             double v = Intensity(c, d, dyes.Length - 1, x, melt);
-                            for (int py = well.Top; py < well.Bottom; py++)
-                                for (int px = well.Left; px < well.Right; px++)
+                            Rectangle lit = d == 0 ? chamber : well;
+                            for (int py = lit.Top; py < lit.Bottom; py++)
+                                for (int px = lit.Left; px < lit.Right; px++)
                                     pixels[(Margin + ys[cy] + py) * size.Width + Margin + xs[cx] + px] = Pixel(v, p.Noise, random);
                         }
                     }
