@@ -36,6 +36,7 @@ namespace Pelmemex.VelnoRia
         public const string DATA_INTENSITY = "Intensity";
         public const string DATA_CT = "Ct";
         public const string DATA_QUALITY = "Quality";
+        public const string DATA_TM = "Tm", DATA_CALL = "Call", DATA_CORRECTED = "Corrected Count";
 
         private ChipRun m_ViewsRun;
         private GridResults m_Chambers;
@@ -81,6 +82,14 @@ namespace Pelmemex.VelnoRia
                     List<string> names = new List<string>();
                     if (GetAnalysis(run) != null)
                     {
+                        if (run.ApplicationType == VelnoRiaApplications.MeltingCurve)
+                        {
+                            names.Add(DATA_TM);
+                        }
+                        else if (run.ApplicationType == VelnoRiaApplications.DID)
+                        {
+                            names.Add(DATA_CORRECTED);
+                        }
                         names.Add(DATA_CT);
                         names.Add(DATA_QUALITY);
                     }
@@ -335,11 +344,19 @@ namespace Pelmemex.VelnoRia
             int columns, rows;
             ImageChambers(run, out columns, out rows);
             double[,] values = new double[columns, rows];
+            string[,] labels = new string[columns, rows];
             CZenrevioAppDefinition app = GetAnalysis(run);
-            if (szName != DATA_INTENSITY && app != null)
+            if (szName == DATA_CALL || szName == DATA_CORRECTED)
+            {
+                if (app == null || !TypeValues(run, app, szName, Array.IndexOf(app.m_strDyes, run.GetProbeTypeDyeName(szProbeType)), values, labels))
+                {
+                    return null;
+                }
+            }
+            else if (szName != DATA_INTENSITY && app != null)
             {
                 int color = Array.IndexOf(app.m_strDyes, run.GetProbeTypeDyeName(szProbeType));
-                int idx = app.GetDataIndexFromName(szName == DATA_CT ? "CtValues" : "QualityScore");
+                int idx = app.GetDataIndexFromName(szName == DATA_CT ? "CtValues" : szName == DATA_TM ? "TmValues" : "QualityScore");
                 C1D2DDouble data = (idx < 0) ? null : app.m_dataObjectList[idx] as C1D2DDouble;
                 if (data == null || color < 0)
                 {
@@ -396,7 +413,7 @@ namespace Pelmemex.VelnoRia
                     // a Ct the analysis could not give is 999 or less than 0
                     bool valid = !double.IsNaN(v) && v >= 0 && (szName != DATA_CT || v < 999);
                     HeatMapDataItem item = new HeatMapDataItem(run.GetChamberID(x, y), v, valid);
-                    item.ValueLabel = valid ? v.ToString(szName == DATA_INTENSITY ? "0" : "0.00") : "-";
+                    item.ValueLabel = !valid ? "-" : labels[x, y] ?? v.ToString(szName == DATA_INTENSITY || szName == DATA_CORRECTED ? "0" : "0.00");
                     item.Labels.Add("Sample: " + run.GetSampleName(x, y));
                     item.Labels.Add("Assay: " + run.GetReagentName(x, y, szProbeType));
                     map.HeatMapDataItems.Add(item);
@@ -412,6 +429,39 @@ namespace Pelmemex.VelnoRia
             map.DataRangeMin = (min <= max) ? min - margin : 0.0;
             map.DataRangeMax = (min <= max) ? max + margin : 1.0;
             return map;
+        }
+
+        // the run type's own results by chamber: the calls (SNP, melting curve) with their symbols, or for a digital run
+        // its block's hit count corrected by the framework's PoissonStatistics
+        private bool TypeValues(ChipRun run, CZenrevioAppDefinition app, string szName, int color, double[,] values, string[,] labels)
+        {
+            bool bSNP = run.ApplicationType == VelnoRiaApplications.SNP;
+            object data = Result(app, szName == DATA_CORRECTED ? "HitCounts" : bSNP ? "SNPFinalCalls" : "FinalCalls");
+            object symbols = Result(app, bSNP ? "SNPSymbolCalls" : "CallSymbols");
+            C2DInt ints = (data is C1D2DInt && color >= 0) ? ((C1D2DInt)data).m_data[color] : (bSNP || szName == DATA_CORRECTED) ? data as C2DInt : null;
+            C2DString texts = (symbols is C1D2DString && color >= 0) ? ((C1D2DString)symbols).m_data[color] : symbols as C2DString;
+            if (ints == null || ints.m_data == null || (szName == DATA_CORRECTED && color < 0))
+            {
+                return false;
+            }
+            ChipDefinition.ChamberInfo ci = run.chipDefinition.CamberInformation;
+            PoissonStatistics poisson = (m_Analysis != null && m_Analysis.m_poissonStatistics != null) ? m_Analysis.m_poissonStatistics
+                : new PoissonStatistics(ci.NumOfChambersPerBlock.X * ci.NumOfChambersPerBlock.Y);
+            for (int x = 0; x < values.GetLength(0); x++)
+            {
+                for (int y = 0; y < values.GetLength(1); y++)
+                {
+                    values[x, y] = (szName == DATA_CORRECTED) ? poisson.CalculatePoissonCorrectedCount(ints.m_data[color, run.GetBlockIndex(x, y)]) : ints.m_data[x, y];
+                    labels[x, y] = (szName == DATA_CALL && texts != null && texts.m_data != null) ? texts.m_data[x, y] : null;
+                }
+            }
+            return true;
+        }
+
+        private static object Result(CZenrevioAppDefinition app, string szName)
+        {
+            int idx = app.GetDataIndexFromName(szName);
+            return (idx < 0) ? null : app.m_dataObjectList[idx];
         }
 
         private static string Name(string szName, string szPrefix, int index)

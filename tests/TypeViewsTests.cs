@@ -1,0 +1,103 @@
+using System;
+using System.IO;
+using ModuleManagement;
+using ModuleManagement.Constants;
+using Pelmemex.VelnoRia.DataModel;
+using Pelmemex.VelnoRia.Instrument;
+using Pelmemex.VelnoRia.MatrixUI;
+using Xunit;
+
+namespace Pelmemex.VelnoRia.Tests
+{
+    // The results of SNP and digital runs, analysed by the engine, in the views' data.
+    [Collection("AppPaths")]
+    public class TypeViewsTests
+    {
+        private static ChipRunEngine Analysed(RunParameters p, string name, string ntc = null)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "TypeViewsTests", name);
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+            string bml = InstrumentRun.Write(p, folder);
+            if (ntc != null)
+            {
+                ChipRun run = ChipRun.Open(bml);
+                Assert.True(run.GetSample(11, 0).SetTypeByName(ntc) && ChipRun.SaveAs(run, bml));
+            }
+            string config = null;
+            for (DirectoryInfo d = new DirectoryInfo(Path.GetDirectoryName(new Uri(typeof(TypeViewsTests).Assembly.CodeBase).LocalPath)); config == null && d != null; d = d.Parent)
+                if (File.Exists(Path.Combine(d.FullName, "AnalysisConfig", "GeneExpression.xml")))
+                    config = Path.Combine(d.FullName, "AnalysisConfig", "GeneExpression.xml");
+            ChipRunEngine engine = new ChipRunEngine();
+            engine.InitializeEngine();
+            engine.SetData(GlobalDataGroupNames.ANALYSIS_CONFIG_FILE, "", config);
+            string error;
+            Assert.Equal(0, engine.LoadFile(bml, out error));
+            Assert.Equal(0, engine.PerformAnalysis());
+            return engine;
+        }
+
+        // the call map shows an SNP run's call symbols, and only SNP and melting curve runs keep it
+        [Fact]
+        public void CallMapShowsTheSnpCalls()
+        {
+            RunParameters p = new RunParameters { Application = VelnoRiaApplications.SNP, ReporterDyes = new[] { "FAM", "VIC" }, Cycles = 1, FirstCycle = 40 };
+            for (int x = 0; x < 11; x++)
+                for (int y = 0; y < 12; y++)
+                {
+                    p.Chamber(x, y).Ct = 20;
+                    p.Chamber(x, y).Ratio = x < 4 ? 0.9 : x < 8 ? 0.5 : 0.1;
+                }
+            ChipRunEngine engine = Analysed(p, "snp", "NTC");
+            try
+            {
+                object removed;
+                engine.GetDataAt("Can View Be Removed", "SNP, MeltingCurve", "", out removed);
+                Assert.Equal(false, removed);
+                engine.GetDataAt("Can View Be Removed", "DID", "", out removed);
+                Assert.Equal(true, removed);
+                using (CallMapView view = new CallMapView())
+                {
+                    view.AddEngineInterface(engine);
+                    view.Initialize();
+                    view.MakeViewActive();
+                    MatrixGridUI grid = (MatrixGridUI)view.Controls[0];
+                    Assert.Equal(ChipRunEngine.DATA_CALL, grid.ComboBox1.SelectedItem);
+                    Assert.Equal("XY", grid.GetCell(5, 0).ValueLabel);
+                    Assert.NotEqual(grid.GetCell(1, 0).ValueLabel, grid.GetCell(9, 0).ValueLabel);
+                }
+            }
+            finally
+            {
+                engine.DeinitializeEngine();
+            }
+        }
+
+        // a digital run's heat map offers each block's hit count corrected by PoissonStatistics
+        [Fact]
+        public void DigitalHeatMapGivesTheCorrectedCountOfEachBlock()
+        {
+            RunParameters p = new RunParameters { ChipType = "D4.100", Application = VelnoRiaApplications.DID, Cycles = 30 };
+            for (int x = 0; x < 10; x++)
+                for (int y = 0; y < 10; y++)
+                    if ((x + y) % 2 == 0)
+                        p.Chamber(x, y).Ct = 22;
+            ChipRunEngine engine = Analysed(p, "did");
+            try
+            {
+                object names, map;
+                engine.GetData(ChipRunEngine.CMD_GetHeatMapDataNames, "", out names);
+                Assert.Contains(ChipRunEngine.DATA_CORRECTED, (System.Collections.Generic.List<string>)names);
+                engine.GetDataAt(ChipRunEngine.CMD_GetHeatMapData, ChipRunEngine.DATA_CORRECTED, "", out map);
+                HeatMapData data = (HeatMapData)map;
+                double block0 = (double)data.HeatMapDataItems[0].Value, block3 = (double)data.HeatMapDataItems[data.HeatMapDataItems.Count - 1].Value;
+                Assert.True(block0 > 50, block0.ToString());
+                Assert.Equal(0, block3);
+            }
+            finally
+            {
+                engine.DeinitializeEngine();
+            }
+        }
+    }
+}
