@@ -33,6 +33,8 @@ namespace Pelmemex.VelnoRia
         public const string CMD_GetChipLayout = "VIEWS::CHIP_LAYOUT";
         // GetDataAt key "S<inlet>" or "A<inlet>": keys of the chambers the inlet feeds
         public const string CMD_GetInletChamberKeys = "VIEWS::INLET_CHAMBER_KEYS";
+        // SetData: the SNP run's GenoTypeLabelingSetup
+        public const string CMD_SetLabelSetup = "VIEWS::LABEL_SETUP";
         public const string DATA_INTENSITY = "Intensity";
         public const string DATA_CT = "Ct";
         public const string DATA_QUALITY = "Quality";
@@ -179,6 +181,31 @@ namespace Pelmemex.VelnoRia
                     m_Analysis.SetCornersWereManuallyFound(true);
                 }
                 run.IsModified = true;
+            }
+            else if (szData == CMD_SetLabelSetup && o is GenoTypeLabelingSetup && run.ApplicationData is GenoTypeAppData)
+            {
+                ((GenoTypeAppData)run.ApplicationData).LabelSetup = (GenoTypeLabelingSetup)o;
+                run.IsModified = true;
+                Relabel(run, (GenoTypeLabelingSetup)o);
+            }
+        }
+
+        // the analysis's symbol of each SNP call follows the labels, as its EnumToSymbolCall gives them
+        private void Relabel(ChipRun run, GenoTypeLabelingSetup setup)
+        {
+            CZenrevioAppDefinition app = GetAnalysis(run);
+            C2DInt calls = (app == null) ? null : Result(app, "SNPFinalCalls") as C2DInt;
+            C2DString symbols = (app == null) ? null : Result(app, "SNPSymbolCalls") as C2DString;
+            if (calls == null || symbols == null || calls.m_data == null || symbols.m_data == null)
+            {
+                return;
+            }
+            for (int x = 0; x < symbols.m_data.GetLength(0); x++)
+            {
+                for (int y = 0; y < symbols.m_data.GetLength(1); y++)
+                {
+                    symbols.m_data[x, y] = Enum.IsDefined(typeof(SNPCallDefinition), calls.m_data[x, y]) ? setup.GetCallLabel((SNPCallDefinition)calls.m_data[x, y]) : "Unknown";
+                }
             }
         }
 
