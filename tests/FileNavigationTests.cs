@@ -109,10 +109,8 @@ namespace Pelmemex.VelnoRia.Tests
         }
 
         // the console as the shell acts for these jobs: a tree of view instances, ViewChanging fired before a selection
-        private class Console : IConsole
+        private class Console : TestConsole
         {
-            private readonly TreeView m_Tree = new TreeView();
-
             public TreeNode AddView(string szName)
             {
                 TreeNode node = new TreeNode(szName);
@@ -127,7 +125,7 @@ namespace Pelmemex.VelnoRia.Tests
                 m_Tree.SelectedNode = node;
             }
 
-            public int ChangeTreeNode(string szTreeNodeName)
+            public override int ChangeTreeNode(string szTreeNodeName)
             {
                 foreach (TreeNode node in m_Tree.Nodes)
                 {
@@ -139,31 +137,6 @@ namespace Pelmemex.VelnoRia.Tests
                 }
                 return -1;
             }
-
-            public int ChangeTreeNode(string szTreeNodeName, string szModuleGUID, object objData) { return ChangeTreeNode(szTreeNodeName); }
-            public TreeView TreeView { get { return m_Tree; } }
-            public string ApplicationTitle { get; set; }
-            public string ExplorerTitle { get; set; }
-            public string FileFilter { get; set; }
-            public Icon ApplicationIcon { set { } }
-            public BackgroundWorker ProgresBarShortTask { get { return null; } }
-            public BackgroundWorker ProgresBarLongTask { get { return null; } }
-            public Cursor ApplicationCursor { get; set; }
-            public bool ShowOpenMultipleFileMenuItem { get; set; }
-            public bool ShowConvertToMoreSampleFileMenuItem { get; set; }
-            public bool ShowSaveToEndPointFileMenuItem { get; set; }
-            public string SplashBitmapPath { get; set; }
-            public event OnUpdateContextMenuForViewModules UpdateContextMenuForViewModules { add { } remove { } }
-            public void OnOpenFileBridge(object sender, EventArgs e) { }
-            public void OnCreateNewFileBridge(object sender, EventArgs e) { }
-            public void UpdateEditMenu() { }
-            public void CreateAndAttachToolsMenuItem(int nID, string szName, string szPath) { }
-            public void CreateAndAttachToolsMenuItemForExternalSingleton(int nID, string szName, string szPath) { }
-            public void CreateAndAttachReportMenuItem(int nID, string szName) { }
-            public void CreateAndAttachApplicationMenuItems(Collection<AppMenuGroup> arMenuGroups) { }
-            public void ShowApplicationMenu(string menuName, bool show) { }
-            public void EditContextMenuItemClick(string szGuid) { }
-            public void ReloadChipRun() { }
         }
     }
 }

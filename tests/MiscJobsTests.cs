@@ -128,7 +128,7 @@ namespace Pelmemex.VelnoRia.Tests
                 // all windows on this thread: Mono hands the worker's completion to the thread of the first one
                 VelnoRiaController controller = new VelnoRiaController();
                 controller.InitModule();
-                controller.AddConsole(new Console());
+                controller.AddConsole(new TestConsole());
                 StressTestForm form = new StressTestForm(controller, null, engine);
                 ((NumericUpDown)Field(form, "numIter")).Value = 1;
                 ((BackgroundWorker)Field(form, "backgroundWorker1")).RunWorkerCompleted += delegate
@@ -176,37 +176,6 @@ namespace Pelmemex.VelnoRia.Tests
         private static object Field(object o, string name)
         {
             return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-        }
-
-        // the console as the shell is for the stress test: a tree with no view selected
-        private class Console : IConsole
-        {
-            private readonly TreeView m_Tree = new TreeView();
-            public int ChangeTreeNode(string szTreeNodeName) { return -1; }
-            public int ChangeTreeNode(string szTreeNodeName, string szModuleGUID, object objData) { return -1; }
-            public TreeView TreeView { get { return m_Tree; } }
-            public string ApplicationTitle { get; set; }
-            public string ExplorerTitle { get; set; }
-            public string FileFilter { get; set; }
-            public Icon ApplicationIcon { set { } }
-            public BackgroundWorker ProgresBarShortTask { get { return null; } }
-            public BackgroundWorker ProgresBarLongTask { get { return null; } }
-            public Cursor ApplicationCursor { get; set; }
-            public bool ShowOpenMultipleFileMenuItem { get; set; }
-            public bool ShowConvertToMoreSampleFileMenuItem { get; set; }
-            public bool ShowSaveToEndPointFileMenuItem { get; set; }
-            public string SplashBitmapPath { get; set; }
-            public event OnUpdateContextMenuForViewModules UpdateContextMenuForViewModules { add { } remove { } }
-            public void OnOpenFileBridge(object sender, EventArgs e) { }
-            public void OnCreateNewFileBridge(object sender, EventArgs e) { }
-            public void UpdateEditMenu() { }
-            public void CreateAndAttachToolsMenuItem(int nID, string szName, string szPath) { }
-            public void CreateAndAttachToolsMenuItemForExternalSingleton(int nID, string szName, string szPath) { }
-            public void CreateAndAttachReportMenuItem(int nID, string szName) { }
-            public void CreateAndAttachApplicationMenuItems(Collection<AppMenuGroup> arMenuGroups) { }
-            public void ShowApplicationMenu(string menuName, bool show) { }
-            public void EditContextMenuItemClick(string szGuid) { }
-            public void ReloadChipRun() { }
         }
     }
 }
