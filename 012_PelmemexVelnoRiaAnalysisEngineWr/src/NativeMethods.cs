@@ -497,33 +497,13 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
         #endregion
 
         #region fits
-        // Solves a (n x n, row-major) * x = b by Gaussian elimination with partial pivoting; false when singular.
+        // Solves a (n x n, row-major) * x = b into b, by MathNet's LU decomposition; false when singular.
         internal static bool Solve(double[] a, double[] b, int n)
         {
-            for (int c = 0; c < n; c++)
-            {
-                int piv = c;
-                for (int r = c + 1; r < n; r++)
-                    if (Math.Abs(a[r * n + c]) > Math.Abs(a[piv * n + c]))
-                        piv = r;
-                if (Math.Abs(a[piv * n + c]) < 1e-300)
-                    return false;
-                for (int k = 0; k < n; k++)
-                {
-                    double t = a[c * n + k]; a[c * n + k] = a[piv * n + k]; a[piv * n + k] = t;
-                }
-                double tb = b[c]; b[c] = b[piv]; b[piv] = tb;
-                for (int r = 0; r < n; r++)
-                {
-                    if (r == c) continue;
-                    double f = a[r * n + c] / a[c * n + c];
-                    for (int k = c; k < n; k++)
-                        a[r * n + k] -= f * a[c * n + k];
-                    b[r] -= f * b[c];
-                }
-            }
-            for (int c = 0; c < n; c++)
-                b[c] /= a[c * n + c];
+            var lu = MathNet.Numerics.LinearAlgebra.Matrix<double>.Build.Dense(n, n, (r, c) => a[r * n + c]).LU();
+            if (lu.Determinant == 0.0)
+                return false;
+            lu.Solve(MathNet.Numerics.LinearAlgebra.Vector<double>.Build.DenseOfArray(b)).ToArray().CopyTo(b, 0);
             return true;
         }
 
