@@ -66,6 +66,16 @@ namespace Pelmemex.VelnoRia.Tests
                     Assert.Equal("XY", grid.GetCell(5, 0).ValueLabel);
                     Assert.NotEqual(grid.GetCell(1, 0).ValueLabel, grid.GetCell(9, 0).ValueLabel);
                 }
+                // labels set as the allele settings dialog sets them are kept with the run and shown when it is reopened
+                GenoTypeLabelingSetup labels = new GenoTypeLabelingSetup("FAM", "VIC") { Allele1Symbol = 'A', Allele2Symbol = 'G' };
+                engine.SetData(ChipRunEngine.CMD_SetLabelSetup, "", labels);
+                string bml = ChipRunControl.GetSingleton().GetCurrentChipRun().Filename, error;
+                Assert.Equal(0, engine.SaveFile(bml));
+                engine.CloseFile();
+                Assert.Equal(0, engine.LoadFile(bml, out error));
+                object map;
+                engine.GetDataAt(ChipRunEngine.CMD_GetHeatMapData, ChipRunEngine.DATA_CALL, "", out map);
+                Assert.Equal("AG", ((HeatMapData)map).HeatMapDataItems[5].ValueLabel);
             }
             finally
             {

@@ -41,6 +41,8 @@ namespace Pelmemex.VelnoRia
             }
             using (AlleleSettingsDialog dlg = new AlleleSettingsDialog(data.LabelSetup, new ArrayList(run.GetProbeTypeNames()), false))
             {
+                // Mono scales the dialog's controls to its font but not its height, which would hide OK and Cancel
+                dlg.AutoSize = true;
                 if (dlg.ShowDialog(this) != DialogResult.OK)
                 {
                     return;

@@ -33,6 +33,12 @@ namespace Pelmemex.VelnoRia
             {
                 StartAnalysis(szFileName);
             }
+            // labels set after the analysis was saved
+            ChipRun run = ChipRunControl.GetSingleton().GetCurrentChipRun();
+            if (m_Analysis != null && run.ApplicationData is GenoTypeAppData)
+            {
+                Relabel(m_Analysis.APP, ((GenoTypeAppData)run.ApplicationData).LabelSetup);
+            }
         }
 
         private eAnalysisERROR StartAnalysis(string szFileName)

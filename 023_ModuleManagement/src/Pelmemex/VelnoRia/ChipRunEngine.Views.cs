@@ -186,17 +186,16 @@ namespace Pelmemex.VelnoRia
             {
                 ((GenoTypeAppData)run.ApplicationData).LabelSetup = (GenoTypeLabelingSetup)o;
                 run.IsModified = true;
-                Relabel(run, (GenoTypeLabelingSetup)o);
+                Relabel(GetAnalysis(run), (GenoTypeLabelingSetup)o);
             }
         }
 
         // the analysis's symbol of each SNP call follows the labels, as its EnumToSymbolCall gives them
-        private void Relabel(ChipRun run, GenoTypeLabelingSetup setup)
+        private static void Relabel(CZenrevioAppDefinition app, GenoTypeLabelingSetup setup)
         {
-            CZenrevioAppDefinition app = GetAnalysis(run);
             C2DInt calls = (app == null) ? null : Result(app, "SNPFinalCalls") as C2DInt;
             C2DString symbols = (app == null) ? null : Result(app, "SNPSymbolCalls") as C2DString;
-            if (calls == null || symbols == null || calls.m_data == null || symbols.m_data == null)
+            if (setup == null || calls == null || symbols == null || calls.m_data == null || symbols.m_data == null)
             {
                 return;
             }
