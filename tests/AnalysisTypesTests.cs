@@ -71,22 +71,22 @@ namespace Pelmemex.VelnoRia.Tests
             }
         }
 
-        // J9: allele calls from the two dyes' ratios (FAM share 0.9 / 0.5 / 0.1), with no-template controls in column 11.
+        // J9: allele calls from the two dyes' ratios (FAM share 0.9 / 0.5 / 0.1 by sample), with the no-template control in row 11.
         [Fact]
         public void SnpCallsFollowTheDyeRatios()
         {
             RunParameters p = new RunParameters { Application = VelnoRiaApplications.SNP, ReporterDyes = new[] { "FAM", "VIC" }, Cycles = 1, FirstCycle = 40 };
-            for (int x = 0; x < 11; x++)
+            for (int x = 0; x < 12; x++)
             {
-                for (int y = 0; y < 12; y++)
+                for (int y = 0; y < 11; y++)
                 {
                     p.Chamber(x, y).Ct = 20;
-                    p.Chamber(x, y).Ratio = x < 4 ? 0.9 : x < 8 ? 0.5 : 0.1;
+                    p.Chamber(x, y).Ratio = y < 4 ? 0.9 : y < 8 ? 0.5 : 0.1;
                 }
             }
             string bml;
             ChipRun run = WriteRun("snp", p, out bml);
-            Assert.True(run.GetSample(11, 0).SetTypeByName("NTC"));
+            Assert.True(run.GetSample(0, 11).SetTypeByName("NTC"));
 
             CZenrevioAlgFW fw = new CZenrevioAlgFW(ConfigFile("SNP"), run, bml);
             fw.ApplicationType = VelnoRiaApplications.SNP;
@@ -94,13 +94,13 @@ namespace Pelmemex.VelnoRia.Tests
             Assert.Equal(eAnalysisERROR.ALGO_NO_ERROR, fw.PerformAnalysis());
 
             C2DInt calls = (C2DInt)Result(fw, "SNPFinalCalls");
-            for (int x = 0; x < 11; x++)
+            for (int y = 0; y < 11; y++)
             {
-                SNPCallDefinition expected = x < 4 ? SNPCallDefinition.Allele11 : x < 8 ? SNPCallDefinition.Allele12 : SNPCallDefinition.Allele22;
-                for (int y = 0; y < 12; y++)
+                SNPCallDefinition expected = y < 4 ? SNPCallDefinition.Allele11 : y < 8 ? SNPCallDefinition.Allele12 : SNPCallDefinition.Allele22;
+                for (int x = 0; x < 12; x++)
                     Assert.Equal((int)expected, calls.m_data[x, y]);
             }
-            Assert.Equal("XY", ((C2DString)Result(fw, "SNPSymbolCalls")).m_data[5, 0]);
+            Assert.Equal("XY", ((C2DString)Result(fw, "SNPSymbolCalls")).m_data[0, 5]);
         }
 
         // J10: hits per block follow the chambers drawn with an amplification curve; the Poisson correction counts more.

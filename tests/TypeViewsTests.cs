@@ -22,7 +22,7 @@ namespace Pelmemex.VelnoRia.Tests
             if (ntc != null)
             {
                 ChipRun run = ChipRun.Open(bml);
-                Assert.True(run.GetSample(11, 0).SetTypeByName(ntc) && ChipRun.SaveAs(run, bml));
+                Assert.True(run.GetSample(0, 11).SetTypeByName(ntc) && ChipRun.SaveAs(run, bml));
             }
             string config = null;
             for (DirectoryInfo d = new DirectoryInfo(Path.GetDirectoryName(new Uri(typeof(TypeViewsTests).Assembly.CodeBase).LocalPath)); config == null && d != null; d = d.Parent)
@@ -42,11 +42,11 @@ namespace Pelmemex.VelnoRia.Tests
         public void CallMapShowsTheSnpCalls()
         {
             RunParameters p = new RunParameters { Application = VelnoRiaApplications.SNP, ReporterDyes = new[] { "FAM", "VIC" }, Cycles = 1, FirstCycle = 40 };
-            for (int x = 0; x < 11; x++)
-                for (int y = 0; y < 12; y++)
+            for (int x = 0; x < 12; x++)
+                for (int y = 0; y < 11; y++)
                 {
                     p.Chamber(x, y).Ct = 20;
-                    p.Chamber(x, y).Ratio = x < 4 ? 0.9 : x < 8 ? 0.5 : 0.1;
+                    p.Chamber(x, y).Ratio = y < 4 ? 0.9 : y < 8 ? 0.5 : 0.1;
                 }
             ChipRunEngine engine = Analysed(p, "snp", "NTC");
             try
@@ -63,8 +63,8 @@ namespace Pelmemex.VelnoRia.Tests
                     view.MakeViewActive();
                     MatrixGridUI grid = (MatrixGridUI)view.Controls[0];
                     Assert.Equal(ChipRunEngine.DATA_CALL, grid.ComboBox1.SelectedItem);
-                    Assert.Equal("XY", grid.GetCell(5, 0).ValueLabel);
-                    Assert.NotEqual(grid.GetCell(1, 0).ValueLabel, grid.GetCell(9, 0).ValueLabel);
+                    Assert.Equal("XY", grid.GetCell(0, 5).ValueLabel);
+                    Assert.NotEqual(grid.GetCell(0, 1).ValueLabel, grid.GetCell(0, 9).ValueLabel);
                 }
                 // labels set as the allele settings dialog sets them are kept with the run and shown when it is reopened
                 GenoTypeLabelingSetup labels = new GenoTypeLabelingSetup("FAM", "VIC") { Allele1Symbol = 'A', Allele2Symbol = 'G' };
@@ -75,7 +75,36 @@ namespace Pelmemex.VelnoRia.Tests
                 Assert.Equal(0, engine.LoadFile(bml, out error));
                 object map;
                 engine.GetDataAt(ChipRunEngine.CMD_GetHeatMapData, ChipRunEngine.DATA_CALL, "", out map);
-                Assert.Equal("AG", ((HeatMapData)map).HeatMapDataItems[5].ValueLabel);
+                Assert.Equal("AG", ((HeatMapData)map).HeatMapDataItems[5 * 12].ValueLabel);
+            }
+            finally
+            {
+                engine.DeinitializeEngine();
+            }
+        }
+
+        // a melting curve run's Tm and calls by sample, restored from its analysis type's results when the run is reopened
+        [Fact]
+        public void MeltingRunReopensWithItsTmAndCalls()
+        {
+            RunParameters p = new RunParameters { Application = VelnoRiaApplications.MeltingCurve, ReporterDyes = new[] { "EvaGreen" }, MeltAnalysis = MeltingCurveAnalysisType.GenotypingDiploid };
+            for (int x = 0; x < 12; x++)
+                for (int y = 0; y < 12; y++)
+                    p.Chamber(x, y).Tm = y < 6 ? 76 : 82;
+            ChipRunEngine engine = Analysed(p, "mc");
+            try
+            {
+                string bml = ChipRunControl.GetSingleton().GetCurrentChipRun().Filename, error;
+                engine.CloseFile();
+                Assert.Equal(0, engine.LoadFile(bml, out error));
+                object tm, calls;
+                engine.GetDataAt(ChipRunEngine.CMD_GetHeatMapData, ChipRunEngine.DATA_TM, "", out tm);
+                engine.GetDataAt(ChipRunEngine.CMD_GetHeatMapData, ChipRunEngine.DATA_CALL, "", out calls);
+                for (int i = 0; i < 144; i++)
+                {
+                    Assert.InRange((double)((HeatMapData)tm).HeatMapDataItems[i].Value, i / 12 < 6 ? 75.5 : 81.5, i / 12 < 6 ? 76.5 : 82.5);
+                    Assert.Equal(i / 12 < 6, ((HeatMapData)calls).HeatMapDataItems[i].ValueLabel == ((HeatMapData)calls).HeatMapDataItems[0].ValueLabel);
+                }
             }
             finally
             {

@@ -41,6 +41,8 @@ namespace Pelmemex.VelnoRia.Instrument
         public int Cycles = 40;
         public int FirstCycle = 1;
         public double MeltStart = 60, MeltEnd = 95, MeltStep = 0.5;
+        // the melting curve analysis the data collection assigns to the run
+        public MeltingCurveAnalysisType MeltAnalysis = MeltingCurveAnalysisType.TmAnalysis;
         public double Noise = 5;
         public string Barcode = "1000000001";
         public string SystemID = "SIM-0001";
@@ -96,7 +98,7 @@ namespace Pelmemex.VelnoRia.Instrument
             if (melt)
             {
                 MeltingCurveAppData appData = new MeltingCurveAppData();
-                appData.AnalysisType = MeltingCurveAnalysisType.TmAnalysis;
+                appData.AnalysisType = p.MeltAnalysis;
                 run.ApplicationData = appData;
             }
             if (p.Application == VelnoRiaApplications.SNP && run.probeTypeArray.Length == 2)
@@ -218,7 +220,11 @@ namespace Pelmemex.VelnoRia.Instrument
             if (!double.IsNaN(c.Ct) && !melt)
                 v += c.Amplitude * share / (1 + Math.Pow(2, c.Ct - x));
             if (!double.IsNaN(c.Tm) && melt)
+            {
                 v += c.Amplitude * share / (1 + Math.Exp((x - c.Tm) / MeltWidth));
+                // the dye's own fluorescence falls by about 1% a degree: the background the melting analysis removes
+                v *= Math.Exp(-(x - 60) / 100);
+            }
             return v;
         }
 

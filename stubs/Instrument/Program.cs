@@ -20,6 +20,7 @@ pairs, one a line (# starts a comment). Keys:
   dyes=FAM,ROX              reporter dye(s), then the passive reference last
   cycles=40  firstcycle=1   PCR cycles imaged (one image per dye per cycle)
   melt=60,95,0.5            melting curve: start, end, step in degrees (one image per dye per step)
+  mca=TmAnalysis            melting curve analysis: TmAnalysis, GenotypingDiploid, GenotypingPolyploid or MutantDetection
   noise=5  barcode=...  systemid=...  chipdefinitions=<folder>
 Chamber curves (X, Y: chamber column and row in the image, 0-based; a number, a range 2-5 or *):
   ct=X,Y,Ct[,amplitude]     amplification reaching half its plateau at cycle Ct
@@ -92,6 +93,7 @@ Chambers without a curve stay flat.";
                     case "cycles": p.Cycles = int.Parse(v[0], CultureInfo.InvariantCulture); break;
                     case "firstcycle": p.FirstCycle = int.Parse(v[0], CultureInfo.InvariantCulture); break;
                     case "melt": p.MeltStart = Num(v, 0); p.MeltEnd = Num(v, 1); p.MeltStep = Num(v, 2); break;
+                    case "mca": p.MeltAnalysis = (MeltingCurveAnalysisType)Enum.Parse(typeof(MeltingCurveAnalysisType), v[0], true); break;
                     case "noise": p.Noise = Num(v, 0); break;
                     case "barcode": p.Barcode = v[0]; break;
                     case "systemid": p.SystemID = v[0]; break;

@@ -29,7 +29,7 @@ namespace Pelmemex.VelnoRia
         private void OpenAnalysis(string szFileName)
         {
             m_Analysis = null;
-            if (File.Exists(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(szFileName)), ModuleConst.PROCESS_BIN_FILENAME)))
+            if (ProcessedBinFile(szFileName) != null)
             {
                 StartAnalysis(szFileName);
             }
@@ -39,6 +39,21 @@ namespace Pelmemex.VelnoRia
             {
                 Relabel(m_Analysis.APP, ((GenoTypeAppData)run.ApplicationData).LabelSetup);
             }
+        }
+
+        // the analysis results beside the run: ChipRun.Processed.bin, or the one of its melting curve analysis type
+        private static string ProcessedBinFile(string szRunFile)
+        {
+            string dir = Path.GetDirectoryName(Path.GetFullPath(szRunFile));
+            foreach (string name in new[] { ModuleConst.PROCESS_BIN_FILENAME, ModuleConst.PROCESS_BIN_FILENAME_TM, ModuleConst.PROCESS_BIN_FILENAME_MD,
+                ModuleConst.PROCESS_BIN_FILENAME_GD, ModuleConst.PROCESS_BIN_FILENAME_GP })
+            {
+                if (File.Exists(Path.Combine(dir, name)))
+                {
+                    return Path.Combine(dir, name);
+                }
+            }
+            return null;
         }
 
         private eAnalysisERROR StartAnalysis(string szFileName)

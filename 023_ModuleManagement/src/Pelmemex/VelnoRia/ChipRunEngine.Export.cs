@@ -30,8 +30,11 @@ namespace Pelmemex.VelnoRia
             GetExportAppDefinition(ref app);
             if (app == null)
             {
-                string szBin = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(szInputFile)), ModuleConst.PROCESS_BIN_FILENAME);
-                ZenrevioDataSrialization.Read<CZenrevioAppDefinition>(szBin, ref app);
+                string szBin = ProcessedBinFile(szInputFile);
+                if (szBin != null)
+                {
+                    ZenrevioDataSrialization.Read<CZenrevioAppDefinition>(szBin, ref app);
+                }
             }
             if (app == null)
             {

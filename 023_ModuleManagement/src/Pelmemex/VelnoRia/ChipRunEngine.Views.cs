@@ -276,8 +276,8 @@ namespace Pelmemex.VelnoRia
             {
                 return app;
             }
-            string szBin = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(run.Filename)), ModuleConst.PROCESS_BIN_FILENAME);
-            if (!File.Exists(szBin))
+            string szBin = ProcessedBinFile(run.Filename);
+            if (szBin == null)
             {
                 return null;
             }
@@ -423,16 +423,18 @@ namespace Pelmemex.VelnoRia
             map.LayoutInfo = new HeatMapLayoutInfo();
             map.LayoutInfo.NumberOfColumns = columns;
             map.LayoutInfo.NumberOfRows = rows;
-            map.LayoutInfo.ColumnName = "Samples";
-            map.LayoutInfo.RowName = "Assays";
+            // the chip's samples run along the image's rows or its columns, its assays the other way
+            bool samplesInRows = run.GetSampleMappingMethod() == ChipDefinition.ChamberInfo.eMappingMethod.MatrixRow;
+            map.LayoutInfo.ColumnName = samplesInRows ? "Assays" : "Samples";
+            map.LayoutInfo.RowName = samplesInRows ? "Samples" : "Assays";
             double min = double.MaxValue, max = double.MinValue;
             for (int x = 0; x < columns; x++)
             {
-                map.LayoutInfo.ColumnHeaderLabels.Add(Name(run.GetSampleName(x, 0), "S", x));
+                map.LayoutInfo.ColumnHeaderLabels.Add(samplesInRows ? Name(run, run.GetReagentName(x, 0, szProbeType), x, 0, false) : Name(run, run.GetSampleName(x, 0), x, 0, true));
             }
             for (int y = 0; y < rows; y++)
             {
-                map.LayoutInfo.RowHeaderLabels.Add(Name(run.GetReagentName(0, y, szProbeType), "A", y));
+                map.LayoutInfo.RowHeaderLabels.Add(samplesInRows ? Name(run, run.GetSampleName(0, y), 0, y, true) : Name(run, run.GetReagentName(0, y, szProbeType), 0, y, false));
                 for (int x = 0; x < columns; x++)
                 {
                     double v = values[x, y];
@@ -490,9 +492,15 @@ namespace Pelmemex.VelnoRia
             return (idx < 0) ? null : app.m_dataObjectList[idx];
         }
 
-        private static string Name(string szName, string szPrefix, int index)
+        // an unnamed sample or assay is called by its inlet
+        private static string Name(ChipRun run, string szName, int x, int y, bool bSample)
         {
-            return string.IsNullOrEmpty(szName) ? szPrefix + (index + 1).ToString("00") : szName;
+            int sample, reagent;
+            if (!string.IsNullOrEmpty(szName) || !run.ChamberImageIndexToInletIndex(x, y, null, out sample, out reagent))
+            {
+                return szName;
+            }
+            return (bSample ? "S" : "A") + (bSample ? sample : reagent).ToString("00");
         }
 
         private List<string> ChamberToolTip(ChipRun run, string szKey)
