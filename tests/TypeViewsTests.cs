@@ -112,6 +112,31 @@ namespace Pelmemex.VelnoRia.Tests
             }
         }
 
+        // an immuno run's heat map offers the intensities its analysis reads from the images, and no Ct
+        [Fact]
+        public void ImmunoHeatMapGivesTheAnalysedIntensities()
+        {
+            RunParameters p = new RunParameters { ChipType = "I48.48", Application = VelnoRiaApplications.ImmunoMatrix, ReporterDyes = new[] { "FAM" }, Cycles = 1 };
+            for (int x = 0; x < 48; x++)
+                for (int y = 0; y < 48; y++)
+                    p.Chamber(x, y).Level = x < 24 ? 3000 : 500;
+            ChipRunEngine engine = Analysed(p, "immuno");
+            try
+            {
+                object names, map;
+                engine.GetData(ChipRunEngine.CMD_GetHeatMapDataNames, "", out names);
+                Assert.DoesNotContain(ChipRunEngine.DATA_CT, (System.Collections.Generic.List<string>)names);
+                engine.GetDataAt(ChipRunEngine.CMD_GetHeatMapData, ChipRunEngine.DATA_INTENSITY, "", out map);
+                foreach (HeatMapDataItem item in ((HeatMapData)map).HeatMapDataItems)
+                    Assert.InRange((double)item.Value, 1, 6000);
+                Assert.True((double)((HeatMapData)map).HeatMapDataItems[0].Value > (double)((HeatMapData)map).HeatMapDataItems[47].Value + 1000);
+            }
+            finally
+            {
+                engine.DeinitializeEngine();
+            }
+        }
+
         // a digital run's heat map offers each block's hit count corrected by PoissonStatistics
         [Fact]
         public void DigitalHeatMapGivesTheCorrectedCountOfEachBlock()

@@ -92,8 +92,12 @@ namespace Pelmemex.VelnoRia
                         {
                             names.Add(DATA_CORRECTED);
                         }
-                        names.Add(DATA_CT);
-                        names.Add(DATA_QUALITY);
+                        // an immuno run's analysis gives intensities, no Ct
+                        if (run.ApplicationType != VelnoRiaApplications.ImmunoMatrix)
+                        {
+                            names.Add(DATA_CT);
+                            names.Add(DATA_QUALITY);
+                        }
                     }
                     names.Add(DATA_INTENSITY);
                     o = names;
@@ -377,6 +381,23 @@ namespace Pelmemex.VelnoRia
                 if (app == null || !TypeValues(run, app, szName, Array.IndexOf(app.m_strDyes, run.GetProbeTypeDyeName(szProbeType)), values, labels))
                 {
                     return null;
+                }
+            }
+            else if (szName == DATA_INTENSITY && app != null && run.ApplicationType == VelnoRiaApplications.ImmunoMatrix)
+            {
+                // the chambers' intensities of the reporter as the immuno analysis reads them from the images
+                C1D2DInt data = Result(app, "ImmunoBackground") as C1D2DInt;
+                int color = Array.IndexOf(app.m_strDyes, run.GetProbeTypeDyeName(szProbeType));
+                if (data == null || color < 0 || data.m_data[color] == null)
+                {
+                    return null;
+                }
+                for (int x = 0; x < columns; x++)
+                {
+                    for (int y = 0; y < rows; y++)
+                    {
+                        values[x, y] = data.m_data[color].m_data[x, y];
+                    }
                 }
             }
             else if (szName != DATA_INTENSITY && app != null)
