@@ -108,8 +108,22 @@ namespace Pelmemex.VelnoRia.Tests
         }
 
         // J27: one pass closes and reopens the run through the event hub and copies both memory figures
-        [Fact(Skip = "Under Mono the worker's completion goes to the thread of the first window the test run made; alone it passes")]
+        // in a domain of its own: Mono hands a worker's completion to the thread of the first window its domain made
+        [Fact]
         public void StressTestPassReopensTheRunAndCopiesTheMemoryFigures()
+        {
+            AppDomain domain = AppDomain.CreateDomain("stress", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(StressTestPass);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        private static void StressTestPass()
         {
             string bml = InstrumentRun.Write(new RunParameters { Cycles = 1 }, NewFolder("stress"));
             ChipRunEngine engine = new ChipRunEngine();
