@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Pelmemex.VelnoRia.Common.ImagingProcessing;
 using Pelmemex.VelnoRia.DataModel;
@@ -43,6 +44,10 @@ namespace Pelmemex.VelnoRia.Tests
             BMImage last = run.FindBMImageFromDyeAndIndex("FAM", 4);
             Assert.True(last.LoadFromFile(Path.Combine(Path.GetDirectoryName(bml), "Data", last.FileName)));
             Assert.Equal(run.CCDCamera.size, last.size);
+            // the run's times, kept as DateTime in the file, are read back
+            Assert.Equal(run.StartTime.AddSeconds(30 * 4), last.CapturedTimeStamp);
+            Assert.Equal(run.StartTime.AddSeconds(30 * 5), run.EndTime);
+            Assert.True(run.StartTime > DateTime.Now.AddHours(-1));
         }
 
         // J7: the grid finder finds every chamber of a reference image at the chip definition's pitch.

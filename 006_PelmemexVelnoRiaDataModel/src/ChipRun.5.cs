@@ -757,6 +757,7 @@ namespace Pelmemex.VelnoRia.DataModel
 
                 SoapFormatter formatter = new SoapFormatter();
                 formatter.Binder = new ChipRunSerializationBinder();
+                formatter.SurrogateSelector = DateTimeSurrogate.Selector();
                 objChipRun = formatter.Deserialize(stream) as ChipRun;
 
                 if (objChipRun != null)

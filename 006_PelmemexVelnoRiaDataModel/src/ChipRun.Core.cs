@@ -41,9 +41,8 @@ namespace Pelmemex.VelnoRia.DataModel
         public string ThermoCyclerID;
         public string AcqVersion;
         public string AcqBuild;
-        // Kept as ticks: Mono's SOAP reader cannot read DateTime fields back.
-        private long startTimeTicks;
-        private long endTimeTicks;
+        private DateTime startTime;
+        private DateTime endTime;
         public bool IsSampleContentModifiedForAnalysis;
         public bool IsReagentContentModifiedForAnalysis;
         public bool IsQualityCallContentModifiedForAnalysis;
@@ -77,14 +76,14 @@ namespace Pelmemex.VelnoRia.DataModel
 
         public DateTime StartTime
         {
-            get { return new DateTime(startTimeTicks); }
-            set { startTimeTicks = value.Ticks; }
+            get { return startTime; }
+            set { startTime = value; }
         }
 
         public DateTime EndTime
         {
-            get { return new DateTime(endTimeTicks); }
-            set { endTimeTicks = value.Ticks; }
+            get { return endTime; }
+            set { endTime = value; }
         }
 
         public ImmunoRowsContainer ImmunoRowsContainer

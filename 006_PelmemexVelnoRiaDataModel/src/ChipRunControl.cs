@@ -55,6 +55,36 @@ namespace Pelmemex.VelnoRia.DataModel
     }
 
     /// <summary>
+    /// Mono's SOAP reader hands each DateTime field to DateTime's serialization constructor without its data, which
+    /// throws; under Mono the chip run is read with this surrogate, which keeps the value the reader has parsed.
+    /// Writing does not use it, so the file format stays.
+    /// </summary>
+    public class DateTimeSurrogate : ISerializationSurrogate
+    {
+        // null (no surrogates) where the runtime is not Mono
+        public static ISurrogateSelector Selector()
+        {
+            if (Type.GetType("Mono.Runtime") == null)
+            {
+                return null;
+            }
+            SurrogateSelector selector = new SurrogateSelector();
+            selector.AddSurrogate(typeof(DateTime), new StreamingContext(StreamingContextStates.All), new DateTimeSurrogate());
+            return selector;
+        }
+
+        public void GetObjectData(object obj, SerializationInfo info, StreamingContext context)
+        {
+            throw new NotSupportedException();
+        }
+
+        public object SetObjectData(object obj, SerializationInfo info, StreamingContext context, ISurrogateSelector selector)
+        {
+            return obj;
+        }
+    }
+
+    /// <summary>
     /// This class is used to allow static access of the ChipRun, and is the core of most of its operations. This can
     /// almost be considered to be the centrally used interface of the ChipRun DataModel
     /// </summary>
@@ -310,6 +340,7 @@ namespace Pelmemex.VelnoRia.DataModel
                 System.Runtime.Serialization.Formatters.Soap.SoapFormatter formatter = new System.Runtime.Serialization.Formatters.Soap.SoapFormatter();
 
                 formatter.Binder = new ChipRunSerializationBinder();
+                formatter.SurrogateSelector = DateTimeSurrogate.Selector();
                 m_ObjCurrentChipRun = (ChipRun)formatter.Deserialize(objStream);
                 if (m_ObjCurrentChipRun != null)
                 {

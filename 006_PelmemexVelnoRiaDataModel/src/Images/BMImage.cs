@@ -14,7 +14,7 @@ namespace Pelmemex.VelnoRia.DataModel.Images
         private double m_DoseMeterReading;
         private double m_NormalizedDoseMeterReading;
         private double m_TC_Temperature;
-        private long m_CapturedTimeStampTicks; // kept as ticks: Mono's SOAP reader cannot read DateTime fields back
+        private DateTime m_CapturedTimeStamp;
         private int m_ProtocolSegmentIndex;
         private int m_ProtocolSegmentRepeatIndex;
         private int m_ProtocolSliceIndex;
@@ -65,8 +65,8 @@ namespace Pelmemex.VelnoRia.DataModel.Images
 
         public DateTime CapturedTimeStamp
         {
-            get { return new DateTime(m_CapturedTimeStampTicks); }
-            set { m_CapturedTimeStampTicks = value.Ticks; }
+            get { return m_CapturedTimeStamp; }
+            set { m_CapturedTimeStamp = value; }
         }
 
         public int ProtocolSegmentIndex
