@@ -15,7 +15,7 @@ namespace Pelmemex.VelnoRia
     public abstract class ChipRunView : UserControl, IViewModule
     {
         private IEngineModule m_Engine;
-        private Image m_Image = SystemIcons.Application.ToBitmap();
+        protected Image m_Image = SystemIcons.Application.ToBitmap();
         private bool m_bActive, m_bStale = true;
         protected bool m_bReflecting;
 
