@@ -26,21 +26,7 @@ namespace Pelmemex.VelnoRia.DataModel
             ChipDefinition.ChamberInfo.eMappingMethod retVal = ChipDefinition.ChamberInfo.eMappingMethod.MatrixRow;
             if (chipDefinition != null && CCDCamera != null)
             {
-                retVal = chipDefinition.CamberInformation.BlockInfoArray[0].ReagentToChamberMappingMethod;
-                // A camera image rotated by 90 degrees swaps rows and columns, so a row mapping on
-                // the chip appears as a column mapping on the image and the reverse. Other mapping
-                // methods pass through unchanged.
-                if (CCDCamera.IsDirectionRotatedBy90Degrees)
-                {
-                    if (retVal == ChipDefinition.ChamberInfo.eMappingMethod.MatrixColumn)
-                    {
-                        retVal = ChipDefinition.ChamberInfo.eMappingMethod.MatrixRow;
-                    }
-                    else if (retVal == ChipDefinition.ChamberInfo.eMappingMethod.MatrixRow)
-                    {
-                        retVal = ChipDefinition.ChamberInfo.eMappingMethod.MatrixColumn;
-                    }
-                }
+                retVal = InImageOrientation(chipDefinition.CamberInformation.BlockInfoArray[0].ReagentToChamberMappingMethod);
             }
             return retVal;
         }

@@ -309,19 +309,24 @@ namespace Pelmemex.VelnoRia.DataModel
         /// </summary>
         public ChipDefinition.ChamberInfo.eMappingMethod GetSampleMappingMethod()
         {
-            ChipDefinition.ChamberInfo.eMappingMethod retVal = ChipDefinition.ChamberInfo.eMappingMethod.MatrixRow;
-            if (chipDefinition != null && CCDCamera != null)
-            {
-                retVal = chipDefinition.CamberInformation.BlockInfoArray[0].SampleToChamberMappingMethod;
-                if (CCDCamera.IsDirectionRotatedBy90Degrees)
-                {
-                    if (retVal == ChipDefinition.ChamberInfo.eMappingMethod.MatrixColumn)
-                        retVal = ChipDefinition.ChamberInfo.eMappingMethod.MatrixRow;
-                    else if (retVal == ChipDefinition.ChamberInfo.eMappingMethod.MatrixRow)
-                        retVal = ChipDefinition.ChamberInfo.eMappingMethod.MatrixColumn;
-                }
-            }
-            return retVal;
+            if (chipDefinition == null || CCDCamera == null)
+                return ChipDefinition.ChamberInfo.eMappingMethod.MatrixRow;
+            return InImageOrientation(chipDefinition.CamberInformation.BlockInfoArray[0].SampleToChamberMappingMethod);
+        }
+
+        /// <summary>
+        /// A camera image rotated by 90 degrees swaps rows and columns, so a row mapping on the chip appears as a
+        /// column mapping on the image and the reverse. Other mapping methods pass through unchanged.
+        /// </summary>
+        private ChipDefinition.ChamberInfo.eMappingMethod InImageOrientation(ChipDefinition.ChamberInfo.eMappingMethod method)
+        {
+            if (!CCDCamera.IsDirectionRotatedBy90Degrees)
+                return method;
+            if (method == ChipDefinition.ChamberInfo.eMappingMethod.MatrixColumn)
+                return ChipDefinition.ChamberInfo.eMappingMethod.MatrixRow;
+            if (method == ChipDefinition.ChamberInfo.eMappingMethod.MatrixRow)
+                return ChipDefinition.ChamberInfo.eMappingMethod.MatrixColumn;
+            return method;
         }
 
         /// <summary>

@@ -1268,14 +1268,7 @@ namespace ModuleManagement
 		private bool CheckProcessBinFile(string directoryName, ref string szMessage)
 		{
 			bool bIsValid = false;
-			string[] filenames = {
-									 ModuleConst.PROCESS_BIN_FILENAME ,
-									 ModuleConst.PROCESS_BIN_FILENAME_TM ,
-									 ModuleConst.PROCESS_BIN_FILENAME_MD,
-									 ModuleConst.PROCESS_BIN_FILENAME_GD,
-									 ModuleConst.PROCESS_BIN_FILENAME_GP
-								 } ;
-			foreach(string filename in filenames)
+			foreach(string filename in ModuleConst.PROCESS_BIN_FILENAMES)
 			{
 				// Any one of the five file names is enough.
 				if (File.Exists(Path.Combine(directoryName, filename)))

@@ -39,6 +39,9 @@ namespace ModuleManagement.Constants
         public const string PROCESS_BIN_FILENAME_MD = "ChipRun.MD.Processed.bin";
         public const string PROCESS_BIN_FILENAME_GD = "ChipRun.GD.Processed.bin";
         public const string PROCESS_BIN_FILENAME_GP = "ChipRun.GP.Processed.bin";
+        // any one of them holds the run's results
+        public static readonly string[] PROCESS_BIN_FILENAMES = { PROCESS_BIN_FILENAME, PROCESS_BIN_FILENAME_TM, PROCESS_BIN_FILENAME_MD,
+            PROCESS_BIN_FILENAME_GD, PROCESS_BIN_FILENAME_GP };
 
         // values of -outputType, compared lower-cased
         public const string OUTPUT_TYPE_TABLE = "table";

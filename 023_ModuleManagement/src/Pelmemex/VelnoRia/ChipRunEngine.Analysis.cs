@@ -45,8 +45,7 @@ namespace Pelmemex.VelnoRia
         private static string ProcessedBinFile(string szRunFile)
         {
             string dir = Path.GetDirectoryName(Path.GetFullPath(szRunFile));
-            foreach (string name in new[] { ModuleConst.PROCESS_BIN_FILENAME, ModuleConst.PROCESS_BIN_FILENAME_TM, ModuleConst.PROCESS_BIN_FILENAME_MD,
-                ModuleConst.PROCESS_BIN_FILENAME_GD, ModuleConst.PROCESS_BIN_FILENAME_GP })
+            foreach (string name in ModuleConst.PROCESS_BIN_FILENAMES)
             {
                 if (File.Exists(Path.Combine(dir, name)))
                 {
