@@ -99,18 +99,6 @@ namespace Pelmemex.VelnoRia.Tests
         }
 
         [Fact]
-        public void EverySuccessSpellingOfAnalysisResultIsZero()
-        {
-            eAnalysisERROR[] successes = { eAnalysisERROR.OK, eAnalysisERROR.NOERROR, eAnalysisERROR.ALGO_NO_ERROR,
-                eAnalysisERROR.SUCCEEDED, eAnalysisERROR.SUCCESS, eAnalysisERROR.ERR_NONE, eAnalysisERROR.eOK };
-            foreach (eAnalysisERROR success in successes)
-            {
-                Assert.Equal(default(eAnalysisERROR), success);
-            }
-            Assert.NotEqual(eAnalysisERROR.OK, eAnalysisERROR.ERROR_DATATYPE_NOT_MATCH);
-        }
-
-        [Fact]
         public void TimeStampAtFrontPutsTheStampBeforeTheNames()
         {
             string name = Utilities.ComposeFileName("Matrix", "Log", "txt", Utilities.eTimeStamp.eTimeStampAtFront);

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Pelmemex.VelnoRia.Tests
 {
-    // J6: an edit made in the heat map goes through EventHub and the controller to the engine, and Undo reverses it.
+    // An edit made in the heat map goes through EventHub and the controller to the engine, and Undo reverses it.
     public class EditTests
     {
         [Fact]

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Pelmemex.VelnoRia.Tests
 {
-    // J18: File > Export goes to the engine's IEngineExporter, which hands the run's results to CZenrevioAppDefinition.ExportAll.
+    // File > Export goes to the engine's IEngineExporter, which hands the run's results to CZenrevioAppDefinition.ExportAll.
     public class ExportTests
     {
         // A results definition as the analysis leaves it: Ct values per dye and the ripped chambers.
@@ -54,9 +54,7 @@ namespace Pelmemex.VelnoRia.Tests
         [Fact]
         public void ExportWritesTheRunsCtValuesAndReplacesAnEarlierFile()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "ExportTests");
-            if (Directory.Exists(folder))
-                Directory.Delete(folder, true);
+            string folder = Path.Combine(Path.GetTempPath(), "ExportTests_" + System.Guid.NewGuid().ToString("N"));
             string bml = InstrumentRun.Write(new RunParameters { Cycles = 3 }, folder);
             ChipRunEngine engine = new ChipRunEngine();
             string szError;

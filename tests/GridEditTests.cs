@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Pelmemex.VelnoRia.Tests
 {
-    // J16 through the engine module: chambers moved by hand are where the next analysis rips.
+    // Through the engine module: chambers moved by hand are where the next analysis rips.
     [Collection("AppPaths")]
     public class GridEditTests
     {
@@ -26,9 +26,7 @@ namespace Pelmemex.VelnoRia.Tests
         public void MovedChambersAreUsedByTheNextAnalysis()
         {
             RunParameters p = new RunParameters();
-            string folder = Path.Combine(Path.GetTempPath(), "GridEditTests");
-            if (Directory.Exists(folder))
-                Directory.Delete(folder, true);
+            string folder = Path.Combine(Path.GetTempPath(), "GridEditTests_" + System.Guid.NewGuid().ToString("N"));
             string bml = InstrumentRun.Write(p, folder);
 
             ChipRunEngine engine = new ChipRunEngine();

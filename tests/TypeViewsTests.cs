@@ -9,16 +9,13 @@ using Xunit;
 
 namespace Pelmemex.VelnoRia.Tests
 {
-    // The results of SNP and digital runs, analysed by the engine, in the views' data.
+    // The results of melting curve, SNP, immuno and digital runs from the instrument stand-in, analysed by the engine, in the views' data.
     [Collection("AppPaths")]
     public class TypeViewsTests
     {
         private static ChipRunEngine Analysed(RunParameters p, string name, string ntc = null)
         {
-            string folder = Path.Combine(Path.GetTempPath(), "TypeViewsTests", name);
-            if (Directory.Exists(folder))
-                Directory.Delete(folder, true);
-            string bml = InstrumentRun.Write(p, folder);
+            string bml = InstrumentRun.Write(p, Path.Combine(Path.GetTempPath(), "TypeViewsTests_" + Guid.NewGuid().ToString("N"), name));
             if (ntc != null)
             {
                 ChipRun run = ChipRun.Open(bml);
@@ -63,8 +60,9 @@ namespace Pelmemex.VelnoRia.Tests
                     view.MakeViewActive();
                     MatrixGridUI grid = (MatrixGridUI)view.Controls[0];
                     Assert.Equal(ChipRunEngine.DATA_CALL, grid.ComboBox1.SelectedItem);
-                    Assert.Equal("XY", grid.GetCell(0, 5).ValueLabel);
-                    Assert.NotEqual(grid.GetCell(0, 1).ValueLabel, grid.GetCell(0, 9).ValueLabel);
+                    for (int y = 0; y < 11; y++)
+                        for (int x = 0; x < 12; x++)
+                            Assert.Equal(y < 4 ? "XX" : y < 8 ? "XY" : "YY", grid.GetCell(x, y).ValueLabel);
                 }
                 // labels set as the allele settings dialog sets them are kept with the run and shown when it is reopened
                 GenoTypeLabelingSetup labels = new GenoTypeLabelingSetup("FAM", "VIC") { Allele1Symbol = 'A', Allele2Symbol = 'G' };

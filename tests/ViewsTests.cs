@@ -10,16 +10,14 @@ namespace Pelmemex.VelnoRia.Tests
     // The views of an open run, created and fed as the program does: module, engine, activation.
     public class ViewsTests
     {
-        // J12: before analysis the heat map colours each chamber by its intensity in the reporter's last image.
+        // Before analysis the heat map colours each chamber by its intensity in the reporter's last image.
         [Fact]
         public void HeatMapShowsTheChamberIntensitiesOfTheRun()
         {
             RunParameters p = new RunParameters { Cycles = 8 };
             p.Chamber(2, 3).Ct = 2;
             p.Chamber(5, 5).Ct = 7;
-            string folder = Path.Combine(Path.GetTempPath(), "ViewsTests");
-            if (Directory.Exists(folder))
-                Directory.Delete(folder, true);
+            string folder = Path.Combine(Path.GetTempPath(), "ViewsTests_" + System.Guid.NewGuid().ToString("N"));
             string bml = InstrumentRun.Write(p, folder);
 
             ChipRunEngine engine = new ChipRunEngine();

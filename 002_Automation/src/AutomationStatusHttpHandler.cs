@@ -23,18 +23,21 @@ namespace Automation {
                 throw new ArgumentNullException();
             }
             localAddress = host;
-            if (host == null) {
+            if (host == null)
+                UseFirstHostAddress();
+
+            listener = new HttpListener();
+            listener.Prefixes.Add(String.Format("http://{0}:{2}/{1}/",localAddress, relativeAddress, port));
+            memory = new MemoryStream();
+        }
+
+        private void UseFirstHostAddress() {
             // get first
             string name = Dns.GetHostName();
             IPAddress[] ias = Dns.GetHostAddresses(name);
             if (ias.Length == 0)
                 throw new ApplicationException("No IP address found for client");
             localAddress = ias[0].ToString();
-            }
-
-            listener = new HttpListener();
-            listener.Prefixes.Add(String.Format("http://{0}:{2}/{1}/",localAddress, relativeAddress, port));
-            memory = new MemoryStream();
         }
         /// <summary>
         /// Start the http handler
