@@ -42,7 +42,7 @@ namespace ModuleManagement
 		protected string analysisFileNameWithoutExtension = string.Empty;
 		/// <summary>
 		/// Filled in by CheckDefaultAnalysisConfigurationFile. LoadAnalysisConfiguration falls back
-		/// to it when no "config" option is given.
+		/// to it when neither a position configuration ($0) nor a "config" option is given.
 		/// </summary>
 		protected string defaultAnalysisConfigurationFile = string.Empty;
 
@@ -274,6 +274,7 @@ namespace ModuleManagement
 				else
 				{
 					szMessage = "Error: Invalid directory name.\n";
+					logFilename = string.Empty;
 				}
 			}
 
@@ -883,7 +884,7 @@ namespace ModuleManagement
 
 			// Set configuration file to engine
 			WireTap("Setting analysis configuration file to engine.");
-			string analysisConfigurationFilename = arguments["config"];
+			string analysisConfigurationFilename = arguments.HasPositionArguments ? arguments.PositionArguments("$0") : arguments["config"];
 			if (string.IsNullOrEmpty(analysisConfigurationFilename))
 			{	
 				// The default is set only after CheckDefaultAnalysisConfigurationFile has run.
