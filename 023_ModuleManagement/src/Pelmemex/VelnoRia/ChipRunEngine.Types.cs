@@ -8,14 +8,14 @@ namespace Pelmemex.VelnoRia
     /// <summary>
     /// The analysis configuration of each application type: gene expression uses the file UIApplication hands in
     /// (ANALYSIS_CONFIG_FILE); melting curve, SNP, digital and immuno runs use AnalysisConfig/&lt;type&gt;/&lt;type&gt;.xml
-    /// beside it, whose folder also holds that type's presentation files.
+    /// beside it (or that file itself when it is the one handed in), whose folder also holds that type's presentation files.
     /// </summary>
     public partial class ChipRunEngine
     {
         public string GetAnalysisConfigFile(VelnoRiaApplications type)
         {
             string configured = m_Data["ANALYSIS_CONFIG_FILE"] as string;
-            if (type == VelnoRiaApplications.GeneExpression || string.IsNullOrEmpty(configured))
+            if (type == VelnoRiaApplications.GeneExpression || string.IsNullOrEmpty(configured) || Path.GetFileName(configured) == type + ".xml")
             {
                 return configured;
             }
