@@ -59,6 +59,7 @@ namespace Pelmemex.VelnoRia
         {
             VelnoRiaApplications type = ChipRunControl.GetSingleton().ApplicationType;
             CZenrevioAlgFW fw = new CZenrevioAlgFW(GetAnalysisConfigFile(type), szFileName);
+            fw.ForceManualFinding = m_bForceManualCornerFinding;
             eAnalysisERROR err = InitFrameWork(fw, type);
             if (err != eAnalysisERROR.ALGO_NO_ERROR)
             {
@@ -85,17 +86,24 @@ namespace Pelmemex.VelnoRia
             return CancellationPendingEvent != null && CancellationPendingEvent();
         }
 
-        // Returns 0 no error, 1 user cancelled, 2 error
+        // Returns 0 no error, 1 user cancelled, 2 error; a failed load of the configuration or analysis throws EngineException
         public int PerformAnalysis()
         {
             eAnalysisERROR err = eAnalysisERROR.ALGO_NO_ERROR;
-            if (m_Analysis == null)
+            try
             {
-                err = StartAnalysis(ChipRunControl.GetSingleton().GetCurrentChipRun().Filename);
+                if (m_Analysis == null)
+                {
+                    err = StartAnalysis(ChipRunControl.GetSingleton().GetCurrentChipRun().Filename);
+                }
+                if (err == eAnalysisERROR.ALGO_NO_ERROR)
+                {
+                    err = m_Analysis.PerformAnalysis();
+                }
             }
-            if (err == eAnalysisERROR.ALGO_NO_ERROR)
+            catch (System.Exception e)
             {
-                err = m_Analysis.PerformAnalysis();
+                throw new EngineException(e.Message);
             }
             if (err == eAnalysisERROR.ALGO_NO_ERROR)
             {
