@@ -13,7 +13,8 @@ using Pelmemex.VelnoRia.ErrorHandle;
 namespace Pelmemex.VelnoRia
 {
     /// <summary>
-    /// Export and reports of the engine: the analysed run's results go to CZenrevioAppDefinition.ExportAll;
+    /// Export and reports of the engine: the analysed run's results go to CZenrevioAppDefinition.ExportAll
+    /// (with the raw-data option, 4, its raw and background intensities to ExportRippingResults);
     /// the HTML reports fill a template from ApplicationData/HtmlReports with the open chip run.
     /// </summary>
     public partial class ChipRunEngine : IEngineExporter, IPrintHtmlReport
@@ -42,7 +43,8 @@ namespace Pelmemex.VelnoRia
             }
             // every section is appended to the target, so an earlier file of that name is replaced
             File.Delete(szOutputFile);
-            eAnalysisERROR err = app.ExportAll(szInputFile, szOutputFile, ChipRunControl.GetSingleton().GetCurrentChipRun());
+            eAnalysisERROR err = (optionIndex == 4) ? app.ExportRippingResults(szInputFile, szOutputFile, ChipRunControl.GetSingleton().GetCurrentChipRun())
+                : app.ExportAll(szInputFile, szOutputFile, ChipRunControl.GetSingleton().GetCurrentChipRun());
             return (err == eAnalysisERROR.OK) ? ModuleConst.RETURN_OK : (int)err;
         }
 
