@@ -27,7 +27,7 @@ namespace Pelmemex.VelnoRia.Tests
                 Directory.Delete(dir, true);
         }
 
-        // J20/J21: sample and reagent .csv plates named by inlet give their names to the chip run's inlets
+        // sample and reagent .csv plates named by inlet give their names to the chip run's inlets
         [Fact]
         public void AnnotationPutsTheCsvSampleAndReagentNamesIntoTheRun()
         {
@@ -44,7 +44,7 @@ namespace Pelmemex.VelnoRia.Tests
             Assert.Equal("Gene12", run.GetReagentMixByInlet(12).ReagentArray[0].Name);
         }
 
-        // J21: a .plt sample plate (SBS96) reaches the chip inlets through its .dsp dispense map
+        // a .plt sample plate (SBS96) reaches the chip inlets through its .dsp dispense map
         [Fact]
         public void AnnotationReadsPlateFilesThroughTheirDispenseMapping()
         {
@@ -86,7 +86,7 @@ namespace Pelmemex.VelnoRia.Tests
             Assert.Equal("PlateB3", run.GetSampleByInlet(10).Name);
         }
 
-        // J20: -analysis saves the results beside the run (and logs to -log); -export writes them as CSV
+        // -analysis saves the results beside the run (and logs to -log); -export writes them as CSV
         [Fact]
         public void AnalysisSavesResultsThatExportWritesAsCsv()
         {
@@ -104,19 +104,27 @@ namespace Pelmemex.VelnoRia.Tests
             Assert.Contains("FAM", File.ReadAllText(csv));
         }
 
-        // J20: the positional form <config> <chiprun> <output> analyses a run that needs it, then exports
+        // the positional form <config> <chiprun> <output> analyses with that configuration, then exports
         [Fact]
-        public void PositionalFormAnalysesAndExports()
+        public void PositionalFormAnalysesWithItsConfigurationAndExports()
         {
-            string bml = InstrumentRun.Write(new RunParameters { Cycles = 30 }, Path.Combine(dir, "run"));
+            RunParameters p = new RunParameters { Cycles = 30 };
+            p.Chamber(6, 3).Ct = 18;
+            string bml = InstrumentRun.Write(p, Path.Combine(dir, "run"));
+            // a threshold no curve reaches gives Ct 999 everywhere
+            string config = Path.Combine(dir, "config", "Threshold.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(config));
+            File.Copy(Path.Combine(root, "AnalysisConfig", "Presentation.xml"), Path.Combine(dir, "config", "Presentation.xml"));
+            File.WriteAllText(config, File.ReadAllText(Path.Combine(root, "AnalysisConfig", "GeneExpression.xml")).Replace("<Algorithm Name=\"AutoCtThresholdGlobal\">",
+                "<Algorithm Name=\"InputCtThresholdGlobal\"><ParameterList><Parameter Index=\"0\" Name=\"Threshold\" DataType=\"double\" Value=\"1000\"/></ParameterList>"));
             string csv = Path.Combine(dir, "results.csv");
             string output;
-            Assert.Equal(0, RunBatch(out output, Path.Combine(root, "AnalysisConfig", "GeneExpression.xml"), bml, csv));
-            Assert.True(File.Exists(Path.Combine(dir, "run", ModuleConst.PROCESS_BIN_FILENAME)), output);
-            Assert.True(File.Exists(csv), output);
+            Assert.Equal(0, RunBatch(out output, config, bml, csv));
+            // the Ct rows of the first section, S12 to S01
+            Assert.All(File.ReadAllLines(csv).Skip(2).Take(12), row => Assert.EndsWith("," + string.Concat(Enumerable.Repeat("999,", 12)), row));
         }
 
-        // J20: a missing chip run, an unknown option or no operation print the help and fail
+        // a missing chip run, an unknown option or no operation print the help and fail
         [Fact]
         public void BadArgumentsPrintTheHelpAndFail()
         {
