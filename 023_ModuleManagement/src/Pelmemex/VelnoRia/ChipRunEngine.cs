@@ -63,7 +63,17 @@ namespace Pelmemex.VelnoRia
                 return -1;
             }
             m_bFileOpen = true;
-            OpenAnalysis(szFileName);
+            try
+            {
+                OpenAnalysis(szFileName);
+            }
+            catch (System.Exception e)
+            {
+                // the analysis configuration that restores the saved results could not be read
+                CloseFile();
+                szError = e.Message;
+                return -1;
+            }
             return 0;
         }
 
