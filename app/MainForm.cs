@@ -124,6 +124,7 @@ namespace Pelmemex.VelnoRia.VelnoRia
         public void Start(string[] args)
         {
             m_Arguments = args;
+            new Pelmemex.VelnoRia.Logging.Log();
             m_App = new VelnoRiaApplication();
             m_App.AddConsoleInterface(this);
             m_App.AddProgressBarWorker(m_LongWorker);

@@ -182,14 +182,17 @@ namespace Pelmemex.VelnoRia.Tests
             XML_FILE_PATH.ApplicationFolderPath = root;
             try
             {
+                // As the program does: the main window creates the Log, the analysis task writes its
+                // outcome, and View > Log Window opens the window afterwards.
                 new Log();
                 FormLogManager form = FormLogManager.GetSingleton();
-                form.Show();
+                form.Hide();
                 FormLogManager.IsLogToFile = true;
-                LogBase.WriteLine("chip run opened");
+                LogBase.WriteLine("The chip run is analysed.");
+                form.Show();
 
-                Assert.Contains("]chip run opened", form.Controls["m_RTB_Message"].Text);
-                Assert.Contains("]chip run opened", File.ReadAllText(FormLogManager.LogFileName));
+                Assert.Contains("]The chip run is analysed.", form.Controls["m_RTB_Message"].Text);
+                Assert.Contains("]The chip run is analysed.", File.ReadAllText(FormLogManager.LogFileName));
                 Assert.Equal("Log", Path.GetFileName(Path.GetDirectoryName(FormLogManager.LogFileName)));
 
                 // The menu shows the same window again after the user closed it.

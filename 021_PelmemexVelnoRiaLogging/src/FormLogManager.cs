@@ -203,12 +203,10 @@ namespace Pelmemex.VelnoRia.Logging {
                 return;
             }
 
-            // While the form is hidden, messages skip the text box and are not shown later. They
-            // stay in LogBase.LogMessage and still reach the file.
+            // Each call reassigns the whole text, so the cost grows with the length of the log.
+            // Messages logged while the form is hidden are shown when it is opened.
+            m_RTB_Message.Text += strMsg;
             if (this.Visible) {
-                // Each call reassigns the whole text, so the cost grows with the length of the
-                // log.
-                m_RTB_Message.Text += strMsg;
                 m_RTB_Message.Focus();
                 m_RTB_Message.SelectionStart = m_RTB_Message.Text.Length;
                 m_RTB_Message.ScrollToCaret();

@@ -9,7 +9,7 @@ namespace Pelmemex.VelnoRia
 {
     /// <summary>
     /// The task beside the run's views: Analyse has the engine analyse the open run in the shell's long task worker,
-    /// with its progress shown here; while it runs the button cancels it.
+    /// with its progress shown here; while it runs the button cancels it. Its outcome also goes to the log (View > Log Window).
     /// </summary>
     [ModuleIdentity(GECommand.GUID_AnalysisTask, "Analysis", "Analyses the chip run", "VelnoRia", ModuleType.Task)]
     public class AnalysisTask : UserControl, ITaskModule, IChangeTreeViewSelection
@@ -126,6 +126,7 @@ namespace Pelmemex.VelnoRia
             m_Analyse.Text = "Analyse";
             int nResult = (e.Error != null) ? 2 : (int)e.Result;
             m_Text.Text = (nResult == 0) ? "The chip run is analysed." : (nResult == 1) ? "The analysis was cancelled." : "The chip run could not be analysed." + ((e.Error != null) ? " " + e.Error.Message : "");
+            Pelmemex.VelnoRia.Logging.LogBase.WriteLine(m_Text.Text);
             m_Bar.Value = (nResult == 0) ? 100 : 0;
             m_Engine.SetData(GECommand.CMD_SetDataPresentation, ModuleUtility.ModuleGUID(this), null);
         }
