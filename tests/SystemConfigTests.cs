@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using Logger;
 using Pelmemex.VelnoRia.Common;
+using Pelmemex.VelnoRia.DataModel;
 using Pelmemex.VelnoRia.DataModel.AcquisitionDataType;
 using Pelmemex.VelnoRia.DataModel.AnalysisResult;
 using Pelmemex.VelnoRia.DataModel.AppDataXMLWrapper;
@@ -113,6 +115,41 @@ namespace Pelmemex.VelnoRia.Tests
             {
                 XML_FILE_PATH.ApplicationFolderPath = savedFolder;
             }
+        }
+
+        [Fact]
+        public void ShippedDataFilesAreReadAndTheLogFileHoldsAMissingConfiguration()
+        {
+            string data = Path.Combine(RepoRoot(), "ApplicationData");
+            Assert.Equal("FAM-MGB,VIC-MGB", ApplicationTemplate.ReadFromFile(Path.Combine(data, "ApplicationTemplates", "TwoColourGenotyping.xml")).GetProbeTypeSignature());
+            Assert.Equal("Green", ColorLookupScheme.ReadFromFile(Path.Combine(data, "ColorLookupTable", "Default.xml")).GetVariableColor("VIC").Name);
+            using (FileStream stream = File.OpenRead(Path.Combine(data, "AssayDatabase", "AssayDatabase.xml")))
+                Assert.Equal("SNP01", GenotypingAssayDatabase.ReadDatabase(null, stream, true, null, null).entireAssayList[0].AssayName);
+
+            // A folder without a system configuration: the error SystemConfigManager logs reaches the log file.
+            string root = Path.Combine(Path.GetTempPath(), "SystemConfigTests_" + Guid.NewGuid().ToString("N"));
+            ConfigurationDictionary config = new ConfigurationDictionary();
+            config["path"] = Path.Combine(root, "Log", "@SessionLogName");
+            FileLogWriter writer = Logger.Logger.CreateWriter<FileLogWriter>(config);
+            writer.IsGlobalActive = true;
+            string savedFolder = XML_FILE_PATH.ApplicationFolderPath, savedDataFolder = DATA_FILE_PATH.ApplicationFolderPath;
+            string savedCwd = Directory.GetCurrentDirectory();
+            try
+            {
+                XML_FILE_PATH.ApplicationFolderPath = root;
+                Directory.SetCurrentDirectory(Path.Combine(root, "Log"));
+                Assert.Equal(-1, new SystemConfigManager().ReadSystemParameters());
+            }
+            finally
+            {
+                Logger.Logger.Writers.Remove(writer);
+                writer.Close();
+                Directory.SetCurrentDirectory(savedCwd);
+                XML_FILE_PATH.ApplicationFolderPath = savedFolder;
+                DATA_FILE_PATH.ApplicationFolderPath = savedDataFolder;
+            }
+            string log = File.ReadAllText(Path.Combine(root, "Log", Logger.Logger.SessionLogName));
+            Assert.Contains("ACQ_CONFIG_FILE_PROCESSING_ERROR; Failed to process " + Path.Combine(root, "SystemConfig"), log);
         }
 
         [Fact]

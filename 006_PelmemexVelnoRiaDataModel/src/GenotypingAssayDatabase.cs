@@ -37,6 +37,11 @@ namespace Pelmemex.VelnoRia.DataModel
         [XmlIgnore]
         public System.IO.FileStream fileStream = null;
 
+        // XmlSerializer needs a parameterless constructor to read the database as XML.
+        public GenotypingAssayDatabase()
+        {
+        }
+
         public GenotypingAssayDatabase(System.IO.FileStream fileStream, Boolean readOnly)
         {
             this.fileStream = fileStream;
@@ -544,6 +549,7 @@ namespace Pelmemex.VelnoRia.DataModel
                 {
                     try
                     {
+                        fileStream.Position = 0;
                         genotypeAssayDatabase = XmlDeserialize<GenotypingAssayDatabase>(fileStream,
                                                                                         callback,
                                                                                         backgroundWorker);
