@@ -303,7 +303,7 @@ namespace Pelmemex.VelnoRia.MatrixUI
             }
             set
             {
-                // Setting Zoom directly skips the 0..MaxZoom clamp and does not invalidate or
+                // Setting Zoom directly skips the ZoomIn/ZoomOut clamp and does not invalidate or
                 // notify listeners, unlike ZoomIn, ZoomOut and FitToWidth.
                 zoom = value;
                 CalculateCellSize();
@@ -540,13 +540,15 @@ namespace Pelmemex.VelnoRia.MatrixUI
         public int ZoomIn()
         {
             int prevZoom = zoom;
-            // Zoom stops at MaxZoom. Listeners are told only when the value actually changed.
-            if (zoom >= maxZoom)
+            // A step is a tenth of the cell width, at least one pixel. Zoom stops at MaxZoom base
+            // cell widths, so a fit's larger zoom can still grow. Listeners are told only when the
+            // value actually changed.
+            if (zoom >= maxZoom * baseCellSize.Width)
             {
                 return zoom;
             }
-            zoom++;
-            zoom = Math.Min(zoom, maxZoom);
+            zoom += Math.Max(1, cellSize.Width / 10);
+            zoom = Math.Min(zoom, maxZoom * baseCellSize.Width);
             if (prevZoom == zoom)
             {
                 return zoom;
@@ -560,12 +562,12 @@ namespace Pelmemex.VelnoRia.MatrixUI
         public int ZoomOut()
         {
             int prevZoom = zoom;
-            // Zoom never goes below 0.
+            // A step is a tenth of the cell width, at least one pixel. Zoom never goes below 0.
             if (zoom <= 0)
             {
                 return zoom;
             }
-            zoom--;
+            zoom -= Math.Max(1, cellSize.Width / 10);
             zoom = Math.Max(zoom, 0);
             if (prevZoom == zoom)
             {
