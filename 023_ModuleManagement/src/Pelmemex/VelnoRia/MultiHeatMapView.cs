@@ -35,6 +35,7 @@ namespace Pelmemex.VelnoRia
         {
             m_Grid.Dock = DockStyle.Fill;
             m_Grid.registryKey = Registry.CurrentUser.CreateSubKey(@"Software\Pelmemex\VelnoRia\MultiHeatMap");
+            m_Grid.ColorSchemePaths = Common.DATA_FILE_PATH.DefaultColorLookupTableDirectory;
             m_Grid.ShowComboBox1 = m_Grid.ShowComboBox2 = m_Grid.ShowCB1Label = m_Grid.ShowCB2Label = true;
             m_Grid.TextCB1Label = "Data";
             m_Grid.TextCB2Label = "Probe";
