@@ -135,15 +135,15 @@ namespace Pelmemex.VelnoRia.MatrixUI
 		}
 
 		/// <summary>
-		/// The visible list keeps OrderedCols order. Every index in [0, Width) that is missing from
-		/// it goes to the hidden list. For example, Width 4 and OrderedCols {2,0} give visible 2,0
-		/// and hidden 1,3.
+		/// The visible list keeps the order the grid draws (DrawColumnList). Every index in [0, Width)
+		/// that is missing from it goes to the hidden list. For example, Width 4 and drawn columns
+		/// {2,0} give visible 2,0 and hidden 1,3.
 		/// </summary>
 		private void LoadDefaultColumns()
 		{
 			listBoxHidden.Items.Clear();
 			listBoxVisible.Items.Clear();
-			foreach (int key in gridlayout.MatrixCtrl.OrderedCols)
+			foreach (int key in gridlayout.MatrixCtrl.DrawColumnList)
 			{
 				Item i = new Item();
 				i.name = gridlayout.MatrixCtrl.ColumnNames[key] as string;
@@ -153,7 +153,7 @@ namespace Pelmemex.VelnoRia.MatrixUI
 			for (int x = 0; x < gridlayout.MatrixCtrl.MatrixSize.Width; x++)
 			{
 				bool foundit = false;
-				foreach (int key in gridlayout.MatrixCtrl.OrderedCols)
+				foreach (int key in gridlayout.MatrixCtrl.DrawColumnList)
 				{
 					if (x == key)
 					{
@@ -176,7 +176,7 @@ namespace Pelmemex.VelnoRia.MatrixUI
 		{
 			listBoxHidden.Items.Clear();
 			listBoxVisible.Items.Clear();
-			foreach (int key in gridlayout.MatrixCtrl.OrderedRows)
+			foreach (int key in gridlayout.MatrixCtrl.DrawRowList)
 			{
 				Item i = new Item();
 				i.name = gridlayout.MatrixCtrl.RowNames[key] as string;
@@ -186,7 +186,7 @@ namespace Pelmemex.VelnoRia.MatrixUI
 			for (int x = 0; x < gridlayout.MatrixCtrl.MatrixSize.Height; x++)
 			{
 				bool foundit = false;
-				foreach (int key in gridlayout.MatrixCtrl.OrderedRows)
+				foreach (int key in gridlayout.MatrixCtrl.DrawRowList)
 				{
 					if (x == key)
 					{
