@@ -251,8 +251,14 @@ namespace Pelmemex.VelnoRia.UIControls
             return ImagePoint(new Point(this.ClientRectangle.Width / 2, this.ClientRectangle.Height / 2)); 
         }
 
+        /// <summary>
+        /// Scrolls so the given image point is in the middle of the view: point (100,50) at zoom 2
+        /// in a 300x200 view scrolls to (50,0).
+        /// </summary>
         public void CenterPoint(Point pt)
         {
+            this.AutoScrollPosition = new Point((int)(pt.X * ZoomScale()) - ClientRectangle.Width / 2, (int)(pt.Y * ZoomScale()) - ClientRectangle.Height / 2);
+            Invalidate();
         }
         
         /// <summary>
