@@ -147,6 +147,8 @@ namespace Pelmemex.VelnoRia.UIControls
             int width = 0;
             foreach (object item in listBox.Items)
                 width = Math.Max(width, TextRenderer.MeasureText(item.ToString(), listBox.Font).Width);
+            // without an image the empty picture box would cover the lines' start
+            picture.Visible = picture.Image != null;
             int left = picture.Image != null ? picture.Right + 4 : 2;
             listBox.SetBounds(left, 2, width + 4, listBox.ItemHeight * listBox.Items.Count);
             return new Size(listBox.Right + 2, Math.Max(listBox.Bottom, picture.Image != null ? picture.Bottom : 0) + 2);
