@@ -122,7 +122,7 @@ namespace Pelmemex.VelnoRia.Tests
         {
             string data = Path.Combine(RepoRoot(), "ApplicationData");
             Assert.Equal("FAM-MGB,VIC-MGB", ApplicationTemplate.ReadFromFile(Path.Combine(data, "ApplicationTemplates", "TwoColourGenotyping.xml")).GetProbeTypeSignature());
-            Assert.Equal("Green", ColorLookupScheme.ReadFromFile(Path.Combine(data, "ColorLookupTable", "Default.xml")).GetVariableColor("VIC").Name);
+            Assert.Equal("Green", ColorLookupScheme.ReadFromFile(Path.Combine(data, "ColorLookupScheme", "Default.xml")).GetVariableColor("VIC").Name);
             using (FileStream stream = File.OpenRead(Path.Combine(data, "AssayDatabase", "AssayDatabase.xml")))
                 Assert.Equal("SNP01", GenotypingAssayDatabase.ReadDatabase(null, stream, true, null, null).entireAssayList[0].AssayName);
 

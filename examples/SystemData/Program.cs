@@ -94,7 +94,7 @@ namespace Pelmemex.VelnoRia.Examples
             else
                 ok = Missing(file);
 
-            file = Path.Combine(DATA_FILE_PATH.DefaultColorLookupTableDirectory, "Default.xml");
+            file = Path.Combine(folder, "ApplicationData", "ColorLookupScheme", "Default.xml");
             ColorLookupScheme scheme = ColorLookupScheme.ReadFromFile(file);
             if (scheme != null)
                 foreach (ColorLookupScheme.ColorLookupSchemeVariable variable in scheme.ColorVariables)
