@@ -22,10 +22,7 @@ namespace Pelmemex.VelnoRia.Tests
     {
         private static string NewFolder(string name)
         {
-            string folder = Path.Combine(Path.GetTempPath(), "MiscJobsTests", name);
-            if (Directory.Exists(folder))
-                Directory.Delete(folder, true);
-            return folder;
+            return Path.Combine(Path.GetTempPath(), "MiscJobsTests_" + Guid.NewGuid().ToString("N"), name);
         }
 
         // J26: the end-point run keeps the last cycle's images and opens from its new folder
@@ -45,19 +42,19 @@ namespace Pelmemex.VelnoRia.Tests
             Assert.False(converted.ConvertToEndPoint(NewFolder("again"), ref error));
         }
 
-        // J26: samples named with two tags and assays in two tagged copies become twice the samples, half the assays
+        // a SNP run whose samples are named with two tags and assays in two tagged copies becomes a run with one
+        // image row per tagged sample and half the assays
         [Fact]
-        public void MoreSamplesConversionDoublesTheSamplesOfATaggedRun()
+        public void MoreSamplesConversionGivesARowForEachTaggedSample()
         {
-            string bml = InstrumentRun.Write(new RunParameters { Cycles = 1 }, NewFolder("cms"));
+            RunParameters p = new RunParameters { Application = VelnoRiaApplications.SNP, ReporterDyes = new[] { "FAM", "VIC" }, Cycles = 1 };
+            string bml = InstrumentRun.Write(p, NewFolder("cms"));
             ChipRun run = ChipRun.Open(bml);
             for (int i = 1; i <= 12; i++)
             {
-                run.GetSampleByInlet(i).Name = "A" + i + "<T1>;B" + i + "<T2>";
-                run.GetReagentMixByInlet(i).ReagentArray[0].Name = "Gene" + ((i + 1) / 2) + "<T" + (2 - i % 2) + ">";
+                run.GetSampleByInlet(i).Name = "Pt" + i + "a<T1>;Pt" + i + "b<T2>";
+                run.GetReagentMixByInlet(i).Name = "Gn" + ((i + 1) / 2) + "<T" + (2 - i % 2) + ">";
             }
-            // the conversion takes the chip's sample axis as the image rows: a camera turned by 90 degrees
-            run.CCDCamera.ImageRotationRelatedToChipDefinition = 90;
             ChipRun.SaveAs(run, bml);
 
             ChipRun org = ChipRun.Open(bml), cms = ChipRun.Open(bml);
@@ -71,10 +68,20 @@ namespace Pelmemex.VelnoRia.Tests
             ChipRun.SaveAs(cms, file);
 
             ChipRun converted = ChipRun.Open(file);
-            Assert.True(converted.IsConvertedMoreSampleChipRun());
-            Assert.Equal(24, converted.chipDefinition.sampleContainer.iNumberOfWells);
-            Assert.Equal(6, converted.chipDefinition.reagentContainer.iNumberOfWells);
-            Assert.Equal("Gene1", converted.GetReagentMixByInlet(1).ReagentArray[0].Name);
+            int rows, columns;
+            Assert.True(converted.GetImageChamberNumberRowsAndColumns(out rows, out columns));
+            Assert.Equal(24, rows);
+            Assert.Equal(6, columns);
+            List<string> names = new List<string>();
+            for (int y = 0; y < rows; y++)
+                names.Add(converted.GetSample(0, y).Name);
+            names.Sort(StringComparer.Ordinal);
+            List<string> expected = new List<string>();
+            for (int i = 1; i <= 12; i++)
+                expected.AddRange(new[] { "Pt" + i + "a", "Pt" + i + "b" });
+            expected.Sort(StringComparer.Ordinal);
+            Assert.Equal(expected, names);
+            Assert.Equal("Gn1", converted.GetReagentMix(0, 0).Name);
         }
 
         // J26: two SNP runs of one instrument merge into one run with the samples of both

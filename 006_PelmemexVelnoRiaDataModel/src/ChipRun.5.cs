@@ -366,8 +366,11 @@ namespace Pelmemex.VelnoRia.DataModel
             this.chipDefinition.Type = this.chipDefinition.Type + "-CMS";
             int numSamples = this.ChipAssaysIterator.NumberOfSamplesPerAssay;
             int totalAssays = numSamples * numTags;
+            // the chamber counts set below are the chip definition's: along its own sample axis, as CreatedCompositeSNPChipRun
+            // reads it (assayAsColumn is the image's, which a camera turned by 90 degrees swaps)
+            bool sampleAsChipColumn = this.chipDefinition.CamberInformation.BlockInfoArray[0].SampleToChamberMappingMethod == ChipDefinition.ChamberInfo.eMappingMethod.MatrixColumn;
 
-            if (assayAsColumn)
+            if (sampleAsChipColumn)
             {
                 this.chipDefinition.CamberInformation.NumOfChambersPerBlock.X = totalAssays;
                 this.chipDefinition.CamberInformation.NumOfBlocks.Y = 1;
@@ -475,7 +478,7 @@ namespace Pelmemex.VelnoRia.DataModel
 
             int totalReagentAssays = this.ChipAssaysIterator.NumberOfAssays / numTags;
 
-            if (assayAsColumn)
+            if (sampleAsChipColumn)
             {
                 this.chipDefinition.CamberInformation.NumOfChambersPerBlock.Y = totalReagentAssays;
             }
