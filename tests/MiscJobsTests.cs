@@ -8,7 +8,11 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using ModuleManagement;
+using ModuleManagement.Commands;
+using ModuleManagement.Constants;
+using Pelmemex.VelnoRia.AnalysisEngine.Framework;
 using Pelmemex.VelnoRia.DataModel;
+using Pelmemex.VelnoRia.DataModel.AnalysisDataType;
 using Pelmemex.VelnoRia.Instrument;
 using Xunit;
 
@@ -84,14 +88,24 @@ namespace Pelmemex.VelnoRia.Tests
             Assert.Equal("Gn1", converted.GetReagentMix(0, 0).Name);
         }
 
-        // J26: two SNP runs of one instrument merge into one run with the samples of both
+        // two SNP runs with different dye ratios merged as Open Multiple does: the merged run opens analysed, the
+        // calls of each block of rows following its own source run
         [Fact]
-        public void MergedSnpRunHoldsTheSamplesOfBothRuns()
+        public void MergedSnpRunCallsFollowEachSourceRun()
         {
+            double[][] ratios = { new[] { 0.9, 0.5, 0.1 }, new[] { 0.1, 0.9, 0.5 } };
             string[] files = new string[2];
             for (int r = 0; r < 2; r++)
             {
-                RunParameters p = new RunParameters { Application = VelnoRiaApplications.SNP, ReporterDyes = new[] { "FAM", "VIC" }, Cycles = 1 };
+                RunParameters p = new RunParameters { Application = VelnoRiaApplications.SNP, ReporterDyes = new[] { "FAM", "VIC" }, Cycles = 1, FirstCycle = 40, Barcode = "Run" + r };
+                for (int x = 0; x < 12; x++)
+                {
+                    for (int y = 0; y < 11; y++)
+                    {
+                        p.Chamber(x, y).Ct = 20;
+                        p.Chamber(x, y).Ratio = ratios[r][y / 4];
+                    }
+                }
                 files[r] = InstrumentRun.Write(p, NewFolder("snp" + r));
                 ChipRun run = ChipRun.Open(files[r]);
                 for (int i = 1; i <= 12; i++)
@@ -99,19 +113,42 @@ namespace Pelmemex.VelnoRia.Tests
                     run.GetSampleByInlet(i).Name = "Run" + r + "Sample" + i;
                     run.GetReagentMixByInlet(i).Name = "Assay" + i;
                 }
+                Assert.True(run.GetSampleByInlet(1).SetTypeByName("NTC"));
                 ChipRun.SaveAs(run, files[r]);
             }
             string error;
             ChipRun merged = ChipRun.CreatedCompositeSNPChipRun(files, out error);
             Assert.True(merged != null, error);
             string file = Path.Combine(NewFolder("snp-merged"), "ChipRun.bml");
-            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(file), "Data"));
+            foreach (string image in Directory.GetFiles(Path.Combine(Path.GetDirectoryName(files[0]), "Data")))
+                File.Copy(image, Path.Combine(Path.GetDirectoryName(file), "Data", Path.GetFileName(image)));
             ChipRun.SaveAs(merged, file);
 
-            ChipRun opened = ChipRun.Open(file);
-            Assert.Equal(24, opened.chipDefinition.sampleContainer.iNumberOfWells);
-            Assert.Equal("Run1Sample12", opened.GetSampleByInlet(24).Name);
-            Assert.Equal(2, ((GenoTypeAppData)opened.ApplicationData).CompositeChipRun.ChipRunNames.Length);
+            ChipRunEngine engine = new ChipRunEngine();
+            engine.InitializeEngine();
+            string config = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(InstrumentRun.DefaultChipDefinitionFolder())), "AnalysisConfig");
+            engine.SetData(GlobalDataGroupNames.ANALYSIS_CONFIG_FILE, "", config);
+            engine.SetData(GenotypingCommand.CMD_SetCompositeChipRun, "", file);
+            object o;
+            engine.GetData(GenotypingCommand.CMD_GetCompositeChipRunError, "", out o);
+            Assert.Null(o);
+            Assert.Equal(0, engine.LoadFile(file, out error));
+            Assert.True(engine.IsDataProcessed());
+            engine.GetData(GECommand.CMD_GetFrameWorkObject, "", out o);
+            CZenrevioAlgFW fw = (CZenrevioAlgFW)o;
+            C2DInt calls = (C2DInt)fw.APP.m_dataObjectList[fw.APP.GetDataIndexFromName("SNPFinalCalls")];
+            for (int y = 0; y < 24; y++)
+            {
+                if (y % 12 == 11)
+                    continue;
+                double ratio = ratios[y / 12][(y % 12) / 4];
+                SNPCallDefinition expected = ratio > 0.7 ? SNPCallDefinition.Allele11 : ratio > 0.3 ? SNPCallDefinition.Allele12 : SNPCallDefinition.Allele22;
+                for (int x = 0; x < 12; x++)
+                    Assert.Equal((int)expected, calls.m_data[x, y]);
+            }
+            engine.CloseFile();
+            engine.DeinitializeEngine();
         }
 
         // J27: one pass closes and reopens the run through the event hub and copies both memory figures

@@ -521,7 +521,9 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
         /// </summary>
         public ErrorHandle.eAnalysisERROR PerformAnalysis()
         {
-            ErrorHandle.eAnalysisERROR err = m_appDefinition.ExcuteCommandList();
+            // a merged SNP run's chamber intensities (RippingResults) are its source runs', not read from its images
+            ErrorHandle.eAnalysisERROR err = (m_chipRun.CompositeChipRun == null) ? m_appDefinition.ExcuteCommandList()
+                : m_appDefinition.UpdateResultsFromAlgorithmName("InitializeManualCalls");
             if (err != ErrorHandle.eAnalysisERROR.ALGO_NO_ERROR)
                 return err;
             m_bDataProcessed = true;

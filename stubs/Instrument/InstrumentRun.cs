@@ -184,6 +184,7 @@ namespace Pelmemex.VelnoRia.Instrument
                     image.DyeUsed = d == 0 ? run.PassiveReferenceDye : run.probeTypeArray[d - 1].ReporterDye;
                     image.DataIndex = f;
                     image.ExposureTime = 1.0;
+                    image.DoseMeterReading = 1.0;
                     image.TC_Temperature = melt ? x : 60;
                     image.CapturedTimeStamp = start.AddSeconds(30 * f);
                     image.ProtocolSegmentIndex = melt ? 0 : 1;
@@ -194,6 +195,7 @@ namespace Pelmemex.VelnoRia.Instrument
                 log.WriteLine("Frame\t" + string.Join("\t", names));
             }
             run.iNumOfImageData = run.ImageDataArrayList.Count;
+            run.CalculateNormalizedDoseMeterValues();
             run.EndTime = start.AddSeconds(30 * frames);
             File.WriteAllText(Path.Combine(DATA_FILE_PATH.ImageDataPath, "RunLog.txt"), log.ToString());
             ChipRun.SaveAs(run, DATA_FILE_PATH.ChipRunFileName);

@@ -4,6 +4,7 @@ using ModuleManagement.Commands;
 using ModuleManagement.Constants;
 using Pelmemex.VelnoRia.AnalysisEngine.Framework;
 using Pelmemex.VelnoRia.DataModel;
+using Pelmemex.VelnoRia.DataModel.AnalysisDataType;
 using Pelmemex.VelnoRia.ErrorHandle;
 
 namespace Pelmemex.VelnoRia
@@ -175,7 +176,71 @@ namespace Pelmemex.VelnoRia
                 case CommonCommand.CMD_SetForceManualCornerFinding:
                     SetForceManualCornerFinding(o is bool && (bool)o);
                     break;
+                case GenotypingCommand.CMD_SetCompositeChipRun:
+                    ChamberFinder finder = ChamberFinder.chamberFinder;
+                    m_Data[GenotypingCommand.CMD_GetCompositeChipRunError] = AnalyseCompositeRun((string)o);
+                    // the open run's analysis goes on with its own chamber finder
+                    ChamberFinder.chamberFinder = finder;
+                    break;
             }
+        }
+
+        // A merged SNP run (ChipRun.CreatedCompositeSNPChipRun) holds the images of its first source run only: each
+        // block of its rows takes the chamber intensities (RippingResults) of the source run its CompositeChipRun lists
+        // for it, analysed here when it has no results, and the merged run is analysed on from them into the
+        // ChipRun.Processed.bin that opening a merged run asks for. The error, or null.
+        private string AnalyseCompositeRun(string szFileName)
+        {
+            string szConfig = GetAnalysisConfigFile(VelnoRiaApplications.SNP);
+            ChipRun run = ChipRun.Open(szFileName);
+            string[] sources = run.CompositeChipRun.ChipRunFileNames;
+            C2D2DBoxData[] rows = new C2D2DBoxData[sources.Length];
+            CZenrevioAlgFW fw;
+            eAnalysisERROR err;
+            for (int i = 0; i < sources.Length; i++)
+            {
+                fw = new CZenrevioAlgFW(szConfig, ChipRun.Open(sources[i]), sources[i]);
+                err = InitFrameWork(fw, VelnoRiaApplications.SNP);
+                if (err == eAnalysisERROR.ALGO_NO_ERROR && !fw.IsProcessed())
+                {
+                    err = fw.APP.ExcuteCommandList();
+                }
+                if (err != eAnalysisERROR.ALGO_NO_ERROR)
+                {
+                    return sources[i] + " could not be analysed (" + err + ").";
+                }
+                rows[i] = (C2D2DBoxData)fw.APP.m_dataObjectList[fw.APP.GetDataIndexFromName("RippingResults")];
+            }
+            fw = new CZenrevioAlgFW(szConfig, run, szFileName);
+            err = InitFrameWork(fw, VelnoRiaApplications.SNP);
+            if (err == eAnalysisERROR.ALGO_NO_ERROR)
+            {
+                int index = fw.APP.GetDataIndexFromName("RippingResults");
+                DataAllocations.CreateData("2D2DBoxData", ref fw.APP.m_dataObjectList[index], fw.APP.m_alDims, "RippingResults");
+                C2D2DBoxData merged = (C2D2DBoxData)fw.APP.m_dataObjectList[index];
+                for (int shoot = 0; shoot < merged.m_data.GetLength(0); shoot++)
+                {
+                    for (int color = 0; color < merged.m_data.GetLength(1); color++)
+                    {
+                        merged.m_data[shoot, color] = new C2DBoxData(fw.APP.m_alDims);
+                        merged.m_data[shoot, color].Init();
+                        for (int i = 0; i < rows.Length; i++)
+                        {
+                            C2DBoxData source = rows[i].m_data[shoot, color];
+                            int ny = source.m_data.GetLength(1);
+                            for (int x = 0; x < source.m_data.GetLength(0); x++)
+                            {
+                                for (int y = 0; y < ny; y++)
+                                {
+                                    merged.m_data[shoot, color].m_data[x, i * ny + y] = source.m_data[x, y];
+                                }
+                            }
+                        }
+                    }
+                }
+                err = fw.PerformAnalysis();
+            }
+            return (err == eAnalysisERROR.ALGO_NO_ERROR) ? null : "The merged chip run could not be analysed (" + err + ").";
         }
     }
 }

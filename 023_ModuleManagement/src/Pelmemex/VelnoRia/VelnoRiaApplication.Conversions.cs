@@ -12,7 +12,8 @@ namespace Pelmemex.VelnoRia
 {
     /// <summary>
     /// The File menu's chip run conversions (end point, more samples) and Open Multiple, which merges
-    /// SNP chip runs. Each writes a new run folder through 006's conversion code; the shell opens it.
+    /// SNP chip runs. Each writes a new run, with the images of its (first) source run, in a folder asked for and
+    /// opens it; a merged run is written with its analysis (ChipRun.Processed.bin), which opening it asks for.
     /// </summary>
     public partial class VelnoRiaApplication : IConvertToEndPoint, IConvertToMoreSample, IOpenMultipleFiles
     {
@@ -79,6 +80,14 @@ namespace Pelmemex.VelnoRia
             string szFile = SaveNewRun(run, fileNames[0], AskForNewRunFolder("Merge SNP Chip Runs"));
             if (szFile == null)
             {
+                return false;
+            }
+            object oError;
+            Engine.SetData(GenotypingCommand.CMD_SetCompositeChipRun, ModuleUtility.ModuleGUID(this), szFile);
+            Engine.GetData(GenotypingCommand.CMD_GetCompositeChipRunError, ModuleUtility.ModuleGUID(this), out oError);
+            if (oError != null)
+            {
+                MessageBox.Show((string)oError, AboutTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
             }
             EventHub.Fire(this, FrameworkEvent.FileOpen, new EventArg<string>(szFile));
