@@ -400,6 +400,24 @@ namespace Pelmemex.VelnoRia
                     }
                 }
             }
+            else if (szName == DATA_INTENSITY && app != null && run.CompositeChipRun != null)
+            {
+                // a merged SNP run's images are its first source run's: its chambers' intensities in the reporter's last
+                // image as its analysis took them from each source run
+                C2D2DBoxData ripping = Result(app, "RippingResults") as C2D2DBoxData;
+                int color = Array.IndexOf(app.m_strDyes, run.GetProbeTypeDyeName(szProbeType));
+                if (ripping == null || color < 0)
+                {
+                    return null;
+                }
+                for (int x = 0; x < columns; x++)
+                {
+                    for (int y = 0; y < rows; y++)
+                    {
+                        values[x, y] = ripping.m_data[app.m_iNumShoots - 1, color].m_data[x, y].ave;
+                    }
+                }
+            }
             else if (szName != DATA_INTENSITY && app != null)
             {
                 int color = Array.IndexOf(app.m_strDyes, run.GetProbeTypeDyeName(szProbeType));
