@@ -19,8 +19,8 @@ using Xunit;
 namespace Pelmemex.VelnoRia.Tests
 {
     /// <summary>
-    /// Chip run conversions (J26) through 006's own code on runs written by the instrument stand-in, and the
-    /// stress test (J27) with the shell's part (FileOpen / CloseOpenFile to the engine) played here.
+    /// Chip run conversions through the data model's own code on runs written by the instrument stand-in, and the
+    /// stress test with the shell's part (FileOpen / CloseOpenFile to the engine) played here.
     /// </summary>
     public class MiscJobsTests
     {
@@ -29,7 +29,7 @@ namespace Pelmemex.VelnoRia.Tests
             return Path.Combine(Path.GetTempPath(), "MiscJobsTests_" + Guid.NewGuid().ToString("N"), name);
         }
 
-        // J26: the end-point run keeps the last cycle's images and opens from its new folder
+        // The end-point run keeps the last cycle's images and opens from its new folder
         [Fact]
         public void EndPointConversionWritesARunWithTheLastCycleThatOpens()
         {
@@ -151,7 +151,7 @@ namespace Pelmemex.VelnoRia.Tests
             engine.DeinitializeEngine();
         }
 
-        // J27: one pass closes and reopens the run through the event hub and copies both memory figures
+        // One pass closes and reopens the run through the event hub and copies both memory figures
         // in a domain of its own: Mono hands a worker's completion to the thread of the first window its domain made
         [Fact]
         public void StressTestPassReopensTheRunAndCopiesTheMemoryFigures()
