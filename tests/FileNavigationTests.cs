@@ -6,7 +6,9 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using ModuleManagement;
+using ModuleManagement.Constants;
 using Pelmemex.VelnoRia.DataModel;
+using Pelmemex.VelnoRia.Instrument;
 using Xunit;
 
 namespace Pelmemex.VelnoRia.Tests
@@ -45,21 +47,29 @@ namespace Pelmemex.VelnoRia.Tests
             Directory.Delete(m_Folder, true);
         }
 
+        // an analysed run of the instrument stand-in, edited and saved into a new folder, reopens there analysed
         [Fact]
         public void EditSavedUnderNewNameIsThereWhenReopened()
         {
+            string szError;
+            string config = Path.Combine(new Uri(GetType().Assembly.CodeBase).LocalPath, "..", "..", "..", "..", "..", "AnalysisConfig", "GeneExpression.xml");
+            m_Engine.SetData(GlobalDataGroupNames.ANALYSIS_CONFIG_FILE, "", Path.GetFullPath(config));
+            Assert.Equal(0, m_Engine.LoadFile(InstrumentRun.Write(new RunParameters(), Path.Combine(m_Folder, "run")), out szError));
+            Assert.Equal(0, m_Engine.PerformAnalysis());
             Assert.Equal(0, m_Engine.SetDataAt(Call, "2,3", ChipRunEngine.GUID, 1));
             Assert.True(m_Engine.IsFileModified(null));
-            string copy = Path.Combine(m_Folder, "Copy.bml");
+            string copy = Path.Combine(m_Folder, "saved", "ChipRun.bml");
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
             Assert.Equal(0, m_Engine.SaveFileAs(copy, "FILE-0002"));
             Assert.False(m_Engine.IsFileModified(null));
             m_Engine.CloseFile();
 
-            string szError;
             Assert.Equal(0, m_Engine.LoadFile(copy, out szError));
+            Assert.True(m_Engine.IsDataProcessed());
             object value;
             m_Engine.GetDataAt(Call, "2,3", ChipRunEngine.GUID, out value);
             Assert.Equal(1, value);
+            Assert.Equal(0, m_Engine.PerformAnalysis());
         }
 
         [Fact]

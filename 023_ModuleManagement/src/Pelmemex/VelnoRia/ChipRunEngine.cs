@@ -1,6 +1,9 @@
 using System.Collections;
+using System.Collections.Generic;
+using System.IO;
 using ModuleManagement;
 using ModuleManagement.Commands;
+using ModuleManagement.Constants;
 using ModuleManagement.Interfaces;
 using Pelmemex.VelnoRia.DataModel;
 
@@ -90,13 +93,41 @@ namespace Pelmemex.VelnoRia
             return 0;
         }
 
+        // into another folder the run's images (Data), calibrations (Cals) and analysis results go beside the new file,
+        // and the analysis goes on from there
         public int SaveFileAs(string szFileName, string szBarcode)
         {
             if (!string.IsNullOrEmpty(szBarcode))
             {
                 ChipRunControl.GetSingleton().Barcode = szBarcode;
             }
-            return SaveFile(szFileName);
+            string szFrom = Path.GetDirectoryName(Path.GetFullPath(ChipRunControl.GetSingleton().GetCurrentChipRun().Filename));
+            string szTo = Path.GetDirectoryName(Path.GetFullPath(szFileName));
+            int result = SaveFile(szFileName);
+            if (result == 0 && szFrom != szTo)
+            {
+                List<string> files = new List<string>(ModuleConst.PROCESS_BIN_FILENAMES);
+                foreach (string szSub in new string[] { "Data", "Cals" })
+                {
+                    if (Directory.Exists(Path.Combine(szFrom, szSub)))
+                    {
+                        Directory.CreateDirectory(Path.Combine(szTo, szSub));
+                        foreach (string file in Directory.GetFiles(Path.Combine(szFrom, szSub)))
+                        {
+                            files.Add(Path.Combine(szSub, Path.GetFileName(file)));
+                        }
+                    }
+                }
+                foreach (string file in files)
+                {
+                    if (File.Exists(Path.Combine(szFrom, file)))
+                    {
+                        File.Copy(Path.Combine(szFrom, file), Path.Combine(szTo, file), true);
+                    }
+                }
+                OpenAnalysis(szFileName);
+            }
+            return result;
         }
 
         public int GetDataAt(string szData, string szDataKey, string szModuleGUID, out object o)
