@@ -10,7 +10,7 @@ namespace Pelmemex.VelnoRia
     /// <summary>
     /// What the views of the open chip run share: the IViewModule members, data from the engine, and the chamber
     /// selection through EventHub (keys are ChipRun.GetChamberID). A view loads the run when it is first shown
-    /// and again, when shown, after the engine or controller reports a change.
+    /// and again, when shown, after the engine or controller reports a change, and then shows the current selection.
     /// </summary>
     public abstract class ChipRunView : UserControl, IViewModule
     {
@@ -24,6 +24,7 @@ namespace Pelmemex.VelnoRia
             TreeNodeName = szName;
             EventHub.AddHandler(FrameworkEvent.SelectionChangedReflect, new SelectionChangedReflect(OnSelectionReflect));
             EventHub.AddHandler(FrameworkEvent.UserCallChanged, new UserCallChangedEvent(OnUserCallChanged));
+            EventHub.AddHandler(FrameworkEvent.BroadcastSelectionResponse, new BroadcaseSelectionEvent(OnSelectionResponse));
         }
 
         protected override void Dispose(bool disposing)
@@ -32,6 +33,7 @@ namespace Pelmemex.VelnoRia
             {
                 EventHub.RemoveHandler(FrameworkEvent.SelectionChangedReflect, new SelectionChangedReflect(OnSelectionReflect));
                 EventHub.RemoveHandler(FrameworkEvent.UserCallChanged, new UserCallChangedEvent(OnUserCallChanged));
+                EventHub.RemoveHandler(FrameworkEvent.BroadcastSelectionResponse, new BroadcaseSelectionEvent(OnSelectionResponse));
             }
             base.Dispose(disposing);
         }
@@ -60,6 +62,7 @@ namespace Pelmemex.VelnoRia
         {
             m_bStale = false;
             LoadRun(Run);
+            EventHub.Fire(this, FrameworkEvent.BroadcastSelectionRequest, new SelectionEventArgs(SelectionProvider ?? string.Empty, null));
             return true;
         }
 
@@ -160,6 +163,15 @@ namespace Pelmemex.VelnoRia
             finally
             {
                 m_bReflecting = false;
+            }
+        }
+
+        // the controller's answer to this view's request for the current selection
+        private void OnSelectionResponse(object sender, SelectionEventArgs ea)
+        {
+            if (sender == this)
+            {
+                OnSelectionReflect(null, ea);
             }
         }
 
