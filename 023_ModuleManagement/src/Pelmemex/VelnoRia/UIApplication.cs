@@ -1877,7 +1877,7 @@ namespace Pelmemex.VelnoRia
             return false;
         }
 
-        // Release the module instances held by this branch of the tree
+        // Release the module instances held by this branch of the tree and dispose its views
         public void CleanTreeBranch(DataTree root)
         {
             if (root == null)
@@ -1894,8 +1894,13 @@ namespace Pelmemex.VelnoRia
                     // The view is decoupled before it is deleted, so the controller and console
                     // drop their event subscriptions to it first.
                     DecoupleViewModule(mi);
+                    IDisposable view = mi.ModuleObject as IDisposable;
                     mi.DeleteModule();
                     arModulesCreated.Remove(mi);
+                    if (view != null)
+                    {
+                        view.Dispose();
+                    }
                 }
 
                 root.Data = null;
