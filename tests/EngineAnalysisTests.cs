@@ -13,7 +13,8 @@ namespace Pelmemex.VelnoRia.Tests
     [Collection("AppPaths")]
     public class EngineAnalysisTests
     {
-        private static string ConfigFile()
+        // AnalysisConfig/GeneExpression.xml of the checkout, found above the test assembly (the other engine tests use it too)
+        internal static string ConfigFile()
         {
             string program = new Uri(typeof(EngineAnalysisTests).Assembly.CodeBase).LocalPath;
             for (DirectoryInfo d = new DirectoryInfo(Path.GetDirectoryName(program)); d != null; d = d.Parent)

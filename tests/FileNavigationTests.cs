@@ -52,8 +52,7 @@ namespace Pelmemex.VelnoRia.Tests
         public void EditSavedUnderNewNameIsThereWhenReopened()
         {
             string szError;
-            string config = Path.Combine(new Uri(GetType().Assembly.CodeBase).LocalPath, "..", "..", "..", "..", "..", "AnalysisConfig", "GeneExpression.xml");
-            m_Engine.SetData(GlobalDataGroupNames.ANALYSIS_CONFIG_FILE, "", Path.GetFullPath(config));
+            m_Engine.SetData(GlobalDataGroupNames.ANALYSIS_CONFIG_FILE, "", EngineAnalysisTests.ConfigFile());
             Assert.Equal(0, m_Engine.LoadFile(InstrumentRun.Write(new RunParameters(), Path.Combine(m_Folder, "run")), out szError));
             Assert.Equal(0, m_Engine.PerformAnalysis());
             Assert.Equal(0, m_Engine.SetDataAt(Call, "2,3", ChipRunEngine.GUID, 1));

@@ -31,7 +31,7 @@ namespace Pelmemex.VelnoRia.Tests
 
             ChipRunEngine engine = new ChipRunEngine();
             engine.InitializeEngine();
-            engine.SetData(GlobalDataGroupNames.ANALYSIS_CONFIG_FILE, "", EngineAnalysisTestsConfig());
+            engine.SetData(GlobalDataGroupNames.ANALYSIS_CONFIG_FILE, "", EngineAnalysisTests.ConfigFile());
             string error;
             Assert.Equal(0, engine.LoadFile(bml, out error));
             Assert.Equal(0, engine.PerformAnalysis());
@@ -51,18 +51,6 @@ namespace Pelmemex.VelnoRia.Tests
             Assert.Equal(beforeX + 7, after.wellx);
             Assert.Equal(beforeY + 5, after.welly);
             engine.DeinitializeEngine();
-        }
-
-        private static string EngineAnalysisTestsConfig()
-        {
-            string program = new System.Uri(typeof(GridEditTests).Assembly.CodeBase).LocalPath;
-            for (DirectoryInfo d = new DirectoryInfo(Path.GetDirectoryName(program)); d != null; d = d.Parent)
-            {
-                string file = Path.Combine(d.FullName, "AnalysisConfig", "GeneExpression.xml");
-                if (File.Exists(file))
-                    return file;
-            }
-            throw new FileNotFoundException("AnalysisConfig/GeneExpression.xml");
         }
     }
 }

@@ -21,13 +21,9 @@ namespace Pelmemex.VelnoRia.Tests
                 ChipRun run = ChipRun.Open(bml);
                 Assert.True(run.GetSample(0, 11).SetTypeByName(ntc) && ChipRun.SaveAs(run, bml));
             }
-            string config = null;
-            for (DirectoryInfo d = new DirectoryInfo(Path.GetDirectoryName(new Uri(typeof(TypeViewsTests).Assembly.CodeBase).LocalPath)); config == null && d != null; d = d.Parent)
-                if (File.Exists(Path.Combine(d.FullName, "AnalysisConfig", "GeneExpression.xml")))
-                    config = Path.Combine(d.FullName, "AnalysisConfig", "GeneExpression.xml");
             ChipRunEngine engine = new ChipRunEngine();
             engine.InitializeEngine();
-            engine.SetData(GlobalDataGroupNames.ANALYSIS_CONFIG_FILE, "", config);
+            engine.SetData(GlobalDataGroupNames.ANALYSIS_CONFIG_FILE, "", EngineAnalysisTests.ConfigFile());
             string error;
             Assert.Equal(0, engine.LoadFile(bml, out error));
             Assert.Equal(0, engine.PerformAnalysis());
