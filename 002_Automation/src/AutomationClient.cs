@@ -100,7 +100,8 @@ namespace Automation {
             IPAddress[] ias = Dns.GetHostAddresses(name);
             if (ias.Length == 0)
                 throw new ApplicationException("No IP address found for client");
-            return String.Format("http://{0}:{1}/{2}",ias[0].ToString(), port, relativeAddress);
+            string hostAddress = ias[0].AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6 ? "[" + ias[0].ToString() + "]" : ias[0].ToString();
+            return String.Format("http://{0}:{1}/{2}", hostAddress, port, relativeAddress);
         }
         /// <summary>
         /// Implement this method and add functionality to client.
