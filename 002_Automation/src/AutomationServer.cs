@@ -361,6 +361,7 @@ namespace Automation {
 			ClientKey ck = new ClientKey();
 		 	ck.Address = address;
 			ck.GUID = guid;
+			lock (clients) {
 			if (! clients.ContainsKey(ck))
 				return false;
             // ensure that locking client is alive before
@@ -377,6 +378,7 @@ namespace Automation {
                     return false;
                 }
             }
+			}
 		}
         private ClientKey? GetClientKey(IAutomationClient value) {
             EqualityComparer<IAutomationClient> clientComparer = EqualityComparer<IAutomationClient>.Default;
