@@ -37,7 +37,7 @@ namespace Automation {
             IPAddress[] ias = Dns.GetHostAddresses(name);
             if (ias.Length == 0)
                 throw new ApplicationException("No IP address found for client");
-            localAddress = ias[0].ToString();
+            localAddress = ias[0].AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6 ? "[" + ias[0].ToString() + "]" : ias[0].ToString();
         }
         /// <summary>
         /// Start the http handler
