@@ -189,7 +189,7 @@ namespace Pelmemex.VelnoRia.UIControls
 
         public PointF GetAnchorPoint(AnchorPosition.Point anchor)
         {
-            return AnchorPosition.GetAnchorPointF(rectFrame, anchor);
+            return AnchorPosition.GetAnchorPointF(new RectangleF(rectFrame.X - rectFrame.Width / 2, rectFrame.Y - rectFrame.Height / 2, rectFrame.Width, rectFrame.Height), anchor);
         }
 
         /// <summary>
