@@ -510,6 +510,7 @@ namespace Pelmemex.VelnoRia.Common.ImagingProcessing
 					BottomUpCluster b = (BottomUpCluster) clusters[j];
 					double curveToCurveDistance = Clustering.L2distance(b1Temp.averageCurve, b.averageCurve);
 					b1Temp.distances[j] = curveToCurveDistance;
+					b.distances[cindex1] = curveToCurveDistance;
 				}
 
 				// remove cluster 2
