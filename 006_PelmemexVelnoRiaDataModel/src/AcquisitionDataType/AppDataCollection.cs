@@ -34,9 +34,9 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
         public bool RetrievePreDefinedAppData(bool bRetrieveDyeInformationOnly)
         {
             // A non-null dye array means a load already ran, so later calls return true without
-            // rereading the file. A first call made with dye-only set to true leaves quenchers and
-            // probe types null for good, even if a later call asks for everything.
-            if (ChemistryData.DyeArray != null)
+            // rereading the file, unless quenchers and probe types are asked for and still missing.
+            if (ChemistryData.DyeArray != null && (bRetrieveDyeInformationOnly ||
+                (ChemistryData.QuencherArray != null && ChemistryData.ProbeTypeArray != null)))
             {
                 return true;
             }
@@ -75,6 +75,9 @@ namespace Pelmemex.VelnoRia.DataModel.AcquisitionDataType
             bResult = PopulateChemistryData(bRetrieveDyeInformationOnly);
             if (!bResult)
             {
+                ChemistryData.DyeArray = null;
+                ChemistryData.QuencherArray = null;
+                ChemistryData.ProbeTypeArray = null;
                 ErrorHandlingManager.ErrorLog(eAcqERROR.APP_DATA_ERROR1,
                     "Failed to retrieve Chemistry Data from  " + XML_FILE_PATH.strAppDataXmlfile);
                 return false;
