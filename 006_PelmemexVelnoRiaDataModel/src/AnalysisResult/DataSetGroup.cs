@@ -59,15 +59,6 @@ namespace Pelmemex.VelnoRia.DataModel.AnalysisResult
             m_WindowRange = null;
         }
 
-        /// <summary>
-        /// The finalizer also empties the list, which can touch a list still shared through
-        /// DataSetList.
-        /// </summary>
-        ~DataSetGroup()
-        {
-            Init();
-        }
-
         public ArrayList DataSetList
         { get { return m_DataSetList; } }
 
