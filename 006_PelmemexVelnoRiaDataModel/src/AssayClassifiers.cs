@@ -495,6 +495,7 @@ namespace Pelmemex.VelnoRia.DataModel
 			result.A1A1 = this.A1A1.Clone();
 			result.A1A2 = this.A1A2.Clone();
 			result.A2A2 = this.A2A2.Clone();
+			result.AnalysisCompatibility = this.AnalysisCompatibility;
 			return result;
 		}
 		/// <summary>
