@@ -61,9 +61,9 @@ namespace Pelmemex.VelnoRia.DataModel
 			set 
 			{ 
 				m_nCalibratorCount = value;
-				// The event names "CalibrationCount", which differs from the property name
-				// CalibratorCount, so bindings listening for CalibratorCount get no update.
-				FirePropertyChangedNotification( "CalibrationCount" );
+				// The event names the property CalibratorCount, so bindings listening for
+				// CalibratorCount get the update.
+				FirePropertyChangedNotification( "CalibratorCount" );
 			}
 		}
 
