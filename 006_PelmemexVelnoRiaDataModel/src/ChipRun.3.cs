@@ -768,8 +768,15 @@ namespace Pelmemex.VelnoRia.DataModel
                 {
                     // Chip inlet locations are 1-based numbers. For example, "5" addresses
                     // ReagentMixArray[4].
-                    int iWell = Convert.ToInt32(wellInfo.Location);
-                    reagent = this.reagentContainer.ReagentMixArray[iWell - 1].GetReagent(ProbeTypeName);
+                    try
+                    {
+                        int iWell = Convert.ToInt32(wellInfo.Location);
+                        reagent = this.reagentContainer.ReagentMixArray[iWell - 1].GetReagent(ProbeTypeName);
+                    }
+                    catch (Exception)
+                    {
+                        reagent = null;
+                    }
                 }
 
                 if (reagent != null)
