@@ -326,7 +326,7 @@ namespace Pelmemex.VelnoRia.DataModel
                 }
             }
             
-            m_bIsCurrentChipRunSaved = true;
+            m_bIsCurrentChipRunSaved = bRes;
             return (bRes);
         }
 
