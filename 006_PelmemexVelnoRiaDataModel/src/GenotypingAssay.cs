@@ -66,7 +66,7 @@ namespace Pelmemex.VelnoRia.DataModel
             foreach (AssayClusterInfoWithChipRunInfo clInfo in clusterInfoListOverChipRuns)
             {
                 IndvClusterInfo ntcInfo = clInfo.NTC;
-                if (ntcInfo.numPoints >= 1)
+                if (ntcInfo != null && ntcInfo.numPoints >= 1)
                 {
                     double[] NTCsMeanDelta = new double[2];
                     for (int i = 0; i < 2; i++)
