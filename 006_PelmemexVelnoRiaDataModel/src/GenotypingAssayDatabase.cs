@@ -263,8 +263,6 @@ namespace Pelmemex.VelnoRia.DataModel
                         GenotypingAssay newAssay = this.entireAssayList[curAssIdx];
                         newAssay.ClusterInfoListOverChipRuns.Add(assayInfo);
                         newAssay.Update(AlignNTCs);
-
-                        this.entireAssayList.Add(newAssay);
                     }
                 }
             }
@@ -448,9 +446,11 @@ namespace Pelmemex.VelnoRia.DataModel
                     }
                     catch (System.IO.IOException)
                     {
+                        throw;
                     }
                     catch (System.Exception)
                     {
+                        throw;
                     }
                 }
             }
@@ -466,6 +466,8 @@ namespace Pelmemex.VelnoRia.DataModel
             }
             try
             {
+                this.fileStream.Seek(0, System.IO.SeekOrigin.Begin);
+                this.fileStream.SetLength(0);
                 Serialize<GenotypingAssayDatabase>(this.fileStream, callback, backgroundWorker);
             }
             catch (System.IO.IOException)
@@ -490,6 +492,8 @@ namespace Pelmemex.VelnoRia.DataModel
             {
                 System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter = new
                     System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                this.fileStream.Seek(0, System.IO.SeekOrigin.Begin);
+                this.fileStream.SetLength(0);
                 formatter.Serialize(this.fileStream, this);
             }
             catch (System.Exception)
