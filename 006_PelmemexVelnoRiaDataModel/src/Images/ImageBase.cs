@@ -124,7 +124,7 @@ namespace Pelmemex.VelnoRia.DataModel.Images
                         {
                             // Adding 0.5 before the cast rounds to nearest: raw 1101, offset 100
                             // and gain 2 give 500.5 + 0.5, stored as 501.
-                            pDst[g * m_size.Width + h] = (ushort)((pDst[g * m_size.Width + h]-dOffset) / dGain+0.5);
+                            pDst[g * m_size.Width + h] = (ushort)Math.Max(0.0, Math.Min(65535.0, (pDst[g * m_size.Width + h]-dOffset) / dGain+0.5));
                         }
                     }
                 }
@@ -176,6 +176,10 @@ namespace Pelmemex.VelnoRia.DataModel.Images
                                     throw new IOException(strErr);
                                 }
                             }                           
+                        }
+                        else
+                        {
+                            return false;
                         }
                     }
                     break;
