@@ -106,7 +106,8 @@ namespace Pelmemex.VelnoRia.DataModel
         #region INotifyPropertyChanged Members
 
         /// <summary>
-        /// Not serialized with the object, since it is a field-like event of a Serializable class.
+        /// Serialized with the object (its backing field has no NonSerialized mark), as saved
+        /// runs that hold proteins expect.
         /// </summary>
         public event PropertyChangedEventHandler PropertyChanged = null;
 
