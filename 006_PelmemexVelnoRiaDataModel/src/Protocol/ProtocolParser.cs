@@ -151,15 +151,13 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol
         }
 
         /// <summary>
-        /// After this call syncLock is null, so a later GetSingleton that finds no instance will
-        /// throw when it tries to lock.
+        /// After this call a later GetSingleton that finds no instance creates a new one.
         /// </summary>
         public static void ReleaseSingleton()
         {
             lock (syncLock)
             {
                 instance = null;
-                syncLock = null;
             }
         }
 
@@ -371,6 +369,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol
         private bool TranslateToScripts_Modified()
         {
             this.Scripts = "";
+            ScriptsMappingList.Clear();
 
             //total slice number in protocol
             int total_slice_num = 0;
