@@ -660,10 +660,10 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
 				{
 					for (int iSlices = 0; iSlices < ps.Slices.Count; iSlices++)
 					{
-						// A step counts only when its segment, repeat and step indices each reach
-						// their own start value. With (0,0,0), the result is the same as the full
+						// A step counts only when it comes at or after the start position, taken in
+						// segment, repeat, step order. With (0,0,0), the result is the same as the full
 						// estimate.
-						if (i >= startSegmentIndex && r >= startRepeatIndex && iSlices >= startSliceIndex)
+						if (i > startSegmentIndex || (i == startSegmentIndex && (r > startRepeatIndex || (r == startRepeatIndex && iSlices >= startSliceIndex))))
 						{
 							ProtocolSliceTemplate pt = (ProtocolSliceTemplate)ps.Slices[iSlices];
 							totalSec += pt.Duration;
