@@ -277,8 +277,9 @@ namespace Pelmemex.VelnoRia.DataModel
                     int col_index = colLoop;
                     if (this.IsWellUsed(col_index, row_index))
                     {
-                        // A used well whose mix or reagent array is null throws here.
+                        // A used well whose mix or reagent array is null is not defined.
                         ReagentMix rMix = this.GetReagentMix(col_index, row_index);
+                        if (rMix == null || rMix.ReagentArray == null) { foo = false; continue; }
                         for (int j = 0; j < rMix.ReagentArray.Length; j++)
                         {
                             if (!rMix.IsReagentMixDefined()) foo = false;
