@@ -413,6 +413,11 @@ namespace Pelmemex.VelnoRia.UIControls
 			{
 				components.Dispose();
 			}
+			if( disposing && (ctrlParent != null) )
+			{
+				ctrlParent.Scroll		-= new ScrollEventHandler( scParent_Event );
+				ctrlParent.SizeChanged	-= new EventHandler( scParent_Event );
+			}
 			base.Dispose( disposing );
 		}
 
