@@ -182,7 +182,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
                         arSegments.Add(sv);
                 }
             }
-            // ZoomToFit and StaticSlice use a factor of 1. Their sizing comes from slice widths in
+            // ZoomToFit, StaticSlice and StaticSegment use a factor of 1. Their sizing comes from slice widths in
             // CalculateDrawRectangle instead.
             switch (ZoomLevel)
             {
@@ -195,6 +195,9 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
                 case FitTypeEnum.Zoom200:
                     fZoomFactor = 2.0f;
                     break;
+                case FitTypeEnum.Zoom300:
+                    fZoomFactor = 3.0f;
+                    break;
                 case FitTypeEnum.Zoom50:
                     fZoomFactor = .50f;
                     break;
@@ -202,6 +205,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
                     this.fZoomFactor = 1.0f;
                     break;
                 case FitTypeEnum.StaticSlice:
+                case FitTypeEnum.StaticSegment:
                     this.fZoomFactor = 1.0f;
                     break;
             }
