@@ -75,6 +75,8 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
             }
         }
         private bool bShowTitle = true;
+        // Set while the name editor is open, so leaving it after Escape or Return commits nothing.
+        private bool bEditingName = false;
 
         public delegate void SliceClickedEventHandler(object sender, SliceClickedEventArgs e);
         public delegate void SegmentClickedEventHandler(object sender, SegmentClickedEventArgs e);
@@ -550,6 +552,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
                 return;
             }
             textBoxEditName.Text = protocolView.ProtocolModel.Name;
+            bEditingName = true;
             tableLayoutPanelEditName.Visible = true;
             textBoxEditName.Focus();
         }
@@ -570,12 +573,14 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
                 return;
             }
             protocolView.ProtocolModel.Name = textBoxEditName.Text;
+            bEditingName = false;
             tableLayoutPanelEditName.Visible = false;
             OnProtocolModified();
         }
 
         private void CancelNameChanges()
         {
+            bEditingName = false;
             tableLayoutPanelEditName.Visible = false;
         }
 
@@ -645,6 +650,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
         /// </summary>
         private void textBoxEditName_Leave(object sender, EventArgs e)
         {
+            if (!bEditingName) return;
             ApplyNameChanges();
         }
 
