@@ -329,12 +329,12 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.HierarchicalClustering
         {
             GeneralMatrix m1 = CalculateSampleMean().Multiply(N);
             GeneralMatrix m2 = m_k.Multiply(beta_0);
-            // mu and S are reassigned locally; the caller's matrices are not changed, so each
-            // round starts from the same sample mean and covariance.
-            mu = m1 + m2;
+            // mu and S are overwritten in place, so the next round's E-step uses the updated
+            // mean and covariance.
+            mu.SetMatrix(0, (int)D - 1, 0, 0, m1 + m2);
             mu.MultiplyEquals(1.0 / beta_k);
 
-            S = new GeneralMatrix((int)D, (int)D, 0.0);
+            S.SetMatrix(0, (int)D - 1, 0, (int)D - 1, new GeneralMatrix((int)D, (int)D, 0.0));
 
             for (int i = 0; i < N; i++)
             {
