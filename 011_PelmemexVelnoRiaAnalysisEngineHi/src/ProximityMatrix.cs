@@ -89,7 +89,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.HierarchicalClustering
                 if (i >= (index1 - 1))
                 {
                     index1Row = i + 1;
-                    if (i >= (index2 - 1))
+                    if (i >= (index2 - 2))
                     {
                         index1Row = i + 2;
                     }
@@ -102,7 +102,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.HierarchicalClustering
                     if (j >= index1)
                     {
                         index1Column = j + 1;
-                        if (j >= index2)
+                        if (j >= (index2 - 1))
                         {
                             index1Column = j + 2;
                         }
