@@ -1314,10 +1314,11 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.HierarchicalClustering
 	        {
 		        logMergeProbability = log_pi_k + logLikelihood;
 
-		        // When pi_k is about 1 there is no split term, and logSplitProbability keeps its
-		        // previous value.
+		        // When pi_k is about 1 there is no split term, and logSplitProbability is set to
+		        // log 0.
 		        if (Math.Abs(log_pi_k - 0) < EPSILON)
 		        {
+			        logSplitProbability = double.NegativeInfinity;
 			        treeConsistentLogMarginalProbability = logLikelihood;
 			        return;
 		        }
