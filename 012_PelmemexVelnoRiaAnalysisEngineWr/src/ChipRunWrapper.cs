@@ -368,6 +368,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
                         if (tmp == value1)//X well number is manually specified
                         {
                             m_iNumXDetectableWells = (Int32)pars[i + 1];
+                            j = m_iNumXDetectableWells;
                             int k;
                             m_pXWellPositions = (Int32*)NativeMethods.Alloc((uint)(j * sizeof(Int32)));
 
@@ -380,6 +381,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
                         if (tmp == value2)//Y well number is manually specified
                         {
                             m_iNumYDetectableWells = (Int32)pars[i + 1];
+                            j = m_iNumYDetectableWells;
                             int k;
                             m_pYWellPositions = (Int32*)NativeMethods.Alloc((uint)(j * sizeof(Int32)));
                             for (k = 0; k < j; k++)
@@ -1178,18 +1180,17 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
                                 }
                                 
                             }
-
-                            if (tmpCount > 0)
-                            {
-                                minLevel1 = tmpCount;
-                                mean1 = sum11 / minLevel1;
-                                maxLevel1 = Math.Sqrt((sum21 - sum11 * sum11 / minLevel1) / minLevel1);
-                            }
-                            else
-                            {
-                                mean1 = 0;
-                                maxLevel1 = 0;
-                            }
+                        }
+                        if (tmpCount > 0)
+                        {
+                            minLevel1 = tmpCount;
+                            mean1 = sum11 / minLevel1;
+                            maxLevel1 = Math.Sqrt((sum21 - sum11 * sum11 / minLevel1) / minLevel1);
+                        }
+                        else
+                        {
+                            mean1 = 0;
+                            maxLevel1 = 0;
                         }
                     }
                     double TH2;
