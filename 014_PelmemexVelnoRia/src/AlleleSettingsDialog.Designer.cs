@@ -539,8 +539,8 @@ namespace Pelmemex.VelnoRia
 			}
 			else
 			{
-				probetype1 = allele1ProbeTypeComboBox.SelectedItem.ToString ();
-				probetype2 = allele2ProbeTypeComboBox.SelectedItem.ToString ();
+				probetype1 = Convert.ToString( allele1ProbeTypeComboBox.SelectedItem );
+				probetype2 = Convert.ToString( allele2ProbeTypeComboBox.SelectedItem );
 			}
 
 			DataModel.GenoTypeLabelingSetup tempSetup = DataModel.GenoTypeLabelingSetup.GetDefault();
@@ -581,8 +581,8 @@ namespace Pelmemex.VelnoRia
 			}
 			else
 			{
-				probetype1 = allele1ProbeTypeComboBox.SelectedItem.ToString ();
-				probetype2 = allele2ProbeTypeComboBox.SelectedItem.ToString ();
+				probetype1 = Convert.ToString( allele1ProbeTypeComboBox.SelectedItem );
+				probetype2 = Convert.ToString( allele2ProbeTypeComboBox.SelectedItem );
 			}
 
 			openFileDialog1.Filter = "Genotyping Label files (*.glb)|*.glb|All files (*.*)|*.*";
