@@ -89,12 +89,14 @@ namespace Logger
             get
                 {
                 bool isActive = false;
-                // The probe carries only this thread's managed ID and no name.
+                // The probe carries this thread's managed ID and name, so entries stored by ID,
+                // by name or by the setter all match it.
                 LogThreadID id = new LogThreadID();
                 id.ID = Thread.CurrentThread.ManagedThreadId;
+                id.Name = Thread.CurrentThread.Name;
                 lock (threadActivations)
                     {
-                    // Active when this thread's ID or the "*" wildcard is listed. IsGlobalActive
+                    // Active when this thread's ID, its name or the "*" wildcard is listed. IsGlobalActive
                     // is not consulted here.
                     isActive = threadActivations.Contains(id) ||
                         threadActivations.Contains(LogThreadID.Any);

@@ -110,7 +110,7 @@ namespace Logger
 
         public static void Write(LogEvent ev)
             {
-            LogThreadID id = new LogThreadID(Thread.CurrentThread.ManagedThreadId, null);
+            LogThreadID id = new LogThreadID(Thread.CurrentThread.ManagedThreadId, Thread.CurrentThread.Name);
             lock (contexts)
                 {
                 foreach (LogContext ctx in contexts.Values)
