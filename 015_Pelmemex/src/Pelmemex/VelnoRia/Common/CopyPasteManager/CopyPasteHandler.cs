@@ -728,13 +728,13 @@ namespace Pelmemex.VelnoRia.Common.CopyPasteManager
                         // 4, and header 1 gets rows 1, 3 and 5, so each block has height 3.
                         // Integer division drops trailing rows when the row count is not a
                         // multiple of the header count. For 7 rows and 2 headers the height is 3,
-                        // but header 0 would visit a fourth row at index 6, past the array height.
+                        // and the trailing row at index 6 is not read.
                         dataBlock.nHeight = csvBlock.NumberDataRows / csvBlock.NumberOfHeaders;
                         dataBlock.nWidth = csvBlock.NumberDataColumns;
                         dataBlock.arData = new string[dataBlock.nHeight, dataBlock.nWidth];
 
                         int nCurrentDataRow = 0;
-                        for (int r = h; r < csvBlock.NumberDataRows; r += csvBlock.NumberOfHeaders)
+                        for (int r = h; r < csvBlock.NumberDataRows && nCurrentDataRow < dataBlock.nHeight; r += csvBlock.NumberOfHeaders)
                         {
                             for (int c = 0; c < dataBlock.nWidth; c++)
                             {
@@ -857,7 +857,7 @@ namespace Pelmemex.VelnoRia.Common.CopyPasteManager
                 // being written a second time.
                 if (item.DataItemLabel == CellMaskLabel) continue;
 
-                DataItem maskItem = this.GetDataItem(CellMaskLabel);
+                DataItem maskItem = (arSelection != null && arSelection.Count > 0 && rcSelection.Width * rcSelection.Height > arSelection.Count && this.bExportCopyMask) ? this.GetDataItem(CellMaskLabel) : null;
 
                 if (item.ContainsData())
                 {
