@@ -276,6 +276,8 @@ namespace Pelmemex.VelnoRia.Common
 
                 // for async thread
                 backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(backgroundWorker_RunWorkerCompleted);
+                if (!this.IsHandleCreated)
+                    this.CreateHandle();
                 backgroundWorker.RunWorkerAsync();
                 base.ShowDialog();
             }
