@@ -19,7 +19,7 @@ namespace Pelmemex.VelnoRia.Common
 			// read the file
 			try
 			{
-				PelmemexXmlHeaderInfo retSystemConfig = (PelmemexXmlHeaderInfo)(soapfrmtr.Deserialize(fromStream));
+				object retSystemConfig = soapfrmtr.Deserialize(fromStream);
 				return retSystemConfig;
 			}
 
