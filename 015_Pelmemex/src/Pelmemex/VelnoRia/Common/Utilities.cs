@@ -502,8 +502,8 @@ namespace Pelmemex.VelnoRia.Common
             else
             {
                 strBuilder = new StringBuilder(
-                    string.Format("\n\tException={0}\n\tMessage={1}\n\tFullText={2}\n\tSource={3}\n\tStackTrace={4}",
-                            e.GetType(),  e.Message, e.ToString(),  e.Source, e.StackTrace));
+                    string.Format("\n\tException={0}\n\tFullText={1}",
+                            null != o ? o.GetType().ToString() : "null", null != o ? o.ToString() : ""));
                 //Log the exception to TraceSource
                 trSource.TraceEvent(TraceEventType.Critical, -1,  strBuilder.ToString());
                 trSource.Flush();
@@ -657,7 +657,7 @@ namespace Pelmemex.VelnoRia.Common
                 return temp;
             }
             //Use MatchCollection to mark the quoted text with a GUID
-            System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex("\"(.*)\"");
+            System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex("\"((?:[^\"]|\"\")*)\"");
             System.Text.RegularExpressions.MatchCollection collection = regex.Matches(temp, 0);
             for (int pos = 0; pos < collection.Count; pos++)
             {
