@@ -701,12 +701,10 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                  if (xe.m_strElementName == "CalibratorIntensity")
                 {
                     error = InitializeDisplayNameAndDataSource(xe, ref HeaderLabel, ref m_CalibratorIntensities);
-                    if (error == eAnalysisERROR.OK)
+                    if (error != eAnalysisERROR.OK)
                     {
                         return error;
                     }
-
-                     m_CalibratorIntensities.Add(-1);
                 }
                  
             }
@@ -898,6 +896,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                         str = sp.m_strValue;
                         
                     }
+                    xeHierarchy.Label = str;
                     // the [Probe Type Name] is a token in the display name.
                     if (xeHierarchy.Label.Contains("[Probe Type Name]"))
                     {
@@ -1976,11 +1975,11 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                     if (sCalled != CPresentation.skipToken)
                     {
                         // The leaf is named after the call type and hangs under lb2. Its FieldName
-                        // is built from the top-level label lb, giving two levels, for example
-                        // "PT1.Spec".
+                        // is built from the second-level label lb2, giving three levels, for
+                        // example "PT1.Calls.Spec".
                         lb3.Type = tt;
                         lb3.Label = sCalled;
-                        lb3.FieldName = lb.FieldName + "." + sCalled;
+                        lb3.FieldName = lb2.FieldName + "." + sCalled;
                         lb2.List.Add(lb3);
                         lb2.Type = lb3.Type;
                         lsUsed.Add(lb3.FieldName);                        
