@@ -207,13 +207,30 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                     maxY = startLine.Y;
             }
 
-            // The fill starts at the midpoint of the bounding box. This is only inside the polygon
-            // for convex or nearly convex shapes. Otherwise the fill may run outside and cover
-            // everything not cut off by value-1 pixels.
+            // The fill starts at the midpoint of the bounding box when it lies inside the polygon
+            // and off the outline. Otherwise the first such pixel in the bounding box is used.
             System.Drawing.Point pt = new System.Drawing.Point((minX + maxX) / 2, (minY + maxY) / 2);                         
-            // If the midpoint already lies on the outline, the fill still spreads from it into all
-            // neighbours that are not 1.
-            FloodFill(pt, ref mask);
+            // When no pixel inside the polygon is left off the outline, no fill is made.
+            for (int y = minY; y <= maxY && !IsFillSeed(points, mask, pt.X, pt.Y); y++)
+                for (int x = minX; x <= maxX && !IsFillSeed(points, mask, pt.X, pt.Y); x++)
+                    pt = new System.Drawing.Point(x, y);
+            if (IsFillSeed(points, mask, pt.X, pt.Y))
+                FloodFill(pt, ref mask);
+        }
+
+        /// <summary> true when (x, y) is inside the mask, not on an outline and inside the polygon </summary>
+        private bool IsFillSeed(System.Drawing.Point[] points, byte[,] mask, int x, int y)
+        {
+            if (x < 0 || x >= mask.GetLength(1) || y < 0 || y >= mask.GetLength(0) || mask[y, x] == 1)
+                return false;
+            bool inside = false;
+            for (int a = 0, b = points.Length - 1; a < points.Length; b = a++)
+            {
+                if ((points[a].Y > y) != (points[b].Y > y) &&
+                    x < (double)(points[b].X - points[a].X) * (y - points[a].Y) / (points[b].Y - points[a].Y) + points[a].X)
+                    inside = !inside;
+            }
+            return inside;
         }
 
 
@@ -444,10 +461,10 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                         }
                     }
 
-                    // Covariance of mask and pixels over the unmasked cells, divided by both
-                    // variances. A flat window gives a zero pixel variance and a non-finite score,
-                    // and a NaN score never replaces the current best.
-                    double correlation = (sy - sm * sp / counter) / (sm2 - sm * sm / counter) / (sp2 - sp * sp / counter);
+                    // Covariance of mask and pixels over the unmasked cells, divided by the square
+                    // root of the product of both variances. A flat window gives a zero pixel
+                    // variance and a non-finite score, and a NaN score never replaces the current best.
+                    double correlation = (sy - sm * sp / counter) / System.Math.Sqrt((sm2 - sm * sm / counter) * (sp2 - sp * sp / counter));
                     // The best score starts at 0, so when no offset scores above zero the initial
                     // position is returned unchanged.
                     if (minCorrelation < correlation)
