@@ -744,6 +744,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                 nCalculateBaseline = m_iNumShoots;
             }
 
+            szLastBaselineRemoveMethod = "";
             m_chiprunWrapper.BaselineRemovalAndThresholds(nStoredBaseline, nCalculateBaseline, fluor, badChamber, initialCq, fluorB, threshold);
 
             return eAnalysisERROR.Success;
