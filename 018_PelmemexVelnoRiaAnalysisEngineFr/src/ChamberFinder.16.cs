@@ -264,13 +264,13 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework {
 						// and 2 names give 24 rows per run; y = 30 maps to index 2 - 1 - 1 = 0, so
 						// the last name covers the lowest rows.
 						int numChipInColumn = m_iNumYWells / gtAppData.CompositeChipRun.ChipRunNames.Length;
-						int chipRunRowIndex = gtAppData.CompositeChipRun.ChipRunNames.Length - 1 - (y / numChipInColumn);
+						int chipRunRowIndex = gtAppData.CompositeChipRun.ChipRunNames.Length - 1 - Math.Min(y / numChipInColumn, gtAppData.CompositeChipRun.ChipRunNames.Length - 1);
 						if (!assayIsColumn)
 						{
 							// The same split is applied along x when assays are not laid out as
 							// columns.
 							numChipInColumn = m_iNumXWells / gtAppData.CompositeChipRun.ChipRunNames.Length;
-							chipRunRowIndex = gtAppData.CompositeChipRun.ChipRunNames.Length - 1 - (x / numChipInColumn);
+							chipRunRowIndex = gtAppData.CompositeChipRun.ChipRunNames.Length - 1 - Math.Min(x / numChipInColumn, gtAppData.CompositeChipRun.ChipRunNames.Length - 1);
 						}
 						sub_chiprun_Name.m_data[x,y] = gtAppData.CompositeChipRun.ChipRunNames[chipRunRowIndex];
 						sub_chiprun_BarCode.m_data[x,y] = gtAppData.CompositeChipRun.ChipRunBarcodes[chipRunRowIndex];
