@@ -119,13 +119,11 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 								correctedForeg /= ave;
 							}
 
-							// Negative values are clamped to 0 because the output is ushort.
-							// Values above 65535 are not clamped, and the unchecked cast wraps
-							// them.
+							// Values are clamped to 0..65535 because the output is ushort.
 							if (correctedForeg < 0)
 								output_WEXY.m_data[shootIdx, colorIdx].m_data[wellColIdx, wellRowIdx] = 0;
 							else
-								output_WEXY.m_data[shootIdx, colorIdx].m_data[wellColIdx, wellRowIdx] = (ushort)(correctedForeg + 0.5);
+								output_WEXY.m_data[shootIdx, colorIdx].m_data[wellColIdx, wellRowIdx] = (ushort)(System.Math.Min(65535.0, correctedForeg) + 0.5);
 						}
 					}
 				}
@@ -185,9 +183,9 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 					for (int wellColIdx = 0; wellColIdx < m_iNumXWells; ++wellColIdx)
 						for (int wellRowIdx = 0; wellRowIdx < m_iNumYWells; ++wellRowIdx)
 						{
-							// Negative decorrelated values are not clamped before the ushort cast.
-							output_WEXY.m_data[shootIdx, 1].m_data[wellColIdx, wellRowIdx] = (ushort)(All_dye_1[count_SigPass] + 0.5);
-							output_WEXY.m_data[shootIdx, 2].m_data[wellColIdx, wellRowIdx] = (ushort)(All_dye_2[count_SigPass] + 0.5);
+							// Negative decorrelated values are clamped to 0 before the ushort cast.
+							output_WEXY.m_data[shootIdx, 1].m_data[wellColIdx, wellRowIdx] = (ushort)(System.Math.Max(0.0, All_dye_1[count_SigPass]) + 0.5);
+							output_WEXY.m_data[shootIdx, 2].m_data[wellColIdx, wellRowIdx] = (ushort)(System.Math.Max(0.0, All_dye_2[count_SigPass]) + 0.5);
 
 							count_SigPass++;
 						}
