@@ -886,8 +886,8 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                     int reagentIndex = GetReagentIndexFromImageIndex(snpIndex);
                     NormalizationInfo normalizationInfo = new NormalizationInfo();
 
-                    // This branch tests validNTCount rather than bContainAnyNTCs. Both remaining
-                    // paths add the 0.1 offset.
+                    // This branch tests validNTCount rather than bContainAnyNTCs. The last path
+                    // adds the 0.1 offset only when it was applied to the data.
                     if (validNTCount != 0)
                     {
                         if (assayDatabase.AlignNTCs)
@@ -933,8 +933,8 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                         normalizationInfo.scaleA1 = scaleX;
                         normalizationInfo.scaleA2 = scaleY;
 
-                        normalizationInfo.transA1 = -c1 - meanCenterX * scaleX + 0.1;
-                        normalizationInfo.transA2 = -c2 - meanCenterY * scaleY + 0.1; 
+                        normalizationInfo.transA1 = -c1 - meanCenterX * scaleX + (bContainAnyNTCs ? 0.1 : 0);
+                        normalizationInfo.transA2 = -c2 - meanCenterY * scaleY + (bContainAnyNTCs ? 0.1 : 0); 
                     }
 
                     normalizationInfo.dosemeterRef = dDoseMeterReference;
