@@ -590,7 +590,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
         {
             // The ratio is the well's standard error over its mean, mapped linearly from
             // dZero..dOne onto 0..1 and clamped.
-            if (dZero - dOne < 0.000001 * dOne)
+            if (Math.Abs(dZero - dOne) < 0.000001 * dOne)
                 dOne = dZero + 0.000001 * dOne;
             double factor = 1.0 / (dOne - dZero);
 
@@ -872,7 +872,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                         dThreshold = Math.Min(dMeanCount + 5 * dMeanDeviation, dMax);
                     else
                     {
-                        double mid = (dMax - dMin) / 2.0;
+                        double mid = (dMax + dMin) / 2.0;
                         if (dMeanCount < mid)
                             dThreshold = Math.Min(dMeanCount + 5 * dMeanDeviation, dMax);
                         else
