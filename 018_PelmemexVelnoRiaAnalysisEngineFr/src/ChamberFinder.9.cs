@@ -138,13 +138,12 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                     bkgdNoAdjust.m_data[0].m_data[xInd2, yInd2] = ConstrainedQuadraticCurveFitting(intensityArr, zHeights,
                                                                                                    smoothWarpedZHeightArr[xInd2, yInd2]);
                     // secondary dye
-                    if (m_iNumShoots == 1)
+                    if (m_iNumShoots >= 1)
                     {
-                        // This branch runs only for a single shot, so the loop covers only index 0
-                        // and reading shot 0 directly matches it.
+                        // The loop reads the channel 1 background of every shot in the z-stack.
                         for (zInd = 0; zInd < m_iNumShoots; zInd++)
                         {
-                            intensityArr[zInd] = chamberData.m_data[0, 1].m_data[xInd2, yInd2].aveBg;
+                            intensityArr[zInd] = chamberData.m_data[zInd, 1].m_data[xInd2, yInd2].aveBg;
                         }
                         bkgdNoAdjust.m_data[1].m_data[xInd2, yInd2] = ConstrainedQuadraticCurveFitting(intensityArr, zHeights,
                                                                                                        smoothWarpedZHeightArr[xInd2, yInd2]);
@@ -522,7 +521,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             ushort aveObjRnd = (ushort)(aveObj / numMaskPixels + 0.5);
             // The variance is taken around the rounded mean, which matches the value the
             // thresholds use.
-            double delObj = aveSqrObj - numMaskPixels * aveObjRnd * aveObjRnd;
+            double delObj = aveSqrObj - (double)numMaskPixels * aveObjRnd * aveObjRnd;
             delObj = Math.Sqrt(delObj / (numMaskPixels - 1));
 
             double percDelObjTmp = delObj / aveObjRnd;
@@ -1073,6 +1072,14 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             double angleCos = Math.Cos(angle);
 
             bool steep = Math.Abs(start.Y - end.Y) > Math.Abs(start.X - end.X);
+            // The width runs along the normal of the line, turned to point down for flat lines and
+            // right for steep ones, the sides that axis-aligned lines have always used.
+            double normalCol = -angleSin, normalRow = angleCos;
+            if ((steep ? normalCol : normalRow) < 0)
+            {
+                normalCol = -normalCol;
+                normalRow = -normalRow;
+            }
 
             int x1 = start.X; int y1 = start.Y;
             int x2 = end.X; int y2 = end.Y;
@@ -1137,10 +1144,10 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                 //draw the short radial directions along the line
                 for (int i = -t2; i <= t1; i++)
                 {
-                    // The width is laid along the normal using cos for rows and sin for columns;
-                    // out-of-range results are clamped onto the border.
-                    int r2 = (int)(r + i * angleCos + 0.5);
-                    int c2 = (int)(c + i * angleSin + 0.5);
+                    // The width is laid along the normal; out-of-range results are clamped onto
+                    // the border.
+                    int r2 = (int)(r + i * normalRow + 0.5);
+                    int c2 = (int)(c + i * normalCol + 0.5);
 
                     r2 = Math.Max(r2, 0);
                     r2 = Math.Min(r2, imgheight - 1);
