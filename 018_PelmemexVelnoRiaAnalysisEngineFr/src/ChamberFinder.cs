@@ -527,7 +527,7 @@ public partial class ChamberFinder
                         ratioSpectralCrossTalkDenominator = image.NormalizedDoseMeterReading;
                         if (ratioSpectralCrossTalkDenominator == 0) ratioSpectralCrossTalkDenominator = 1.0;
                       }
-                      row_image_data[x, y] += (int)(edgeData.m_data[j, 1].m_data[x, y].ave/ratioSpectralCrossTalkDenominator + 0.5);// take the background reference
+                      row_image_data[x, y] += (int)(edgeData.m_data[j, i].m_data[x, y].ave/ratioSpectralCrossTalkDenominator + 0.5);// take the background reference
                     }
                     // The same truncating integer average as the reference. It needs n_shoot of at
                     // least 1.
