@@ -86,9 +86,19 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 		public int TotalNumChamber
 		{
 			get { return m_nTotalNumChamber; }
-			// Changing this does not clear the caches or resize the histogram, so histograms built
-			// earlier stay in use.
-			set { m_nTotalNumChamber = value; }
+			// Changing this clears the caches and resizes the histogram, so histograms are rebuilt
+			// on next use.
+			set
+			{
+				if (m_nTotalNumChamber != value)
+				{
+					m_Histograms = null;
+					m_RatioHistograms = null;
+					m_DiffHistograms = null;
+				}
+				m_nTotalNumChamber = value;
+				nProbabilityHistSize = Math.Max(nMinProbabilityHistSize, value * 5);
+			}
 		}
 
 		public int CalculatePoissonCorrectedCount(int nNumHits)
