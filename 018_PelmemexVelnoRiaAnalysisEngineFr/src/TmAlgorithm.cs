@@ -524,10 +524,10 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             savitzkyGolay = new double[coefficientsSize];
 
 
-            // Passes the ref parameters, which still hold the caller's original sizes, so the
-            // caller never sees the widened sizes set on the fields.
+            // Passes the field sizes, which may have been widened, so the coefficients fill the
+            // whole kernel. The ref parameters keep the caller's original sizes.
             chipRunWrapper.LocalPolynomialRegressionCoefficients(savitzkyGolay,
-                leftFilterSize, rightFilterSize, orderOfDerivatives, degreeOfPolynomials);
+                this.leftFilterSize, this.rightFilterSize, orderOfDerivatives, degreeOfPolynomials);
         }
 
         /// <summary>
@@ -1405,9 +1405,9 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                     break;
                 }
             }
-            // The index is half the count of non-zero entries, clamped into [lower, upper]. For 8
-            // entries of which 3 are zero, lower = 3, (7 - 3 + 1) / 2 = 2, which is raised to 3.
-            int median = (upper - lower + 1) / 2;
+            // The index is lower plus half the count of non-zero entries, clamped into [lower, upper]. For 8
+            // entries of which 3 are zero, lower = 3, 3 + (7 - 3 + 1) / 2 = 5.
+            int median = lower + (upper - lower + 1) / 2;
             median = Math.Max(median, lower);
             median = Math.Min(median, upper);
             return sranges[median];
