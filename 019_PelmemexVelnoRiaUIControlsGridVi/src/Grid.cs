@@ -175,11 +175,11 @@ namespace Pelmemex.VelnoRia.UIControls.GridViewport
 
 			this.BlockSize = blockSize;
 
-			// This constructor only allocates the block array and never fills it; setting Viewport
-			// or laying out chambers will then touch null blocks.
-			this.blocks = new Block[numberOfBlockRows, numberOfBlockColumns];
-
+			// This constructor fills the block array with default blocks before the chamber layout
+			// runs.
 			bool unevenColumns = false;
+			this.InitializeChildElements(unevenColumns);
+
 			this.SetDesignLocationsForUniformLagrangeInterpolatedMaterialConfiguration(unevenColumns);
 		}
 
@@ -337,10 +337,13 @@ namespace Pelmemex.VelnoRia.UIControls.GridViewport
 			float da1 = chamberUnitCellSize.Width;
 			float db1 = chamberUnitCellSize.Height;
 
-			// There is no guard for a single chamber row or column here, so a count of 1 divides
-			// by zero and gives infinite or NaN positions.
-			float dx1 = 2.0f * (da - da1) / (this.numberOfChamberColumns - 1);
-			float dy1 = 2.0f * (db - db1) / (this.numberOfChamberRows - 1);
+			// A single chamber row or column gets a zero step.
+			float dx1 = 0.0f;
+			if (this.numberOfChamberColumns > 1)
+				dx1 = 2.0f * (da - da1) / (this.numberOfChamberColumns - 1);
+			float dy1 = 0.0f;
+			if (this.numberOfChamberRows > 1)
+				dy1 = 2.0f * (db - db1) / (this.numberOfChamberRows - 1);
 
 			float dxw = 0.0f;
 			float dxn = 0.0f;
