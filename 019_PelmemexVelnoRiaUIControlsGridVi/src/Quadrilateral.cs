@@ -615,19 +615,17 @@ namespace Pelmemex.VelnoRia.UIControls.GridViewport
          float _angle2 = (float)Math.Sin((double)(Angle + dAngle));
          this.X[HandleCount].X = this.X[0].X + circleSize * _angle;
          this.X[HandleCount].Y = this.X[0].Y + circleSize * _angle2;
-         // Unrotated setups return early, so the corners stay axis-aligned. Note that a negative
-         // angle also takes this path.
-         if (Angle + dAngle < GraphicsEntity.EPSILON)
+         // Unrotated setups return early, so the corners stay axis-aligned.
+         if (Math.Abs(Angle + dAngle) < GraphicsEntity.EPSILON)
          {
             return;
          }
 
-         // Rotate the remaining handles if necessary
-         for (int handleIndex = 1; handleIndex <= HandleCount; handleIndex++)
+         // Rotate the remaining handles about the centre; the rotation handle at index
+         // HandleCount was placed at the angle above.
+         for (int handleIndex = 1; handleIndex < HandleCount; handleIndex++)
          {
-            // Rotate is called here without a centre argument, unlike elsewhere, and the rotation
-            // includes the rotation handle at index HandleCount.
-            this.X[handleIndex] = Rotate(this.X[handleIndex], Angle + dAngle);
+            this.X[handleIndex] = Rotate(this.X[handleIndex], Angle + dAngle, this.X[0]);
          }
       }
 
