@@ -567,6 +567,7 @@ namespace Pelmemex.VelnoRia.UIControls
                 }
             }
             
+            gc.Dispose();
             OnVisibleAreaChanged();
         }
         public bool HideSelectionOnBitmap
