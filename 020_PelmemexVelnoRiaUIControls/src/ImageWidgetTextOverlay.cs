@@ -170,8 +170,8 @@ namespace Pelmemex.VelnoRia.UIControls
 			return anchorPt;
 		}
 		/// <summary>
-		/// The centre positions use half the width or height without adding Left or Top, so they
-		/// match the true centre only when dockRect starts at (0,0).
+		/// The centre positions use half the width or height added to Left or Top, so they
+		/// match the true centre of dockRect.
 		/// </summary>
 		public PointF GetAnchorPointTo(RectangleF dockRect)
 		{
@@ -179,10 +179,10 @@ namespace Pelmemex.VelnoRia.UIControls
 			switch(DockTo)
 			{
 				case OverlayDock.Center :
-					anchorPt = new PointF(dockRect.Width/2, dockRect.Height/2);
+					anchorPt = new PointF(dockRect.Left + dockRect.Width/2, dockRect.Top + dockRect.Height/2);
 					break;
 				case OverlayDock.TopCenter :
-					anchorPt = new PointF(dockRect.Width/2, dockRect.Top);
+					anchorPt = new PointF(dockRect.Left + dockRect.Width/2, dockRect.Top);
 					break;
 				case OverlayDock.TopRight :
 					anchorPt = new PointF(dockRect.Right, dockRect.Top);
@@ -191,7 +191,7 @@ namespace Pelmemex.VelnoRia.UIControls
 					anchorPt = new PointF(dockRect.Left, dockRect.Top);
 					break;
 				case OverlayDock.BottomCenter :
-					anchorPt = new PointF(dockRect.Width/2, dockRect.Bottom);
+					anchorPt = new PointF(dockRect.Left + dockRect.Width/2, dockRect.Bottom);
 					break;
 				case OverlayDock.BottomRight :
 					anchorPt = new PointF(dockRect.Right, dockRect.Bottom);
@@ -200,10 +200,10 @@ namespace Pelmemex.VelnoRia.UIControls
 					anchorPt = new PointF(dockRect.Left, dockRect.Bottom);
 					break;
 				case OverlayDock.LeftCenter :
-					anchorPt = new PointF(dockRect.Left, dockRect.Height/2);
+					anchorPt = new PointF(dockRect.Left, dockRect.Top + dockRect.Height/2);
 					break;
 				case OverlayDock.RightCenter :
-					anchorPt = new PointF(dockRect.Right, dockRect.Height/2);
+					anchorPt = new PointF(dockRect.Right, dockRect.Top + dockRect.Height/2);
 					break;
 			}
 			return anchorPt;
