@@ -505,8 +505,8 @@ namespace Pelmemex.VelnoRia.MatrixUI
 			for (int i = 0; i < selectedItems.Count; i++)
 			{
 				int index = selectedItems[i];
-				// An item already at the top stays put and is not reselected.
-				if (index != 0)
+				// An item already at the top, or in a selected block there, stays put and is not reselected.
+				if (index != i)
 				{
 					// record the selected item before it is moved
 					selected.Add(listBoxVisible.Items[index]);
@@ -536,11 +536,12 @@ namespace Pelmemex.VelnoRia.MatrixUI
 		{
 			List<object> selected = new List<object>();
 			// Walking from the bottom keeps a selected block together when moving down.
+			int bottom = listBoxVisible.Items.Count - listBoxVisible.SelectedIndices.Count;
 			for (int s = listBoxVisible.SelectedIndices.Count - 1; s >= 0; s--)
 			{
 				int index = listBoxVisible.SelectedIndices[s];
-				// The last item stays put and is not reselected.
-				if (index != listBoxVisible.Items.Count - 1)
+				// The last item, or one in a selected block there, stays put and is not reselected.
+				if (index != bottom + s)
 				{
 					// record the selected item before it is moved
 					selected.Add(listBoxVisible.Items[index]);
