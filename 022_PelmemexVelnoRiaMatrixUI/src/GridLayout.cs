@@ -16,6 +16,7 @@ namespace Pelmemex.VelnoRia.MatrixUI
         private Color headerBackgroundColor = Color.WhiteSmoke;
         private string gridTitle = "No Title";
         private bool showHeaderLabels;
+        private bool showTitle = true;
 
         #region Constructors
 
@@ -104,10 +105,11 @@ namespace Pelmemex.VelnoRia.MatrixUI
         {
             get
             {
-                return panelTitle.Visible;
+                return showTitle;
             }
             set
             {
+                showTitle = value;
                 panelTitle.Visible = value;
                 // The title row height is recomputed whenever the title is shown or hidden.
                 AdjustGridTitleSize();
@@ -149,7 +151,7 @@ namespace Pelmemex.VelnoRia.MatrixUI
         public void AdjustGridTitleSize()
         {
             //-- setup the height of the "Grid Title" control
-            if (!panelTitle.Visible)
+            if (!showTitle)
             {
                 // A hidden title collapses the first table row to zero, so the grid and headers
                 // move up.
@@ -184,7 +186,7 @@ namespace Pelmemex.VelnoRia.MatrixUI
         {
             get
             {
-                if (!panelTitle.Visible)
+                if (!showTitle)
                 {
                     // -1 means the title is hidden, not a height.
                     return -1;
@@ -194,7 +196,7 @@ namespace Pelmemex.VelnoRia.MatrixUI
             set
             {
                 // While the title is hidden the value is dropped, so its row stays at zero.
-                if (panelTitle.Visible)
+                if (showTitle)
                 {
                     tableLayoutPanel1.RowStyles[0].Height = value;
                 }
