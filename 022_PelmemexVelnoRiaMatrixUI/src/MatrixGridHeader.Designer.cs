@@ -13,6 +13,9 @@ namespace Pelmemex.VelnoRia.MatrixUI {
             if (disposing && (components != null)) {
                 components.Dispose();
             }
+            if (disposing && (tooltip != null)) {
+                tooltip.Dispose();
+            }
             base.Dispose(disposing);
         }
 

@@ -44,7 +44,17 @@ namespace Pelmemex.VelnoRia.MatrixUI {
         protected OrientationEnum orientation = OrientationEnum.Corner;
         public OrientationEnum Orientation {
             get { return orientation; }
-            set { orientation = value; }
+            set {
+                orientation = value;
+                if (tooltip == null && orientation != OrientationEnum.Corner) {
+                    tooltip = new SingleTooltipForm();
+                    tooltip.UpdateTooltip +=
+                        new SingleTooltipForm.TooltipUpdateEventHandler(tooltip_UpdateTooltip);
+                    tooltip.AddControl(this);
+                    tooltip.Offset = new Point(20, 20);
+                    tooltip.TipDelayMS = 250;
+                }
+            }
         }
 
         protected MatrixGridCtrl gridctrl = null;
@@ -105,53 +115,54 @@ namespace Pelmemex.VelnoRia.MatrixUI {
                 str = max.ToString();
             }
            
-            Graphics gc = this.CreateGraphics();
-            Rectangle rect = new Rectangle(0, 0, gridctrl.CellSize.Width, gridctrl.CellSize.Height);
-            // if orientation is horz
-            if (Orientation == OrientationEnum.Horz) {
-                float max = 6f;
-                float size = 12f;                
-                rect = new Rectangle(0, 0, gridctrl.CellSize.Width, this.MinHeaderSize.Height);
-                if (FontFitter.FitFont(gc, fontFace, rect, str, MaxFontSize, max, ref size)) {                    
-                    if (ftText != null) ftText.Dispose();
-                    ftText = new Font(fontFace, size);
-                    Size sizo = TextRenderer.MeasureText(str, ftText);
-                    vertText = false;
-                    return sizo.Height+2;
-                }
-                // Set before the loop, so vertical text stays on even when nothing fits.
-                vertText = true;
-                // does not fit horizonatally, try vertically
-                for (int i = MinHeaderSize.Height; i < MaxHeaderSize.Height; ++i) {
-                    size = 12f;
-                    rect = new Rectangle(0, 0, gridctrl.CellSize.Width, i-2);
-                    if (FontFitter.FitFont(gc, fontFace, rect, str, MaxFontSize, max, ref size, true)) {                        
+            using (Graphics gc = this.CreateGraphics()) {
+                Rectangle rect = new Rectangle(0, 0, gridctrl.CellSize.Width, gridctrl.CellSize.Height);
+                // if orientation is horz
+                if (Orientation == OrientationEnum.Horz) {
+                    float max = 6f;
+                    float size = 12f;                
+                    rect = new Rectangle(0, 0, gridctrl.CellSize.Width, this.MinHeaderSize.Height);
+                    if (FontFitter.FitFont(gc, fontFace, rect, str, MaxFontSize, max, ref size)) {                    
                         if (ftText != null) ftText.Dispose();
                         ftText = new Font(fontFace, size);
-                        return i;
-                    }                 
-                }
-                // we couldn't fit it vertically in the largest size
-                if (ftText != null) ftText.Dispose();
-                ftText = new Font(fontFace, MinFontSize);
-                return MaxHeaderSize.Height;
-            } else if (Orientation == OrientationEnum.Vert) {
+                        Size sizo = TextRenderer.MeasureText(str, ftText);
+                        vertText = false;
+                        return sizo.Height+2;
+                    }
+                    // Set before the loop, so vertical text stays on even when nothing fits.
+                    vertText = true;
+                    // does not fit horizonatally, try vertically
+                    for (int i = MinHeaderSize.Height; i < MaxHeaderSize.Height; ++i) {
+                        size = 12f;
+                        rect = new Rectangle(0, 0, gridctrl.CellSize.Width, i-2);
+                        if (FontFitter.FitFont(gc, fontFace, rect, str, MaxFontSize, max, ref size, true)) {                        
+                            if (ftText != null) ftText.Dispose();
+                            ftText = new Font(fontFace, size);
+                            return i;
+                        }                 
+                    }
+                    // we couldn't fit it vertically in the largest size
+                    if (ftText != null) ftText.Dispose();
+                    ftText = new Font(fontFace, MinFontSize);
+                    return MaxHeaderSize.Height;
+                } else if (Orientation == OrientationEnum.Vert) {
                 
-                float max = 12f;
-                float min = MinFontSize;
-                vertText = false;
-                for (int i = MinHeaderSize.Width; i < MaxHeaderSize.Width; ++i) {
-                    max = 12f;
-                    rect = new Rectangle(0, 0, i-2, gridctrl.CellSize.Height);
-                    if (FontFitter.FitFont(gc, fontFace, rect, str, MaxFontSize, min, ref max)) {
-                        if (ftText != null) ftText.Dispose();
-                        ftText = new Font(fontFace, max);
-                        return i;
-                    }                    
-                }   
-                if (ftText != null) ftText.Dispose();
-                ftText = new Font(fontFace, MinFontSize);
-                return MaxHeaderSize.Width;
+                    float max = 12f;
+                    float min = MinFontSize;
+                    vertText = false;
+                    for (int i = MinHeaderSize.Width; i < MaxHeaderSize.Width; ++i) {
+                        max = 12f;
+                        rect = new Rectangle(0, 0, i-2, gridctrl.CellSize.Height);
+                        if (FontFitter.FitFont(gc, fontFace, rect, str, MaxFontSize, min, ref max)) {
+                            if (ftText != null) ftText.Dispose();
+                            ftText = new Font(fontFace, max);
+                            return i;
+                        }                    
+                    }   
+                    if (ftText != null) ftText.Dispose();
+                    ftText = new Font(fontFace, MinFontSize);
+                    return MaxHeaderSize.Width;
+                }
             }
 
             // The corner has a fixed size of 16.
@@ -274,14 +285,6 @@ namespace Pelmemex.VelnoRia.MatrixUI {
         public MatrixGridHeader() {
             
             InitializeComponent();
-            if (this.orientation != OrientationEnum.Corner) {
-                tooltip = new SingleTooltipForm();
-                tooltip.UpdateTooltip +=
-                    new SingleTooltipForm.TooltipUpdateEventHandler(tooltip_UpdateTooltip);
-                tooltip.AddControl(this);
-                tooltip.Offset = new Point(20, 20);
-                tooltip.TipDelayMS = 250;
-            }
         }
 
         void tooltip_UpdateTooltip(object sender, SingleTooltipForm.TooltipUpdateEventArgs e) {
