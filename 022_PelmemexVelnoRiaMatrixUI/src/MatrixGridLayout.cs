@@ -205,7 +205,6 @@ namespace Pelmemex.VelnoRia.MatrixUI
 			/*
 			 * Use the larger font between the two, and adjust both headers to use the same size
 			 */
-			syncHeaders = false;
 			// There are two passes. Calls with true settle each header's font size. After both
 			// headers get the larger size, calls with false return the pixel size of the header
 			// strip for that shared font. Swapping the order would size the panels for fonts that
@@ -697,8 +696,8 @@ namespace Pelmemex.VelnoRia.MatrixUI
 				hzHeaderbmp = matrixGridHeader1.GetBitmap ();
 				vtHeaderbmp = matrixGridHeader2.GetBitmap ();
 				crnHeaderbmp = matrixGridHeader3.GetBitmap ();
-				// Headers go into the image only when both row and column headers are shown.
-				// Otherwise only the grid is drawn, below the title if there is one.
+				// The title, when shown, goes on top. Headers go into the image only when both row
+				// and column headers are shown; otherwise only the grid is drawn below the title.
 				bool bVisible = !splitContainer1.Panel1Collapsed && !splitContainer2.Panel1Collapsed;
 				// The extra pixel on each side leaves room for the one-pixel gap between headers
 				// and grid, matching SplitterWidth 1. The LightGray fill shows through there. A
@@ -716,27 +715,27 @@ namespace Pelmemex.VelnoRia.MatrixUI
 				compositebmp = new System.Drawing.Bitmap (outRect.Width, outRect.Height, PixelFormat.Format24bppRgb);
 				Graphics gc = Graphics.FromImage (compositebmp);
 				gc.FillRectangle (Brushes.LightGray, outRect);
+				int yTitle = 0;
+				if (!splitContainer3.Panel1Collapsed) {
+					Rectangle titleRect = new Rectangle (0, 0, splitContainer3.Panel1.Width, splitContainer3.Panel1.Height);
+					Rectangle rcDest = new Rectangle (0, 0, titleRect.Width, titleRect.Height);
+					Rectangle rcSource = new Rectangle (0, 0, titleRect.Width, titleRect.Height);
+					PaintEventArgs pe = new PaintEventArgs (gc, rcSource);
+					// The title is rendered into its own bitmap the size of the title panel,
+					// then copied to the top of the image.
+					Bitmap titlebmp = new System.Drawing.Bitmap (titleRect.Width, titleRect.Height, PixelFormat.Format24bppRgb);
+					Graphics gc2 = Graphics.FromImage (titlebmp);
+					DrawTitleHeader (gc2, pe, rcSource);
+					gc.DrawImage (titlebmp, rcDest, rcSource, GraphicsUnit.Pixel);
+					titlebmp.Dispose ();
+					yTitle = splitContainer3.Panel1.Height;
+				}
 				if (bVisible) {
-					gc.DrawImage (crnHeaderbmp, 0, 0);
-					gc.DrawImage (hzHeaderbmp, crnHeaderbmp.Width + 1, 0);
-					gc.DrawImage (vtHeaderbmp, 0, crnHeaderbmp.Height + 1);
-					gc.DrawImage (matrixbmp, crnHeaderbmp.Width + 1, crnHeaderbmp.Height + 1);
+					gc.DrawImage (crnHeaderbmp, 0, yTitle);
+					gc.DrawImage (hzHeaderbmp, crnHeaderbmp.Width + 1, yTitle);
+					gc.DrawImage (vtHeaderbmp, 0, yTitle + crnHeaderbmp.Height + 1);
+					gc.DrawImage (matrixbmp, crnHeaderbmp.Width + 1, yTitle + crnHeaderbmp.Height + 1);
 				} else {
-					int yTitle = 0;
-					if (!splitContainer3.Panel1Collapsed) {
-						Rectangle titleRect = new Rectangle (0, 0, splitContainer3.Panel1.Width, splitContainer3.Panel1.Height);
-						Rectangle rcDest = new Rectangle (0, 0, titleRect.Width, titleRect.Height);
-						Rectangle rcSource = new Rectangle (0, 0, titleRect.Width, titleRect.Height);
-						PaintEventArgs pe = new PaintEventArgs (gc, rcSource);
-						// The title is rendered into its own bitmap the size of the title panel,
-						// then copied to the top of the image.
-						Bitmap titlebmp = new System.Drawing.Bitmap (titleRect.Width, titleRect.Height, PixelFormat.Format24bppRgb);
-						Graphics gc2 = Graphics.FromImage (titlebmp);
-						DrawTitleHeader (gc2, pe, rcSource);
-						gc.DrawImage (titlebmp, rcDest, rcSource, GraphicsUnit.Pixel);
-						titlebmp.Dispose ();
-						yTitle = splitContainer3.Panel1.Height;
-					}
 					gc.DrawImage (matrixbmp, 0, yTitle);
 				}
 			} catch {
