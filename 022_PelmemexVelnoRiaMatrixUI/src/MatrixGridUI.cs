@@ -2212,6 +2212,7 @@ namespace Pelmemex.VelnoRia.MatrixUI {
                     if (tableGen == null)
                     {
                         tableGen = new ColorLookupTableGenerator();
+                        sourceColorTable = tableGen;
                     }
                     tableGen.TableName = color_gen.TableName;
                     tableGen.MaxValue = color_gen.MaxValue;
