@@ -97,48 +97,48 @@ namespace Pelmemex.VelnoRia.MatrixUI
                     XmlDocument xmlDoc = new XmlDocument();
                     xmlDoc.LoadXml( strXml );
 
-                    XmlNodeList nodeList = xmlDoc.SelectNodes( "//MatrixMultiGridConfig" );
+                    XmlNodeList nodeList = xmlDoc.SelectNodes( "//MatrixMultiGridConfig/*" );
 
                     foreach ( XmlNode node in nodeList )
                     {
                         if ( node.Name == "showCB1" )
-                            showCB1 = Convert.ToBoolean( node.Value.ToString() );
+                            showCB1 = Convert.ToBoolean( node.InnerText.Trim() );
                         else if ( node.Name == "showCB2" )
-                            showCB2 = Convert.ToBoolean( node.Value.ToString() );
+                            showCB2 = Convert.ToBoolean( node.InnerText.Trim() );
                         else if ( node.Name == "showCB1Label" )
-                            showCB1Label = Convert.ToBoolean( node.Value.ToString() );
+                            showCB1Label = Convert.ToBoolean( node.InnerText.Trim() );
                         else if ( node.Name == "showCB2Label" )
-                            showCB2Label = Convert.ToBoolean( node.Value.ToString() );
+                            showCB2Label = Convert.ToBoolean( node.InnerText.Trim() );
                         else if ( node.Name == "showCB3Label" )
-                            showCB3Label = Convert.ToBoolean( node.Value.ToString() );
+                            showCB3Label = Convert.ToBoolean( node.InnerText.Trim() );
                         else if ( node.Name == "showCB4Label" )
-                            showCB4Label = Convert.ToBoolean( node.Value.ToString() );
+                            showCB4Label = Convert.ToBoolean( node.InnerText.Trim() );
                         else if ( node.Name == "showCB3" )
-                            showCB3 = Convert.ToBoolean( node.Value.ToString() );
+                            showCB3 = Convert.ToBoolean( node.InnerText.Trim() );
                         else if ( node.Name == "showCB4" )
-                            showCB4 = Convert.ToBoolean( node.Value.ToString() );
+                            showCB4 = Convert.ToBoolean( node.InnerText.Trim() );
                         else if ( node.Name == "showButtonColorSpectrumEditor" )
-                            showButtonColorSpectrumEditor = Convert.ToBoolean( node.Value.ToString() );
+                            showButtonColorSpectrumEditor = Convert.ToBoolean( node.InnerText.Trim() );
                         else if ( node.Name == "showButtonMap" )
-                            showButtonMap = Convert.ToBoolean( node.Value.ToString() );
+                            showButtonMap = Convert.ToBoolean( node.InnerText.Trim() );
                         else if ( node.Name == "showButtonLegend" )
-                            showButtonLegend = Convert.ToBoolean( node.Value.ToString() );
+                            showButtonLegend = Convert.ToBoolean( node.InnerText.Trim() );
                         else if ( node.Name == "showButtonPreference" )
-                            showButtonPreference = Convert.ToBoolean( node.Value.ToString() );
+                            showButtonPreference = Convert.ToBoolean( node.InnerText.Trim() );
                         else if ( node.Name == "showButtonZoomIn" )
-                            showButtonZoomIn = Convert.ToBoolean( node.Value.ToString() );
+                            showButtonZoomIn = Convert.ToBoolean( node.InnerText.Trim() );
                         else if ( node.Name == "showButtonZoomOut" )
-                            showButtonZoomOut = Convert.ToBoolean( node.Value.ToString() );
+                            showButtonZoomOut = Convert.ToBoolean( node.InnerText.Trim() );
                         else if ( node.Name == "showLegend" )
-                            showLegend = Convert.ToBoolean( node.Value.ToString() );
+                            showLegend = Convert.ToBoolean( node.InnerText.Trim() );
                         else if ( node.Name == "selectBlocks" )
-                            selectBlocks = Convert.ToBoolean( node.Value.ToString() );
+                            selectBlocks = Convert.ToBoolean( node.InnerText.Trim() );
                         else if ( node.Name == "showRowHeaders" )
-                            showRowHeaders = Convert.ToBoolean( node.Value.ToString() );
+                            showRowHeaders = Convert.ToBoolean( node.InnerText.Trim() );
                         else if ( node.Name == "showColumnHeaders" )
-                            showColumnHeaders = Convert.ToBoolean( node.Value.ToString() );
+                            showColumnHeaders = Convert.ToBoolean( node.InnerText.Trim() );
                         else if ( node.Name == "showTitles" )
-                            showTitles = Convert.ToBoolean( node.Value.ToString() );
+                            showTitles = Convert.ToBoolean( node.InnerText.Trim() );
                     }
                 }
                 catch { return false; }
