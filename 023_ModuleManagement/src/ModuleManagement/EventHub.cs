@@ -78,7 +78,7 @@ namespace ModuleManagement
             {
                 // Every matching entry is removed, so a handler added twice is removed entirely by
                 // one call.
-                if (source[i].Method == remove.Method && remove.Target.Equals(source[i].Target.Target))
+                if (source[i].Method == remove.Method && object.Equals(remove.Target, source[i].Target.Target))
                 {
                     source.RemoveAt(i);
                     // Step back after RemoveAt so the element shifted into slot i is not skipped.
@@ -98,14 +98,14 @@ namespace ModuleManagement
 
             // Handlers whose target has been collected are pruned during the same pass that fires
             // the rest.
-            for (int i = 0; i < source.Count; i++)
+            WeakDelegate[] snapshot = source.ToArray();
+            for (int i = 0; i < snapshot.Length; i++)
             {
                 // Invoke returns false only for a dead target; a handler that throws stops the
                 // loop and leaves later handlers uncalled.
-                if (!source[i].Invoke(sender, e))
+                if (!snapshot[i].Invoke(sender, e))
                 {
-                    source.RemoveAt(i);
-                    i--;
+                    source.Remove(snapshot[i]);
                 }
             }
         }
@@ -273,12 +273,10 @@ namespace ModuleManagement
 
         private static void ReleaseSingleton()
         {
-            // After release syncLock is null, so a later GetSingleton call that finds no instance
-            // would lock on null and throw ArgumentNullException.
+            // A later GetSingleton call that finds no instance creates a new one.
             lock (syncLock)
             {
                 instance = null;
-                syncLock = null;
             }
         }
 
