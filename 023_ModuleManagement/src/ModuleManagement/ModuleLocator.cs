@@ -39,7 +39,7 @@ namespace ModuleManagement
 
 				return m_szModuleDirectory;
 			}
-			set {m_szModuleDirectory = value;}
+			set {m_szModuleDirectory = value; m_aFileInfo = null;}
 		}
 
 		public ModuleItemsCollection Modules

@@ -73,6 +73,7 @@ namespace ModuleManagement
             set
             {
                 m_szModuleDirectory = value;
+                m_aFileInfo = null;
             }
         }
         //-------------------------------------------------------------------------
@@ -165,7 +166,7 @@ namespace ModuleManagement
             // to load simply drops out.
             ModuleItems.Clear();
             // The file list is cached after the first scan, so DLLs added to the folder later are
-            // not seen, and changing ModuleDirectory afterwards does not rescan.
+            // not seen; setting ModuleDirectory clears the cache so the next call rescans.
             if (m_aFileInfo == null)
             {
                 DirectoryInfo info = new DirectoryInfo(ModuleDirectory);
@@ -279,11 +280,10 @@ namespace ModuleManagement
                         if (String.Compare(filtNameVal, moduleItem.Name, true, Thread.CurrentThread.CurrentCulture) != 0)
                             match = false;
                         break;
-                    // The test is inverted: a module matches only when Container differs from the
-                    // filter value.
+                    // A module matches only when Container equals the filter value.
                     case ModuleFilterType.Container:
                         bool filtContVal = (bool)modFilt.Value;
-                        if (moduleItem.Container == filtContVal)
+                        if (moduleItem.Container != filtContVal)
                             match = false;
                         break;
                     case ModuleFilterType.ID:
