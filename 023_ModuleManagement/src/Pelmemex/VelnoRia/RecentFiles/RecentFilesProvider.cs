@@ -328,32 +328,6 @@ namespace Pelmemex.VelnoRia.RecentFiles
             return companyDirectory;
         }
 
-        // this call is only used with the Company directory so there should not be an overlap with these directory names
-        // if it is used with other directories besides the company folder then this code may have to change
-        private string SerachForAssemblyVersionDirectory(string version, string directory)
-        {
-            // An empty result means no folder whose path contains the version string was found at
-            // any depth.
-            string versionDir = string.Empty; // didn't find
-            string[] dirs = Directory.GetDirectories(directory);
-            foreach (string dir in dirs)
-            {
-                // This is a substring test on the full path, so any folder whose path contains the
-                // version text counts as a match.
-                if (!dir.Contains(version))
-                {
-                    // if this directory doesn't contain version then go to it
-                    versionDir = SerachForAssemblyVersionDirectory(version, dir);
-                    if(string.IsNullOrEmpty(versionDir)) // if didn't find at this level continue loop
-                        continue;
-                    break; // version directory has been found so break
-                }
-                versionDir = dir;
-                break;
-            }
-            return versionDir;
-        }
-
         private void RemoveCorruptedUserConfig()
         {
             string appDataPath = Application.LocalUserAppDataPath;
@@ -361,21 +335,12 @@ namespace Pelmemex.VelnoRia.RecentFiles
             // Config files live under the local app data tree, whose path contains the company
             // folder; the search starts there.
             string dir = GetCompanyDirectory(appDataPath);
-            Assembly processAssembly = Assembly.GetEntryAssembly();
-            string assemblyVersion = processAssembly.GetName().Version.ToString();
-            string versionPath = SerachForAssemblyVersionDirectory(assemblyVersion, dir);
-            // When no version folder is found, the whole company folder is deleted, which takes
-            // the settings of every product under it.
-            if (string.IsNullOrEmpty(versionPath))
+            // User settings live in <company>/<FriendlyName>_<evidence>_<hash>/ (.NET adds a
+            // version folder below it, Mono keeps user.config in it directly). Only this
+            // application's folders are deleted, so all its versions lose their user settings.
+            foreach (string configDir in Directory.GetDirectories(dir, AppDomain.CurrentDomain.FriendlyName + "_*"))
             {
-                RemoveDirectory(dir);
-            }
-            else
-            {
-                // The parent of the version folder is deleted, so all versions of this application
-                // lose their user settings, not only the current one.
-                string updatedPath = Path.GetDirectoryName(versionPath);
-                RemoveDirectory(updatedPath);
+                RemoveDirectory(configDir);
             }
         }
 
