@@ -162,6 +162,10 @@ namespace Pelmemex.VelnoRia
 
         private void button1_Click(object sender, EventArgs e)
         {
+            if (backgroundWorker1.IsBusy)
+            {
+                return;
+            }
             object chipRun = null;
             // Returns without starting the test when no ChipRun object is available.
             engine.GetData("ChipRun Object", ModuleManagement.ModuleUtility.ModuleGUID(this), out chipRun);
@@ -206,7 +210,7 @@ namespace Pelmemex.VelnoRia
             // Math.Max keeps Maximum at 0 when iterations is 0, so it never falls below Minimum.
             progressBar1.Maximum = Math.Max(0, p.iterations-1);
 
-            // RunWorkerAsync throws if a run is still in progress.
+            // A click while a run is in progress returns at the top.
             backgroundWorker1.RunWorkerAsync(p);
         }
 
