@@ -3,7 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using DotNetMatrix;
+using Pelmemex.VelnoRia.AnalysisEngine.Framework;
 using Pelmemex.VelnoRia.AnalysisEngine.HierarchicalClustering;
 using Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp;
 using Pelmemex.VelnoRia.Common.ImagingProcessing;
@@ -229,6 +231,91 @@ namespace Pelmemex.VelnoRia.Tests
                     Assert.Equal(100, box.aveBg);
                 }
             }
+        }
+
+        [Fact]
+        public void CurveBottomUpClusteringMergesByTheCurrentDistances()
+        {
+            // Merging curves 1 and 2 first leaves curve 0 nearest to the merged pair, not to curve 4.
+            double[][] curves = { new double[] { 0, 4, 0, 0, 0 }, new double[] { 0, 10, 0, 0, 0 }, new double[] { 0, 8, 0, 0, 0 },
+                new double[] { 0, 0, 0, 8, 0 }, new double[] { 0, 5, 0, 5, 0 } };
+            int[] labels = new int[5];
+            double[] confidences = new double[5];
+            int n;
+
+            Assert.True(Clustering.CurveBottomUpClustering(curves, ref labels, ref confidences, out n, 0.9));
+
+            Assert.Equal(3, n);
+            Assert.Equal(labels[0], labels[1]);
+            Assert.Equal(labels[0], labels[2]);
+            Assert.NotEqual(labels[0], labels[4]);
+        }
+
+        [Fact]
+        public void RemovingAPairKeepsTheDistancesOfTheOtherItems()
+        {
+            foreach (int[] pair in new[] { new[] { 0, 3 }, new[] { 0, 1 } })
+            {
+                ProximityMatrix m = new ProximityMatrix(5);
+                for (int i = 1; i < 5; i++)
+                    for (int j = 0; j < i; j++)
+                        m[i, j] = 10 * i + j;
+
+                m.RemovePair(pair[1], pair[0]);
+
+                int[] kept = Enumerable.Range(0, 5).Where(k => !pair.Contains(k)).ToArray();
+                for (int i = 1; i < 3; i++)
+                    for (int j = 0; j < i; j++)
+                        Assert.Equal(10 * kept[i] + kept[j], m[i, j]);
+            }
+        }
+
+        [Fact]
+        public void TmRangeNormalizationTakesTheMedianOfTheNonZeroRanges()
+        {
+            TmAlgorithm tm = new TmAlgorithm(null, null, null, 40, 2, 1, 8, 60, 95, 0.5, false, false, true);
+            MethodInfo median = typeof(TmAlgorithm).GetMethod("GetMedianRange", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            Assert.Equal(3.0, (double)median.Invoke(tm, new object[] { new double[] { 0, 5, 0, 1, 4, 0, 2, 3 } }));
+        }
+
+        [Fact]
+        public void DigitalBlockBaselineIsRefinedOverTheWholeBlockInEachPass()
+        {
+            // One column of three chambers with flat baselines 1.0, 1.1 and 5.0: each pass keeps all
+            // three, so the block's baseline is their mean, 2.37, and comes off every chamber.
+            double[] levels = { 1.0, 1.1, 5.0 };
+            C2D2DDouble ratio = new C2D2DDouble(new ArrayList { 1, 3, 40, 2 });
+            C2D2DDouble removed = new C2D2DDouble(new ArrayList { 1, 3, 40, 2 });
+            ratio.Init();
+            removed.Init();
+            for (int s = 0; s < 40; s++)
+            {
+                for (int c = 0; c < 2; c++)
+                {
+                    ratio.m_data[s, c] = new C2DDouble(new ArrayList { 1, 3 });
+                    ratio.m_data[s, c].Init();
+                    removed.m_data[s, c] = new C2DDouble(new ArrayList { 1, 3 });
+                    removed.m_data[s, c].Init();
+                    for (int y = 0; y < 3; y++)
+                        ratio.m_data[s, c].m_data[0, y] = levels[y] + 0.01 * Math.Sin(s);
+                }
+            }
+            C1D2DInt corner = new C1D2DInt(new ArrayList { 1, 3, 40, 2 });
+            corner.Init();
+            corner.m_data[1] = new C2DInt(new ArrayList { 1, 3 });
+            corner.m_data[1].Init();
+            C1D2DDouble thresholds = new C1D2DDouble(new ArrayList { 1, 3, 40, 2 });
+            thresholds.Init();
+            thresholds.m_data[1] = new C2DDouble(new ArrayList { 1, 3 });
+            thresholds.m_data[1].Init();
+            for (int y = 0; y < 3; y++)
+                corner.m_data[1].m_data[0, y] = 30;
+
+            Assert.True(Wrapper(40, 1, 3).DIDBlockBaselineLinearRemovalAndThresholds(0, 0, 0, 2, 1, 3, 0, 40, 5, 40, ratio, corner, thresholds, 0, removed, thresholds));
+
+            for (int y = 0; y < 3; y++)
+                Assert.Equal(levels[y] - levels.Average(), removed.m_data[20, 1].m_data[0, y], 1);
         }
     }
 }
