@@ -1,8 +1,11 @@
 using System;
 using System.IO;
 using ModuleManagement;
+using ModuleManagement.Commands;
 using ModuleManagement.Constants;
+using Pelmemex.VelnoRia.AnalysisEngine.Framework;
 using Pelmemex.VelnoRia.DataModel;
+using Pelmemex.VelnoRia.DataModel.AnalysisDataType;
 using Pelmemex.VelnoRia.Instrument;
 using Pelmemex.VelnoRia.MatrixUI;
 using Xunit;
@@ -124,6 +127,26 @@ namespace Pelmemex.VelnoRia.Tests
                 foreach (HeatMapDataItem item in ((HeatMapData)map).HeatMapDataItems)
                     Assert.InRange((double)item.Value, 1, 6000);
                 Assert.True((double)((HeatMapData)map).HeatMapDataItems[0].Value > (double)((HeatMapData)map).HeatMapDataItems[47].Value + 1000);
+            }
+            finally
+            {
+                engine.DeinitializeEngine();
+            }
+        }
+
+        // an immuno run of two shots fits the reporter channel's background over both shots
+        [Fact]
+        public void ImmunoZStackFitsTheReporterBackgroundOfEveryShot()
+        {
+            RunParameters p = new RunParameters { ChipType = "I48.48", Application = VelnoRiaApplications.ImmunoMatrix, ReporterDyes = new[] { "FAM" }, Cycles = 2 };
+            ChipRunEngine engine = Analysed(p, "immuno-z");
+            try
+            {
+                object o;
+                engine.GetData(GECommand.CMD_GetFrameWorkObject, "", out o);
+                CZenrevioAlgFW fw = (CZenrevioAlgFW)o;
+                C1D2DInt background = (C1D2DInt)fw.APP.m_dataObjectList[fw.APP.GetDataIndexFromName("ImmunoBackgroundNoAdjust")];
+                Assert.InRange(background.m_data[1].m_data[10, 10], InstrumentRun.Background - 100, InstrumentRun.Background + 100);
             }
             finally
             {
