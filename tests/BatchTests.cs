@@ -41,6 +41,7 @@ namespace Pelmemex.VelnoRia.Tests
             ChipRun run = ChipRun.Open(bml);
             Assert.Equal("Batch Samples", run.sampleContainer.Name);
             Assert.Equal("Patient7", run.GetSampleByInlet(7).Name);
+            Assert.Equal("Patient8, left", run.GetSampleByInlet(8).Name);
             Assert.Equal("Gene12", run.GetReagentMixByInlet(12).ReagentArray[0].Name);
         }
 
