@@ -138,6 +138,20 @@ namespace Pelmemex.VelnoRia.Tests
             Assert.Equal(PasteHandlerResult.eSuccess, result);
             Assert.Equal(12.0, ct.DataArray[1, 2]);
             Assert.Equal("n01", name.DataArray[0, 1]);
+
+            // two stacked labels take the rows below them in turn; a trailing odd row is left out
+            sta = new Thread(() =>
+            {
+                System.Windows.Forms.Clipboard.SetText("Ct\nName\n1\t2\t3\na\tb\tc\n4\t5\t6\n");
+                result = handler.ProcessClipboard(new List<Point> { new Point(0, 0) });
+            });
+            sta.SetApartmentState(ApartmentState.STA);
+            sta.Start();
+            sta.Join();
+
+            Assert.Equal(PasteHandlerResult.eSuccess, result);
+            Assert.Equal(3.0, ct.DataArray[0, 2]);
+            Assert.Equal("b", name.DataArray[0, 1]);
         }
     }
 }
