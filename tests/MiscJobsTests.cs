@@ -200,7 +200,10 @@ namespace Pelmemex.VelnoRia.Tests
                     calls.Add("shown");
                     try
                     {
-                        form.GetType().GetMethod("button1_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
+                        MethodInfo start = form.GetType().GetMethod("button1_Click", BindingFlags.Instance | BindingFlags.NonPublic);
+                        start.Invoke(form, new object[] { null, EventArgs.Empty });
+                        // a second Start while the pass runs is ignored
+                        start.Invoke(form, new object[] { null, EventArgs.Empty });
                     }
                     catch (Exception ex)
                     {
