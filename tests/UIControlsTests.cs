@@ -164,5 +164,31 @@ namespace Pelmemex.VelnoRia.Tests
                 Assert.Equal(3, clicked.ColumnIndex);
             }
         }
+
+        // the column order form moves a selected block as one, and leaves a block already at an end where it is
+        [Fact]
+        public void ColumnOrderFormMovesASelectedBlockAsOne()
+        {
+            MatrixGridLayout layout = new MatrixGridLayout();
+            layout.MatrixCtrl.InitMatrixArray(4, 1);
+            using (CustomOrderForm form = new CustomOrderForm(layout, CustomOrderForm.OrderType.Columns, null))
+            {
+                ListBox visible = (ListBox)typeof(CustomOrderForm).GetField("listBoxVisible", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+                Action<string, int, int> move = (method, first, second) =>
+                {
+                    visible.ClearSelected();
+                    visible.SetSelected(first, true);
+                    visible.SetSelected(second, true);
+                    typeof(CustomOrderForm).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, null);
+                };
+
+                move("MoveSelectionUp", 0, 1);
+                Assert.Equal(new[] { 0, 1, 2, 3 }, layout.MatrixCtrl.OrderedCols);
+                move("MoveSelectionDown", 2, 3);
+                Assert.Equal(new[] { 0, 1, 2, 3 }, layout.MatrixCtrl.OrderedCols);
+                move("MoveSelectionUp", 1, 2);
+                Assert.Equal(new[] { 1, 2, 0, 3 }, layout.MatrixCtrl.OrderedCols);
+            }
+        }
     }
 }
