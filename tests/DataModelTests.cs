@@ -131,6 +131,15 @@ namespace Pelmemex.VelnoRia.Tests
             Assert.True(loaded.LoadFromFile(file));
             Assert.Equal(new Size(5, 3), loaded.size);
             Assert.Equal(pixels, (ushort[])loaded.PixelData);
+
+            // the amplifier's offset and gain correct the pixels; one below the offset reads 0
+            BMImage corrected = new BMImage();
+            corrected.NumberOfXAmplifier = 1;
+            corrected.NumberOfYAmplifier = 1;
+            corrected.AmplifierParamsArray = new[] { new _AmplifierParams { dOffset = 100, dGain = 2 } };
+            Assert.True(corrected.LoadFromFile(file));
+            Assert.Equal(0, ((ushort[])corrected.PixelData)[0]);
+            Assert.Equal(1954, ((ushort[])corrected.PixelData)[1]);
         }
 
         [Fact]
