@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -88,14 +89,17 @@ namespace Pelmemex.VelnoRia.Tests
             Assert.Equal("Gn1", converted.GetReagentMix(0, 0).Name);
         }
 
-        // two SNP runs with different dye ratios merged as Open Multiple does: the merged run opens analysed, the
-        // calls of each block of rows following its own source run
-        [Fact]
-        public void MergedSnpRunCallsFollowEachSourceRun()
+        // SNP runs with different dye ratios merged as Open Multiple does: the merged run opens analysed, the
+        // calls of each block of rows following its own source run (five runs do not share the 12 columns evenly)
+        [Theory]
+        [InlineData(2)]
+        [InlineData(5)]
+        public void MergedSnpRunCallsFollowEachSourceRun(int count)
         {
-            double[][] ratios = { new[] { 0.9, 0.5, 0.1 }, new[] { 0.1, 0.9, 0.5 } };
-            string[] files = new string[2];
-            for (int r = 0; r < 2; r++)
+            double[] levels = { 0.9, 0.5, 0.1 };
+            double[][] ratios = Enumerable.Range(0, count).Select(r => Enumerable.Range(0, 3).Select(k => levels[(k + 3 * count - r) % 3]).ToArray()).ToArray();
+            string[] files = new string[count];
+            for (int r = 0; r < count; r++)
             {
                 RunParameters p = new RunParameters { Application = VelnoRiaApplications.SNP, ReporterDyes = new[] { "FAM", "VIC" }, Cycles = 1, FirstCycle = 40, Barcode = "Run" + r };
                 for (int x = 0; x < 12; x++)
@@ -138,7 +142,7 @@ namespace Pelmemex.VelnoRia.Tests
             engine.GetData(GECommand.CMD_GetFrameWorkObject, "", out o);
             CZenrevioAlgFW fw = (CZenrevioAlgFW)o;
             C2DInt calls = (C2DInt)fw.APP.m_dataObjectList[fw.APP.GetDataIndexFromName("SNPFinalCalls")];
-            for (int y = 0; y < 24; y++)
+            for (int y = 0; y < 12 * count; y++)
             {
                 if (y % 12 == 11)
                     continue;
