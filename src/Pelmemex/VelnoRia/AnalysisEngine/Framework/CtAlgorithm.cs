@@ -174,11 +174,11 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 
         public static eAnalysisERROR Threshold(double[] pData, ref double dTreshold)
         {
-            double dMean = 0.0;
-            double dStdErr = 0.0;
             double dMedian = 0.0;
-            double dMode = 0.0;
+            double dMean = 0.0;
             double dSD = 0.0;
+            double dLow = 0.0;
+            double dHigh = 0.0;
             dTreshold = 0.0;
 
             double[] x = new double[m_iBaselineEnd - m_iBaselineBegin + 1];
@@ -186,15 +186,14 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             {
                 x[ic - m_iBaselineBegin] = pData[ic];
             }
-            eAnalysisERROR result = AlgHelper.BasicSatistics(x, ref dMean, ref dStdErr, ref dMedian, ref dMode, ref dSD);
+            eAnalysisERROR result = AlgHelper.BasicSatistics(x, ref dMedian, ref dMean, ref dSD, ref dLow, ref dHigh);
             if (result != eAnalysisERROR.SUCCESS)
             {
                 return result;
             }
-            // The multiples are applied crosswise, so m_dBaselineMultiple scales the standard
-            // error and m_dSDMultiple scales the median. Example with defaults: stderr 0.1, median
-            // 0.2 gives 0.1 + 1.0 = 1.1.
-            dTreshold = m_dBaselineMultiple * dStdErr + dMedian * m_dSDMultiple + m_dThresholdOffset;
+            // m_dBaselineMultiple scales the baseline's mean and m_dSDMultiple its standard
+            // deviation. Example with defaults: mean 0.1, SD 0.2 gives 0.1 + 1.0 = 1.1.
+            dTreshold = m_dBaselineMultiple * dMean + dSD * m_dSDMultiple + m_dThresholdOffset;
             return eAnalysisERROR.SUCCESS;
         }
 
