@@ -576,7 +576,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
 
 
         [return: MarshalAs(UnmanagedType.U1)]
-        unsafe public bool CtPanel(double dThreshold, int x0, int y0, int x1, int y1, int iColor, C2D2DDouble pCurve, C1D2DDouble pCt)
+        unsafe public bool CtPanel(double dThreshold, int iColor, int x0, int y0, int x1, int y1, C2D2DDouble pCurve, C1D2DDouble pCt)
         {
             bool success = true;
             int nDim;
@@ -592,15 +592,15 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
                 int* pCurrentPeak;
                 pCurrentPeak = (Int32*)NativeMethods.Alloc((uint)(k * 4));
 
-                for (y = y0; y <= y1; y++)
+                for (x = x0; x <= x1; x++)
                 {
-                    for (x = x1; x <= iColor; x++)
+                    for (y = y0; y <= y1; y++)
                     {
                         for (j = 0; j < k; j++)
                         {
-                            pCurrentCurve[j] = pCurve.m_data[j, x0].m_data[y, x];
+                            pCurrentCurve[j] = pCurve.m_data[j, iColor].m_data[x, y];
                         }
-                        pCt.m_data[x0].m_data[y, x] = NativeMethods.CtThresholdInterpolationCpp2(dThreshold, k, pCurrentCurve, pCurrentPeak);
+                        pCt.m_data[iColor].m_data[x, y] = NativeMethods.CtThresholdInterpolationCpp2(dThreshold, k, pCurrentCurve, pCurrentPeak);
 
                     }
                 }
