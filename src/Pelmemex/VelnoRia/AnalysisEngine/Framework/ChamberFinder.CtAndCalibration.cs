@@ -845,14 +845,12 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                     for (int nPanelCols = 0; nPanelCols < m_chipRun.chipDefinition.CamberInformation.NumOfBlocks.X; ++nPanelCols) 
                     {
                         int dummy = 0;
-                        int x_start, x_end, y_start, y_end;
-                        y_end = y_start = x_end = x_start =dummy;
+                        int xMin, yMin, xMax, yMax;
+                        yMax = xMax = yMin = xMin =dummy;
 
-                        // The box is passed in x_start, x_end, y_start, y_end order here, while Ct
-                        // passes xMin, yMin, xMax, yMax to the same call.
-                        m_chipRun.GetImageCoordinateBoundingBoxFromBlockIndex(index,ref x_start, ref x_end,ref y_start,ref y_end);
+                        m_chipRun.GetImageCoordinateBoundingBoxFromBlockIndex(index,ref xMin, ref yMin,ref xMax,ref yMax);
 
-                        m_chiprunWrapper.DIDBlockBaselineLinearRemovalAndThresholds(x_start, x_end, y_start, y_end, m_iNumXWells,  m_iNumYWells, 
+                        m_chiprunWrapper.DIDBlockBaselineLinearRemovalAndThresholds(xMin, yMin, xMax, yMax, m_iNumXWells,  m_iNumYWells, 
 													0, m_iNumShoots, stop, num, fluor, badChamber, initialCq, m_fw.QualityThreshold(), fluorB, threshold);
                         ++index;
                     }
