@@ -349,9 +349,9 @@ namespace Pelmemex.VelnoRia.DataModel
             // Reagent replicate suffixes are left off for barcodes that start with 160 or 166,
             // even when the chip definition is replicated. Barcode must not be null at this point.
             if (   bValidChamber      
-                && this.chipDefinition.IsReagentReplicated()             // JIRA BFD-1871
-                && !Barcode.StartsWith("160")   // RT-PCR Chip Barcodes - JIRA BFD-1871
-                && !Barcode.StartsWith("166")   // RT-PCR Chip Barcodes - JIRA BFD-1871
+                && this.chipDefinition.IsReagentReplicated()
+                && !Barcode.StartsWith("160")   // RT-PCR Chip Barcodes
+                && !Barcode.StartsWith("166")   // RT-PCR Chip Barcodes
                 )
             {
                 int iReagentReplicateIndex = GetReagentReplicateIndex(nRIndex, x, y);

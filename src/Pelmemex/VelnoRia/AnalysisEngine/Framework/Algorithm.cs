@@ -160,23 +160,23 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                   "CalculateTm",
                   "RealTimePrimaryRippingM1",
                   "RealTimeSecondaryRippingM1",
-                  "RatioTargetHitMarking", //HIM-545
+                  "RatioTargetHitMarking",
                   "EndPointQualityScore",
                   "AutoCtThresholdPanel",
                   "InputCtThresholdPanel",
-                  "RatioAutoThresholdGlobal", //HIM-254
-                  "RatioAutoThresholdPanel", //HIM-254
-                  "RatioUserThresholdGlobal", //HIM-254
-                  "RatioUserThresholdPanel", //HIM-254
-                  "MeltingCurveClustering",   //HIM-334 (Summer 2013 Release)
-                  "InitialiseMCAManualGenotypingCalls", //HIM-334 (Summer 2013 Release)
-		          "CombineMCAAutoAndManualCallsIntoFinalCalls", //HIM-334 (Summer 2013 Release)
-	              "BaselineIndvLinearRemoval", //HIM-583
-                  "NormalizedRatioOfReferences", //HIM-583
-                  "MeltingCurveEnumToSymbolCall", //HIM-583
-                  "MeltingCurveCallStatistics", // HIM-593
-                  "SmoothCurves", // HIM-593
-                  "CalculateQPCRTms" // HIM-593
+                  "RatioAutoThresholdGlobal",
+                  "RatioAutoThresholdPanel",
+                  "RatioUserThresholdGlobal",
+                  "RatioUserThresholdPanel",
+                  "MeltingCurveClustering",
+                  "InitialiseMCAManualGenotypingCalls",
+		          "CombineMCAAutoAndManualCallsIntoFinalCalls",
+	              "BaselineIndvLinearRemoval",
+                  "NormalizedRatioOfReferences",
+                  "MeltingCurveEnumToSymbolCall",
+                  "MeltingCurveCallStatistics",
+                  "SmoothCurves",
+                  "CalculateQPCRTms"
                 };
 
         private static AlgorithmDelegate[] m_Algorithms;
@@ -322,23 +322,23 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                         new AlgorithmDelegate(CalculateTm),
                         new AlgorithmDelegate(RealTimePrimaryRippingM1),
                         new AlgorithmDelegate(RealTimeSecondaryRippingM1),
-                        new AlgorithmDelegate(RatioTargetHitMarking), //HIM-545
+                        new AlgorithmDelegate(RatioTargetHitMarking),
                         new AlgorithmDelegate(EndPointQualityScore),
                         new AlgorithmDelegate(AutoCtThresholdPanel),
                         new AlgorithmDelegate(InputCtThresholdPanel),
-                        new AlgorithmDelegate(RatioAutoThresholdGlobal), //HIM-254
-                        new AlgorithmDelegate(RatioAutoThresholdPanel), //HIM-254
-                        new AlgorithmDelegate(RatioUserThresholdGlobal), //HIM-254
-                        new AlgorithmDelegate(RatioUserThresholdPanel), //HIM-254
-                        new AlgorithmDelegate(MeltingCurveClustering), //HIM-334
-                        new AlgorithmDelegate(InitialiseMCAManualGenotypingCalls), //HIM-334
-	                    new AlgorithmDelegate(CombineMCAAutoAndManualCallsIntoFinalCalls), //HIM-334
-	                    new AlgorithmDelegate(BaselineIndvLinearRemoval), //HIM-583
-                        new AlgorithmDelegate(NormalizedRatioOfReferences), //HIM-583
-                        new AlgorithmDelegate(MeltingCurveEnumToSymbolCall), //HIM-583
-                        new AlgorithmDelegate(MeltingCurveCallStatistics),   //HIM-593
-                        new AlgorithmDelegate(SmoothCurves),    //HIM-593
-                        new AlgorithmDelegate(CalculateQPCRTms) //HIM-593
+                        new AlgorithmDelegate(RatioAutoThresholdGlobal),
+                        new AlgorithmDelegate(RatioAutoThresholdPanel),
+                        new AlgorithmDelegate(RatioUserThresholdGlobal),
+                        new AlgorithmDelegate(RatioUserThresholdPanel),
+                        new AlgorithmDelegate(MeltingCurveClustering),
+                        new AlgorithmDelegate(InitialiseMCAManualGenotypingCalls),
+	                    new AlgorithmDelegate(CombineMCAAutoAndManualCallsIntoFinalCalls),
+	                    new AlgorithmDelegate(BaselineIndvLinearRemoval),
+                        new AlgorithmDelegate(NormalizedRatioOfReferences),
+                        new AlgorithmDelegate(MeltingCurveEnumToSymbolCall),
+                        new AlgorithmDelegate(MeltingCurveCallStatistics),
+                        new AlgorithmDelegate(SmoothCurves),
+                        new AlgorithmDelegate(CalculateQPCRTms)
             };
         }
 
@@ -1167,7 +1167,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             TypeArray.Add("C2DCalibrationModel");
             TypeArray.Add("C1D2DDouble");
 
-            if (Verify(input, TypeArray) != eAnalysisERROR.NOERROR)      // HIM-511
+            if (Verify(input, TypeArray) != eAnalysisERROR.NOERROR)
             {
                 return eAnalysisERROR.ERROR_DATATYPE_NOT_MATCH;
             }
@@ -1615,7 +1615,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
         }
 
         /// <summary>
-        ///  HIM-512/HIM-583/HIM-682 - individual baseline linear removal
+        /// Individual baseline linear removal
         /// </summary>
         /// <param name="input"></param>
         /// <param name="output"></param>
@@ -2331,7 +2331,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             //
             TypeArray.Clear();
             // Three outputs: the updated cluster model, then a C1DInt and a C1DDouble.
-            TypeArray.Add("C2DClusterModel");//task 3668: newClusterModel
+            TypeArray.Add("C2DClusterModel");// newClusterModel
             TypeArray.Add("C1DInt");
             TypeArray.Add("C1DDouble");
 

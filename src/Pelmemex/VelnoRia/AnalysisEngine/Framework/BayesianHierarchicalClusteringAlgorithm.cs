@@ -291,13 +291,13 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 
             priors.W_0_inv = GeneralMatrix.Identity(numCurves, numCurves);
 
-            // 3/1/2010 - FGSVS-551 - changing precision 
+            // Changing precision 
             priors.W_0_inv.MultiplyEquals(0.001);
 
             // Degrees of freedom equal to the dimension of the reduced space, which is 2 here.
             priors.nu_0 = numCurves;
 
-            // 3/1/2010 - FGSVS-551 - scaling parameter in Gaussian prior
+            // Scaling parameter in Gaussian prior
             // This is changed from the original value of 1.0.
             priors.beta_0 = 1E-4;
 
@@ -443,7 +443,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             // peak, and those later block genotypes that need that peak.
             DetectBumps(meanCurves, ref peakDeviationTable);
 
-            // 3/2/2010 - FGSVS-551 - For VC2020_29_0001_01, AA_ce2020_EP10-004_2253_001_A_1AH05 
+            // For VC2020_29_0001_01, AA_ce2020_EP10-004_2253_001_A_1AH05 
             // yields a better clustering when not smoothed.
             List<int> maximumPeakLocations = DetectMaximumPeakLocationsFromAllCurves(
                 meanCurves);
@@ -673,7 +673,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             }
         }
 
-        // 1/29/2010 - FGSVS-551 - the iLeftPeak logic is not robust yet.
+        // The iLeftPeak logic is not robust yet.
         // Working with VC2020_29_0001_01_3_1AL01 and 
         // AA_ce2020_EP10-004_2253_001_A_1AH04
         /// <summary>
@@ -968,7 +968,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                 // size 30 it is min(5, 7) = 5, and for size 12 it is min(5, 3) = 3.
                 const int threshold = 5;        // dropped this from 7 to 5
 
-                // 3/2/2010 - FGSVS-551 - dropped the percentage from 0.3 to 0.25
+                // Dropped the percentage from 0.3 to 0.25
                 const double percentage = 0.25;
                 int vcThreshold = (int)(maximumPopulation * percentage);
                 return Math.Min(threshold, vcThreshold);
@@ -1012,7 +1012,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                 for (int genotypeIdx = 0; genotypeIdx < numGenotypes; genotypeIdx++)
                 {
                     // hasGoodPeak means the peakDeviationTable[genotypeIdx]==false(not an entire peak)
-                    // 2/4/2010 - FGSVS-551 - we need to detect two cases
+                    // We need to detect two cases
                     // Case 1: X/X is too close to X/-
                     // Case 2: X/Y is too close to -/Y
                     // This is for the A replacement.

@@ -860,7 +860,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                         m_appDefinition.m_dataObjectList[tagIdIndex1] = appDefinition2.m_dataObjectList[tagIDsIndex];
                     }
 
-                    // Requirement#37-for Auto Re-Process, should render a new metadata record 
+                    // For Auto Re-Process, should render a new metadata record 
                     // if there is no metadata exist, we need to update the sample records.
                     if (!Pelmemex.VelnoRia.DataModel.Protocol.Templates.ProtocolSegmentExtractor.PCRProtocolExtractionRequired(ChipRunObject))
                     {

@@ -246,7 +246,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             // Without the database, the dose-meter values stay 1.0 and are never read.
             if (useAssayDatabase)
             {
-                GetDoseMeterReadings(ref dDoseMeterReference, ref dDoseMeterReporterFAM, ref dDoseMeterReporterVIC); //#70
+                GetDoseMeterReadings(ref dDoseMeterReference, ref dDoseMeterReporterFAM, ref dDoseMeterReporterVIC);
             }
             for (int assayIndex = 0; assayIndex < numAssayRuns; assayIndex++)
             {
@@ -317,7 +317,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 
             if (useAssayDatabase)
             {
-                GetDoseMeterReadings(ref dDoseMeterReference, ref dDoseMeterReporterFAM, ref dDoseMeterReporterVIC); //#70
+                GetDoseMeterReadings(ref dDoseMeterReference, ref dDoseMeterReporterFAM, ref dDoseMeterReporterVIC);
             }
 
             // iterate over the assay runs
@@ -750,7 +750,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
         }
 
         /// <summary>
-        /// #70 get dosemeter info from one-cycle or multi-cycle multilab
+        /// get dosemeter info from one-cycle or multi-cycle multilab
         /// </summary>
         /// <param name="dDoseMeterReference"></param>
         /// <param name="dDoseMeterReporterFAM"></param>
@@ -983,7 +983,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             dDoseMeterReporterVIC = 1.0;
             if (useAssayDatabase)
             {
-                GetDoseMeterReadings(ref dDoseMeterReference, ref dDoseMeterReporterFAM, ref dDoseMeterReporterVIC); //#70
+                GetDoseMeterReadings(ref dDoseMeterReference, ref dDoseMeterReporterFAM, ref dDoseMeterReporterVIC);
             }
 
             // use tier loop structure to compute normalized value for both NTC chambers and user call chambers
