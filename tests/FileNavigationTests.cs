@@ -117,7 +117,7 @@ namespace Pelmemex.VelnoRia.Tests
             return value;
         }
 
-        // the console as the shell acts for these jobs: a tree of view instances, ViewChanging fired before a selection
+        // the console as the shell acts for these tests: a tree of view instances, ViewChanging fired before a selection
         private class Console : TestConsole
         {
             public TreeNode AddView(string szName)

@@ -1,4 +1,4 @@
-// Example: the instrument side's data read through the library. The 015 Logger gets one FileLogWriter (configuration
+// Example: the instrument side's data read through the library. The Logger gets one FileLogWriter (configuration
 // key "path", with "@SessionLogName" for the session's file name) writing into the data folder's Log/; then the system
 // configuration (SystemConfig/<registry name>.xml, read by SystemConfigManager.ReadSystemParameters, and the heater
 // calibration beside it), ParametersManager's filter table, the chemistry data (ApplicationData/General/AppData.XML,

@@ -33,7 +33,7 @@ namespace ModuleManagement.Constants
         // compared with the lower-cased file name of the chip run
         public const string MANADATORY_CHIPRUN_FILENAME = "chiprun.bml";
 
-        // analysis result files written beside the chip run (018 CZenrevioAlgFW)
+        // analysis result files written beside the chip run (CZenrevioAlgFW)
         public const string PROCESS_BIN_FILENAME = "ChipRun.Processed.bin";
         public const string PROCESS_BIN_FILENAME_TM = "ChipRun.TM.Processed.bin";
         public const string PROCESS_BIN_FILENAME_MD = "ChipRun.MD.Processed.bin";

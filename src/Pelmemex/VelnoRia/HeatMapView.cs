@@ -224,7 +224,7 @@ namespace Pelmemex.VelnoRia
             return menu;
         }
 
-        // the selected chambers' shown values and calls as a table on the clipboard (015 CopyPasteHandler)
+        // the selected chambers' shown values and calls as a table on the clipboard (CopyPasteHandler)
         internal static void Copy(ArrayList selection, Dictionary<string, MatrixCell> cells, Dictionary<string, Point> positions, Size size, string szData, System.Predicate<string> isFailed)
         {
             CopyPasteHandler handler = NewHandler(size);

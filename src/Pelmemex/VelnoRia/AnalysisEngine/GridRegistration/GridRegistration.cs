@@ -1,4 +1,4 @@
-// Grid registration for high-density chips (the project's missing registration assembly), in its plainest working form:
+// Grid registration for high-density chips:
 // the chamber columns and rows are the bright runs of the image's column and row profiles (as in the grid finder), and
 // the cells are placed on them. Also the image statistics used to prepare the image, and the least squares repair of
 // deviant chamber positions.

@@ -23,11 +23,11 @@ namespace Pelmemex.VelnoRia.Tests
     /// Chip run conversions through the data model's own code on runs written by the instrument stand-in, and the
     /// stress test with the shell's part (FileOpen / CloseOpenFile to the engine) played here.
     /// </summary>
-    public class MiscJobsTests
+    public class ConversionAndStressTests
     {
         private static string NewFolder(string name)
         {
-            return Path.Combine(Path.GetTempPath(), "MiscJobsTests_" + Guid.NewGuid().ToString("N"), name);
+            return Path.Combine(Path.GetTempPath(), "ConversionAndStressTests_" + Guid.NewGuid().ToString("N"), name);
         }
 
         // The end-point run keeps the last cycle's images and opens from its new folder
