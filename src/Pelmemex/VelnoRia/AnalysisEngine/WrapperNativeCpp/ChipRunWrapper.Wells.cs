@@ -165,9 +165,9 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
             return BoxDataFromImage(m_pImage, pOutput, true);
         }
 
-        //bUseOutputPositions: measure at the positions already in pOuput, else at the assigned chamber regions
+        //bUseOutputPositions: measure at the positions already in pOutput, else at the assigned chamber regions
         [return: MarshalAs(UnmanagedType.U1)]
-        unsafe private bool BoxDataFromImage(CSingleImage* pImage, C2DBoxData pOuput, [MarshalAs(UnmanagedType.U1)] bool bUseOutputPositions)
+        unsafe private bool BoxDataFromImage(CSingleImage* pImage, C2DBoxData pOutput, [MarshalAs(UnmanagedType.U1)] bool bUseOutputPositions)
         {
             if (pImage == null || pImage->Pixels == null || m_pPre == null)
                 return false;
@@ -175,16 +175,16 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
                 return false;
             int w = Math.Max(1, m_pPre->XWellWidth), h = Math.Max(1, m_pPre->YWellWidth), bg = Math.Max(1, m_pPre->BoxSize);
             double* s = stackalloc double[8];
-            for (int x = 0; x < pOuput.m_data.GetLength(0); x++)
+            for (int x = 0; x < pOutput.m_data.GetLength(0); x++)
             {
-                for (int y = 0; y < pOuput.m_data.GetLength(1); y++)
+                for (int y = 0; y < pOutput.m_data.GetLength(1); y++)
                 {
-                    CBoxData box = pOuput.m_data[x, y];
+                    CBoxData box = pOutput.m_data[x, y];
                     if (box == null)
                     {
                         if (bUseOutputPositions)
                             continue;
-                        box = pOuput.m_data[x, y] = new CBoxData();
+                        box = pOutput.m_data[x, y] = new CBoxData();
                     }
                     if (!bUseOutputPositions)
                     {

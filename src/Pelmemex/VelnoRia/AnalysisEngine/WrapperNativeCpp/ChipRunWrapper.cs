@@ -181,9 +181,9 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        unsafe private bool BoxDataFromImage(CSingleImage* pImage, C2DBoxData pOuput)
+        unsafe private bool BoxDataFromImage(CSingleImage* pImage, C2DBoxData pOutput)
         {
-            return BoxDataFromImage(pImage, pOuput, false);
+            return BoxDataFromImage(pImage, pOutput, false);
         }
 
         unsafe GCHandle SetProgressReportCallback()
@@ -1134,7 +1134,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
 
                     //baseline level and spread of the block, refined in three passes
                     int count = 0;
-                    double mean1 = 0, minLevel1, maxLevel1 = 0;
+                    double mean1 = 0, count1, sd1 = 0;
                     double sum11, sum21;
                     while (count < 3)
                     {
@@ -1169,7 +1169,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
                                 {
                                     if (result < 100)
                                     {
-                                        TH = maxLevel1 * 2;
+                                        TH = sd1 * 2;
                                         if (result >= (mean1 - TH) && result <= (TH + mean1))
                                         {
                                             sum11 = result + sum11;
@@ -1183,14 +1183,14 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
                         }
                         if (tmpCount > 0)
                         {
-                            minLevel1 = tmpCount;
-                            mean1 = sum11 / minLevel1;
-                            maxLevel1 = Math.Sqrt((sum21 - sum11 * sum11 / minLevel1) / minLevel1);
+                            count1 = tmpCount;
+                            mean1 = sum11 / count1;
+                            sd1 = Math.Sqrt((sum21 - sum11 * sum11 / count1) / count1);
                         }
                         else
                         {
                             mean1 = 0;
-                            maxLevel1 = 0;
+                            sd1 = 0;
                         }
                     }
                     double TH2;
