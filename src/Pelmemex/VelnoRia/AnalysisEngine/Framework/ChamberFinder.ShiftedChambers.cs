@@ -563,8 +563,8 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 						for (int i = ystart; i < yend; ++i)
 						{
 							double sumOfProjectionAlongYdirection = 0;
+							double goodChamberCount = 0;
 							double sumOfSquaredProjectionAlongYdirection = 0;
-							double sumOfSquaredProjectionAlongYdirection2 = 0;
 
 							for (int j = 0; j < m_iNumXWells; ++j)
 							{
@@ -572,19 +572,17 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 								{
 									double welly = boxData.m_data[cyc, 0].m_data[j, i].welly;
 									sumOfProjectionAlongYdirection += welly;
-									sumOfSquaredProjectionAlongYdirection2 += welly * welly;
-									// Despite its name this variable is the count of good
-									// chambers; the other two are the sum and the sum of squares.
+									sumOfSquaredProjectionAlongYdirection += welly * welly;
 									// The standard error is sqrt((sum of y squared - n times mean
 									// squared) / n).
-									sumOfSquaredProjectionAlongYdirection++;
+									goodChamberCount++;
 								}
 							}
 
-							if (sumOfSquaredProjectionAlongYdirection > 0)
+							if (goodChamberCount > 0)
 							{
-								double average = sumOfProjectionAlongYdirection / sumOfSquaredProjectionAlongYdirection;
-								double stdErr = System.Math.Sqrt((sumOfSquaredProjectionAlongYdirection2 - sumOfSquaredProjectionAlongYdirection * average * average) / sumOfSquaredProjectionAlongYdirection);
+								double average = sumOfProjectionAlongYdirection / goodChamberCount;
+								double stdErr = System.Math.Sqrt((sumOfSquaredProjectionAlongYdirection - goodChamberCount * average * average) / goodChamberCount);
 
 								rowAve[i - ystart] = average;
 								rowStdErr[i - ystart] = stdErr;
@@ -623,8 +621,8 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 						for (int i = 0; i < m_iNumXWells; ++i)
 						{
 							double sumOfProjectionAlongYdirection = 0;
+							double goodChamberCount = 0;
 							double sumOfSquaredProjectionAlongYdirection = 0;
-							double sumOfSquaredProjectionAlongYdirection2 = 0;
 
 							for (int j = ystart; j < yend; ++j)
 							{
@@ -632,15 +630,15 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 								{
 									double wellx = boxData.m_data[cyc, 0].m_data[i, j].wellx;
 									sumOfProjectionAlongYdirection += wellx;
-									sumOfSquaredProjectionAlongYdirection2 += wellx * wellx;
-									sumOfSquaredProjectionAlongYdirection++;
+									sumOfSquaredProjectionAlongYdirection += wellx * wellx;
+									goodChamberCount++;
 								}
 							}
 
-							if (sumOfSquaredProjectionAlongYdirection > 0)
+							if (goodChamberCount > 0)
 							{
-								double average = sumOfProjectionAlongYdirection / sumOfSquaredProjectionAlongYdirection;
-								double stdErr = System.Math.Sqrt((sumOfSquaredProjectionAlongYdirection2 - sumOfSquaredProjectionAlongYdirection * average * average) / sumOfSquaredProjectionAlongYdirection);
+								double average = sumOfProjectionAlongYdirection / goodChamberCount;
+								double stdErr = System.Math.Sqrt((sumOfSquaredProjectionAlongYdirection - goodChamberCount * average * average) / goodChamberCount);
 
 								columnAve[i] = average;
 								columnStdErr[i] = stdErr;
