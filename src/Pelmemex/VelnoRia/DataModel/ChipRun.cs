@@ -1307,15 +1307,14 @@ namespace Pelmemex.VelnoRia.DataModel
             {
                 return false;
             }
-            // The loop names are swapped compared with their use. The outer loop runs over rows
-            // and the inner loop over columns, and IsWellUsed and GetSample take the column first.
-            for (int Colindex = 0; Colindex < this.sampleContainer.iNumberOfRows; Colindex++)
+            // IsWellUsed and GetSample take the column first.
+            for (int rowIndex = 0; rowIndex < this.sampleContainer.iNumberOfRows; rowIndex++)
             {
-                for (int Rowindex = 0; Rowindex < this.sampleContainer.iNumberOfColumns; Rowindex++)
+                for (int colIndex = 0; colIndex < this.sampleContainer.iNumberOfColumns; colIndex++)
                 {
-                    if (this.sampleContainer.IsWellUsed(Rowindex + 1, Colindex + 1))
+                    if (this.sampleContainer.IsWellUsed(colIndex + 1, rowIndex + 1))
                     {
-                        Sample sample = this.sampleContainer.GetSample(Rowindex + 1, Colindex + 1);
+                        Sample sample = this.sampleContainer.GetSample(colIndex + 1, rowIndex + 1);
                         if ((sample != null) && (sample.CompareRefToID != null) && (sample.CompareRefToID.Length >= 1))
                         {
                             return true;
@@ -1332,13 +1331,13 @@ namespace Pelmemex.VelnoRia.DataModel
             {
                 return false;
             }
-            for (int Colindex = 0; Colindex < this.sampleContainer.iNumberOfRows; Colindex++)
+            for (int rowIndex = 0; rowIndex < this.sampleContainer.iNumberOfRows; rowIndex++)
             {
-                for (int Rowindex = 0; Rowindex < this.sampleContainer.iNumberOfColumns; Rowindex++)
+                for (int colIndex = 0; colIndex < this.sampleContainer.iNumberOfColumns; colIndex++)
                 {
-                    if (this.sampleContainer.IsWellUsed(Rowindex + 1, Colindex + 1))
+                    if (this.sampleContainer.IsWellUsed(colIndex + 1, rowIndex + 1))
                     {
-                        DNASample sample = this.sampleContainer.GetSample(Rowindex + 1, Colindex + 1) as DNASample;
+                        DNASample sample = this.sampleContainer.GetSample(colIndex + 1, rowIndex + 1) as DNASample;
                         if (sample != null && sample.SampleType == eDNASampleType.Control)
                         {
                             return true;
