@@ -764,13 +764,12 @@ namespace Pelmemex.VelnoRia.DataModel
                 if (dnaSampleCont != null)
                 {
                     DNASampleContents.DNASampleTypeContent stc;
-                    // Despite its name, true here means no control entry exists yet.
-                    bool bControlFound = true;
+                    bool bControlMissing = true;
                     for (int i = 0; i < dnaSampleCont.dnaSampleContents.TypeContents.Count; ++i)
                     {
                         stc = dnaSampleCont.dnaSampleContents.TypeContents[i] as DNASampleContents.DNASampleTypeContent;
                         if (stc.SampleType == eDNASampleType.Control)
-                            bControlFound = false;
+                            bControlMissing = false;
                     }
 
                     // if does not have Control type, add one
@@ -778,7 +777,7 @@ namespace Pelmemex.VelnoRia.DataModel
                     // is added by default, however, since this was accidentally not initialized for a 
                     // few days,  some of the users have chand beedn createionn sample mapping.
                     // In any case, having DNASample Control with all wells unselected, does not hurt.
-                    if (bControlFound)
+                    if (bControlMissing)
                     {
                         stc = new DNASampleContents.DNASampleTypeContent();
                         stc.SampleType = eDNASampleType.Control;

@@ -1407,10 +1407,10 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             }
             // The index is lower plus half the count of non-zero entries, clamped into [lower, upper]. For 8
             // entries of which 3 are zero, lower = 3, 3 + (7 - 3 + 1) / 2 = 5.
-            int median = lower + (upper - lower + 1) / 2;
-            median = Math.Max(median, lower);
-            median = Math.Min(median, upper);
-            return sranges[median];
+            int medianIndex = lower + (upper - lower + 1) / 2;
+            medianIndex = Math.Max(medianIndex, lower);
+            medianIndex = Math.Min(medianIndex, upper);
+            return sranges[medianIndex];
         }
 
         private void QuickSort(double[] array, int lower, int upper)

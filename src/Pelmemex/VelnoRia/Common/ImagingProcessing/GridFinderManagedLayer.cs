@@ -216,9 +216,9 @@ namespace Pelmemex.VelnoRia.Common.ImagingProcessing
                     o.CornerYPositions[a, b] = yAxis.Positions[y0 + b * (ny - 1)];
                 }
             }
-            int xPitch = nx > 1 ? (xAxis.Positions[x0 + 1] - xAxis.Positions[x0]) / 2 : 0, yPitch = ny > 1 ? (yAxis.Positions[y0 + 1] - yAxis.Positions[y0]) / 2 : 0;
-            CountRuns(xAxis, xAxis.Positions[x0] - xPitch, xAxis.Positions[x0 + nx - 1] + xPitch, out o.NumberOfFoundColumns, out o.NumberOfColumnsMissingInBeginningOrEnd);
-            CountRuns(yAxis, yAxis.Positions[y0] - yPitch, yAxis.Positions[y0 + ny - 1] + yPitch, out o.NumberOfFoundRows, out o.NumberOfRowsMissingInBeginningOrEnd);
+            int xHalfPitch = nx > 1 ? (xAxis.Positions[x0 + 1] - xAxis.Positions[x0]) / 2 : 0, yHalfPitch = ny > 1 ? (yAxis.Positions[y0 + 1] - yAxis.Positions[y0]) / 2 : 0;
+            CountRuns(xAxis, xAxis.Positions[x0] - xHalfPitch, xAxis.Positions[x0 + nx - 1] + xHalfPitch, out o.NumberOfFoundColumns, out o.NumberOfColumnsMissingInBeginningOrEnd);
+            CountRuns(yAxis, yAxis.Positions[y0] - yHalfPitch, yAxis.Positions[y0 + ny - 1] + yHalfPitch, out o.NumberOfFoundRows, out o.NumberOfRowsMissingInBeginningOrEnd);
             return o;
         }
 
