@@ -132,13 +132,13 @@ namespace Pelmemex.VelnoRia.DataModel
         public DetectorContent GetDetectorContent(string ProbeTypeName)
         {
             if (this.DetectorContents == null) return null;
-            DetectorContent foo;
+            DetectorContent content;
             for (int i = 0; i < this.DetectorContents.Count; i++)
             {
-                foo = this.DetectorContents[i] as DetectorContent;
-                if (foo != null)
+                content = this.DetectorContents[i] as DetectorContent;
+                if (content != null)
                 {
-                    if (foo.ProbeTypeName == ProbeTypeName)
+                    if (content.ProbeTypeName == ProbeTypeName)
                     {
                         return this.DetectorContents[i] as DetectorContent;
                     }

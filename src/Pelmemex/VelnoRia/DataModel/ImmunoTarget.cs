@@ -61,9 +61,9 @@ namespace Pelmemex.VelnoRia.DataModel
         /// <summary>
         /// A null target throws here, because Name is read without a check.
         /// </summary>
-        public static implicit operator string(ImmunoTarget aaa)
+        public static implicit operator string(ImmunoTarget target)
         {
-            return aaa.Name;
+            return target.Name;
         }
 
         // Impl

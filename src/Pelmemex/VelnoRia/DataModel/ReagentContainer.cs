@@ -266,29 +266,29 @@ namespace Pelmemex.VelnoRia.DataModel
         //We need to override this method at DataCollectionContainer class because some wells are used as Blank reagent in DataCollection
         public virtual bool IsReagentPlateDefinitionCompleted()
         {
-            bool foo = true;
+            bool bCompleted = true;
             if (this.ContainerType == eContainerType.SBSPlate && ToChipContainerMapping == null) return false;
-            for (int rowLoop = 1; (rowLoop <= this.iNumberOfRows) & (foo != false); rowLoop++)
+            for (int rowLoop = 1; (rowLoop <= this.iNumberOfRows) & (bCompleted != false); rowLoop++)
             {
                 int row_index = rowLoop;
 
-                for (int colLoop = 1; (colLoop <= this.iNumberOfColumns) & (foo != false); colLoop++)
+                for (int colLoop = 1; (colLoop <= this.iNumberOfColumns) & (bCompleted != false); colLoop++)
                 {
                     int col_index = colLoop;
                     if (this.IsWellUsed(col_index, row_index))
                     {
                         // A used well whose mix or reagent array is null is not defined.
                         ReagentMix rMix = this.GetReagentMix(col_index, row_index);
-                        if (rMix == null || rMix.ReagentArray == null) { foo = false; continue; }
+                        if (rMix == null || rMix.ReagentArray == null) { bCompleted = false; continue; }
                         for (int j = 0; j < rMix.ReagentArray.Length; j++)
                         {
-                            if (!rMix.IsReagentMixDefined()) foo = false;
+                            if (!rMix.IsReagentMixDefined()) bCompleted = false;
                         }
                     }
                 }
             }
 
-            return foo;
+            return bCompleted;
         }
 
         public virtual bool UpdateDataType(ArrayList changedLocs, string probeTypeName)

@@ -34,18 +34,18 @@ namespace Pelmemex.VelnoRia.DataModel
        /// </summary>
        public bool IsReagentMixDefined()
         {
-            bool foo = true;
+            bool bDefined = true;
             if (ReagentArray == null) return false;
 
-            for (int i = 0; (i < ReagentArray.Length)&&(foo!=false); i++)
+            for (int i = 0; (i < ReagentArray.Length)&&(bDefined!=false); i++)
             {
                 if (ReagentArray[i] == null || !ReagentArray[i].IsReagentDefined())
                 {
-                    foo = false;
+                    bDefined = false;
                 }
             }
 
-            return foo;
+            return bDefined;
         }
 	}
 }
