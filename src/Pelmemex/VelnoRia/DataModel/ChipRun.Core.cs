@@ -441,7 +441,7 @@ namespace Pelmemex.VelnoRia.DataModel
             return mix == null ? null : mix.GetReagent(probeTypeName);
         }
 
-        public ReagentContainer GetReagentContainter()
+        public ReagentContainer GetReagentContainer()
         {
             return reagentContainer;
         }

@@ -727,7 +727,7 @@ namespace Pelmemex.VelnoRia.DataModel
                 return null;
             }
 
-            DetectorContainer detectorContainer = this.GetReagentContainter() as DetectorContainer;
+            DetectorContainer detectorContainer = this.GetReagentContainer() as DetectorContainer;
 
             if (detectorContainer == null)
             {

@@ -8,7 +8,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 		/// Fills median, mean, sample standard deviation, minimum and maximum of vInput; the input
 		/// array is copied before sorting, so it is left unchanged.
 		/// </summary>
-		public static ErrorHandle.eAnalysisERROR BasicSatistics(double[] vInput,ref double dMedian,ref double dAve,ref double dStd, ref double dLow, ref double dHigh)
+		public static ErrorHandle.eAnalysisERROR BasicStatistics(double[] vInput,ref double dMedian,ref double dAve,ref double dStd, ref double dLow, ref double dHigh)
 		{
 			int iCount = vInput.Length;
 			dMedian = 0;

@@ -186,7 +186,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             {
                 x[ic - m_iBaselineBegin] = pData[ic];
             }
-            eAnalysisERROR result = AlgHelper.BasicSatistics(x, ref dMedian, ref dMean, ref dSD, ref dLow, ref dHigh);
+            eAnalysisERROR result = AlgHelper.BasicStatistics(x, ref dMedian, ref dMean, ref dSD, ref dLow, ref dHigh);
             if (result != eAnalysisERROR.SUCCESS)
             {
                 return result;

@@ -562,7 +562,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
             SegmentView segmentHit = SegmentHitTest(pt);
             if (sliceHit != null)
             {
-                SlicePropEditorFOrm editor = new SlicePropEditorFOrm(sliceHit.ParentSegmentView.Segment, sliceHit.Slice, this.ProtocolModel);
+                SlicePropEditorForm editor = new SlicePropEditorForm(sliceHit.ParentSegmentView.Segment, sliceHit.Slice, this.ProtocolModel);
                 if (editor.ShowDialog() == DialogResult.OK)
                 {
                     OnProtocolModified();

@@ -29,7 +29,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
                 }
             }
             Text = "Ramp Rate";
-            SlicePropEditorFOrm.BuildDialog(this, comboRampRates, new EventHandler(buttonOK_Click));
+            SlicePropEditorForm.BuildDialog(this, comboRampRates, new EventHandler(buttonOK_Click));
         }
 
         private void buttonOK_Click(object sender, EventArgs e)

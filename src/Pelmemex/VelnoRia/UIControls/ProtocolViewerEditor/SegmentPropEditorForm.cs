@@ -43,7 +43,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
             errorProvider.ContainerControl = this;
 
             Text = "Segment Properties - " + segment.Name;
-            SlicePropEditorFOrm.BuildDialog(this, fields, new EventHandler(buttonOK_Click));
+            SlicePropEditorForm.BuildDialog(this, fields, new EventHandler(buttonOK_Click));
         }
 
         private static void AddRow(TableLayoutPanel panel, string label, Control control)

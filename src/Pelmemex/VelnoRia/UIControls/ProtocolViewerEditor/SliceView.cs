@@ -471,7 +471,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
                }
                else if (key == hitEnumeration.edit)
                {
-                  SlicePropEditorFOrm form = new SlicePropEditorFOrm(parentSeg.Segment, this.Slice, this.parentControl.ProtocolModel);
+                  SlicePropEditorForm form = new SlicePropEditorForm(parentSeg.Segment, this.Slice, this.parentControl.ProtocolModel);
                   if (form.ShowDialog() == DialogResult.OK)
                   {
                      parentControl.OnProtocolModified();
@@ -506,7 +506,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
                   // is only inserted if the editor dialog returns OK.
                   ProtocolSliceTemplate templt = new ProtocolSliceTemplate(this.slice);
                   templt.Name = "New Slice";
-                  SlicePropEditorFOrm form = new SlicePropEditorFOrm(parentSeg.Segment, templt, parentControl.ProtocolModel);
+                  SlicePropEditorForm form = new SlicePropEditorForm(parentSeg.Segment, templt, parentControl.ProtocolModel);
                   if (form.ShowDialog() == DialogResult.OK)
                   {
                      parentSeg.Segment.AddSlice(this.slice, ProtocolSegmentTemplate.AddSliceType.Before, templt);
@@ -518,7 +518,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
                {
                   ProtocolSliceTemplate templt = new ProtocolSliceTemplate(this.slice);
                   templt.Name = "New Slice";
-                  SlicePropEditorFOrm form = new SlicePropEditorFOrm(parentSeg.Segment, templt, parentControl.ProtocolModel);
+                  SlicePropEditorForm form = new SlicePropEditorForm(parentSeg.Segment, templt, parentControl.ProtocolModel);
                   if (form.ShowDialog() == DialogResult.OK)
                   {
                      parentSeg.Segment.AddSlice(this.slice, ProtocolSegmentTemplate.AddSliceType.After, templt);

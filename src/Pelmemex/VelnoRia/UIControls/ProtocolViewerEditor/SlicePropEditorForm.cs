@@ -8,12 +8,12 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
     /// Dialog around the slice editors: MeltingSliceProperties for a slice with an increment end
     /// slice, SlicePropertiesBase otherwise. OK validates the fields and writes them to the slice.
     /// </summary>
-    public class SlicePropEditorFOrm : Form
+    public class SlicePropEditorForm : Form
     {
         private SlicePropertiesBase sliceProperties;
         private MeltingSliceProperties meltingSliceProperties;
 
-        public SlicePropEditorFOrm(ProtocolSegmentTemplate segment, ProtocolSliceTemplate slice, ProtocolModelTemplate model)
+        public SlicePropEditorForm(ProtocolSegmentTemplate segment, ProtocolSliceTemplate slice, ProtocolModelTemplate model)
         {
             Control editor;
             if (slice.TempIncrementEndSlice != null)
