@@ -70,7 +70,7 @@ namespace Pelmemex.VelnoRia.Tests
                 {
                     if (x % 4 == 3)
                     {
-                        Assert.Equal(999, ct.m_data[x, y]);
+                        Assert.Equal(DataAnalysisConstants.INVALID_CT_VALUE, ct.m_data[x, y]);
                         Assert.True(quality.m_data[x, y] < 0.5);
                     }
                     else
@@ -103,10 +103,10 @@ namespace Pelmemex.VelnoRia.Tests
             ChipRunEngine engine = Open(p, out bml);
             Assert.Equal(0, engine.PerformAnalysis());
 
-            Assert.NotEqual(999, Result(engine, "CtValues", 1).m_data[2, 5]);
-            Assert.Equal(999, Result(engine, "CtValues", 1).m_data[7, 1]);
-            Assert.Equal(999, Result(engine, "CtValues", 2).m_data[2, 5]);
-            Assert.NotEqual(999, Result(engine, "CtValues", 2).m_data[7, 1]);
+            Assert.NotEqual(DataAnalysisConstants.INVALID_CT_VALUE, Result(engine, "CtValues", 1).m_data[2, 5]);
+            Assert.Equal(DataAnalysisConstants.INVALID_CT_VALUE, Result(engine, "CtValues", 1).m_data[7, 1]);
+            Assert.Equal(DataAnalysisConstants.INVALID_CT_VALUE, Result(engine, "CtValues", 2).m_data[2, 5]);
+            Assert.NotEqual(DataAnalysisConstants.INVALID_CT_VALUE, Result(engine, "CtValues", 2).m_data[7, 1]);
             object o;
             engine.GetData(GECommand.CMD_GetFrameWorkObject, "", out o);
             Assert.Contains("VIC.Ct Value.Ct Value", ((CZenrevioAlgFW)o).Presentation.TableHeaderUsed);

@@ -478,7 +478,7 @@ namespace Pelmemex.VelnoRia
                 {
                     double v = values[x, y];
                     // a Ct the analysis could not give is 999 or less than 0
-                    bool valid = !double.IsNaN(v) && v >= 0 && (szName != DATA_CT || v < 999);
+                    bool valid = !double.IsNaN(v) && v >= 0 && (szName != DATA_CT || v < DataAnalysisConstants.INVALID_CT_VALUE);
                     HeatMapDataItem item = new HeatMapDataItem(run.GetChamberID(x, y), v, valid);
                     item.ValueLabel = !valid ? "-" : labels[x, y] ?? v.ToString(szName == DATA_INTENSITY || szName == DATA_CORRECTED ? "0" : "0.00");
                     item.Labels.Add("Sample: " + run.GetSampleName(x, y));

@@ -391,7 +391,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                                     // A Cq of 999 marks a well with no valid crossing, as set in
                                     // Ct; such wells are left out of the mean and spread so the
                                     // fit is not pulled toward the sentinel.
-                                    if (dCurrentVal != 999)
+                                    if (dCurrentVal != DataAnalysisConstants.INVALID_CT_VALUE)
                                     {
                                         sum_AverageCt[stdSample, reagentIndex] = sum_AverageCt[stdSample, reagentIndex] + dCurrentVal;
                                         sum_square_AverageCt[stdSample, reagentIndex] = sum_square_AverageCt[stdSample, reagentIndex] + dCurrentVal * dCurrentVal;
@@ -573,7 +573,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                 {
                     for (int ii = 0; ii < iNumYWells; ++ii)
                     {
-                        if (fCq.m_data[j].m_data[i, ii] != 999) // invalid ct in channel
+                        if (fCq.m_data[j].m_data[i, ii] != DataAnalysisConstants.INVALID_CT_VALUE) // invalid ct in channel
                         {
 
                             double invalue = -1;
@@ -669,7 +669,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                                 // sentinel that later steps test for.
                                 if (Cq.m_data[k].m_data[i, j] < 0.1) // aka is zero
                                 {
-                                    Cq.m_data[k].m_data[i, j] = 999; // invalid ct
+                                    Cq.m_data[k].m_data[i, j] = DataAnalysisConstants.INVALID_CT_VALUE; // invalid ct
                                 }
                                 if (Fq != null)
                                 {
@@ -693,7 +693,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                         {
                             if (Cq.m_data[k].m_data[i, j] < 0.1) // aka is zero
                             {
-                                Cq.m_data[k].m_data[i, j] = 999; // invalid ct
+                                Cq.m_data[k].m_data[i, j] = DataAnalysisConstants.INVALID_CT_VALUE; // invalid ct
                             }
                             if (Fq != null)
                             {

@@ -85,9 +85,9 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                     {
                         // A chamber with undefined Ct gets undefined delta Ct, and its reference
                         // chambers are not looked up.
-                        if (ctC.m_data[c1].m_data[x, y] == 999)
+                        if (ctC.m_data[c1].m_data[x, y] == DataAnalysisConstants.INVALID_CT_VALUE)
                         {
-                            outdeltaCt.m_data[c1].m_data[x, y] = 999;
+                            outdeltaCt.m_data[c1].m_data[x, y] = DataAnalysisConstants.INVALID_CT_VALUE;
                             outQuality.m_data[c1].m_data[x, y] = 0;
                             continue;
                         }
@@ -98,7 +98,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                         // No reference well is matched, skip
                         if (indexes.Count == 0)
                         {
-                            outdeltaCt.m_data[c1].m_data[x, y] = 999;
+                            outdeltaCt.m_data[c1].m_data[x, y] = DataAnalysisConstants.INVALID_CT_VALUE;
                             outQuality.m_data[c1].m_data[x, y] = 0;
                             continue;
                         }
@@ -113,7 +113,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 
                             // if marked to be used and not undefined (minus infinity), calc average
                             if (((usedflagC.m_data[c1].m_data[indexx, indexy] & 1) != 0) &&
-                                (ctC.m_data[c1].m_data[indexx, indexy] != (999)))
+                                (ctC.m_data[c1].m_data[indexx, indexy] != DataAnalysisConstants.INVALID_CT_VALUE))
                             {
                                 totalCt += ctC.m_data[c1].m_data[indexx, indexy];
                                 totalQuality += qualityC.m_data[c1].m_data[indexx, indexy];
@@ -146,7 +146,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                                 int indexy = ((System.Drawing.Point)indexes[iref]).Y;
 
                                 // if not undefined (minus infinity), calc average
-                                if (ctC.m_data[c1].m_data[indexx, indexy] != (999))
+                                if (ctC.m_data[c1].m_data[indexx, indexy] != DataAnalysisConstants.INVALID_CT_VALUE)
                                 {
                                     totalCt2 += ctC.m_data[c1].m_data[indexx, indexy];
                                     totalQuality2 += qualityC.m_data[c1].m_data[indexx, indexy];
@@ -165,7 +165,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                             }
                             else
                             {
-                                outdeltaCt.m_data[c1].m_data[x, y] = 999;
+                                outdeltaCt.m_data[c1].m_data[x, y] = DataAnalysisConstants.INVALID_CT_VALUE;
                                 outQuality.m_data[c1].m_data[x, y] = 0;
                                 continue;
                             }
@@ -187,7 +187,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                         outQualityFlag.m_data[c1].m_data[x, y] = (outQuality.m_data[c1].m_data[x, y] >= qualityThreshold);
                         // The used flag is 1 only if delta Ct is defined and the chamber itself
                         // had bit 0 of its used flag set; the other input bits are dropped.
-                        if (outdeltaCt.m_data[c1].m_data[x, y] != 999.0 && (usedflagC.m_data[c1].m_data[x, y] & 1) != 0)
+                        if (outdeltaCt.m_data[c1].m_data[x, y] != DataAnalysisConstants.INVALID_CT_VALUE && (usedflagC.m_data[c1].m_data[x, y] & 1) != 0)
                         {
                             outUsedFlag.m_data[c1].m_data[x, y] = 1;
                         }
@@ -272,9 +272,9 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                 {
                     for (int y = 0; y < m_iNumYWells; y++)
                     {
-                        if (ctC.m_data[c1].m_data[x, y] == 999)
+                        if (ctC.m_data[c1].m_data[x, y] == DataAnalysisConstants.INVALID_CT_VALUE)
                         {
-                            outdeltaCt.m_data[c1].m_data[x, y] = 999;
+                            outdeltaCt.m_data[c1].m_data[x, y] = DataAnalysisConstants.INVALID_CT_VALUE;
                             outQuality.m_data[c1].m_data[x, y] = 0;
                             continue;
                         }
@@ -284,7 +284,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 
                         if (indexes.Count == 0)
                         {
-                            outdeltaCt.m_data[c1].m_data[x, y] = 999;
+                            outdeltaCt.m_data[c1].m_data[x, y] = DataAnalysisConstants.INVALID_CT_VALUE;
                             outQuality.m_data[c1].m_data[x, y] = 0;
                             continue;
                         }
@@ -299,7 +299,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 
                             // if marked to be used and not undefined (minus infinity), calc average
                             if (((usedflagC.m_data[c1].m_data[indexx, indexy] & 1) != 0) &&
-                                (ctC.m_data[c1].m_data[indexx, indexy] != (999)))
+                                (ctC.m_data[c1].m_data[indexx, indexy] != DataAnalysisConstants.INVALID_CT_VALUE))
                             {
                                 totalCt += ctC.m_data[c1].m_data[indexx, indexy];
                                 totalQuality += qualityC.m_data[c1].m_data[indexx, indexy];
@@ -328,7 +328,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                                 int indexy = ((System.Drawing.Point)indexes[iref]).Y;
 
                                 // if not undefined (minus infinity), calc average
-                                if (ctC.m_data[c1].m_data[indexx, indexy] != (999))
+                                if (ctC.m_data[c1].m_data[indexx, indexy] != DataAnalysisConstants.INVALID_CT_VALUE)
                                 {
                                     totalCt2 += ctC.m_data[c1].m_data[indexx, indexy];
                                     totalQuality2 += qualityC.m_data[c1].m_data[indexx, indexy];
@@ -347,7 +347,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                             }
                             else
                             {
-                                outdeltaCt.m_data[c1].m_data[x, y] = 999;
+                                outdeltaCt.m_data[c1].m_data[x, y] = DataAnalysisConstants.INVALID_CT_VALUE;
                                 outQuality.m_data[c1].m_data[x, y] = 0;
                                 continue;
                             }
@@ -365,7 +365,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                     for (int y = 0; y < m_iNumYWells; y++)
                     {
                         outQualityFlag.m_data[c1].m_data[x, y] = (outQuality.m_data[c1].m_data[x, y] >= qualityThreshold);
-                        if (outdeltaCt.m_data[c1].m_data[x, y] != 999.0 && (usedflagC.m_data[c1].m_data[x, y] & 1) != 0)
+                        if (outdeltaCt.m_data[c1].m_data[x, y] != DataAnalysisConstants.INVALID_CT_VALUE && (usedflagC.m_data[c1].m_data[x, y] & 1) != 0)
                         {
                             outUsedFlag.m_data[c1].m_data[x, y] = 1;
                         }
@@ -540,7 +540,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                             {
                                 int indexx = reagentNumReplicatesIndexes[color, x, r2+1];
                                 int indexy = sampleNumReplicatesIndexes[color, y, r1+1];
-                                if (sampleDeltaCtC.m_data[color].m_data[indexx, indexy] != (999) &&
+                                if (sampleDeltaCtC.m_data[color].m_data[indexx, indexy] != DataAnalysisConstants.INVALID_CT_VALUE &&
                                     (decUsedFlagC.m_data[color].m_data[indexx, indexy] & 1) != 0)
                                 {
                                     totalFound++;
@@ -558,9 +558,9 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 
                         // Undefined when no reference pair qualified or the chamber's own delta Ct
                         // is undefined; efficiency is then set to -1.
-                        if (totalFound == 0 || sampleDeltaCtC.m_data[color].m_data[x, y] == (999))
+                        if (totalFound == 0 || sampleDeltaCtC.m_data[color].m_data[x, y] == DataAnalysisConstants.INVALID_CT_VALUE)
                         {
-                            outdeltaCt.m_data[color].m_data[x, y] = 999;
+                            outdeltaCt.m_data[color].m_data[x, y] = DataAnalysisConstants.INVALID_CT_VALUE;
                             outQuality.m_data[color].m_data[x, y] = 0;
                             outQualityFlag.m_data[color].m_data[x, y] = false;
                             outUsedFlag.m_data[color].m_data[x, y] = 0;
