@@ -14,7 +14,7 @@ namespace Pelmemex.VelnoRia
     {
         public string GetAnalysisConfigFile(VelnoRiaApplications type)
         {
-            string configured = m_Data["ANALYSIS_CONFIG_FILE"] as string;
+            string configured = m_Data[ModuleManagement.Constants.GlobalDataGroupNames.ANALYSIS_CONFIG_FILE] as string;
             if (type == VelnoRiaApplications.GeneExpression || string.IsNullOrEmpty(configured) || Path.GetFileName(configured) == type + ".xml")
             {
                 return configured;

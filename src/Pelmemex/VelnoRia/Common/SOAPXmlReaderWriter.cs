@@ -19,8 +19,7 @@ namespace Pelmemex.VelnoRia.Common
 			// read the file
 			try
 			{
-				object retSystemConfig = soapfrmtr.Deserialize(fromStream);
-				return retSystemConfig;
+				return soapfrmtr.Deserialize(fromStream);
 			}
 
 			catch (SerializationException sException)
