@@ -45,7 +45,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 				dMedian = values[iCount / 2];
 			}
 
-			int nStart = 0,nEnd = (int)iCount;
+			int nStart = 0,nEnd = iCount;
 			double dLeft = 0;
 			double dStdSum = 0;
 			for(int i = nStart ; i < nEnd ; i++)

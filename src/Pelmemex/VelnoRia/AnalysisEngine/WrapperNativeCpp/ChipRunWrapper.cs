@@ -534,8 +534,6 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
         {
             bool success = true;
 
-            int nDim;
-            nDim = pCurve.Dim.Count;
 
             int i, j, k, x, y;
 
@@ -544,14 +542,14 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
             {
                 int iX0, iY0;
 
-                iX0 = (int)m_iNumXWells;
-                iY0 = (int)m_iNumYWells;
-                k = (int)m_iNumShoots;
+                iX0 = m_iNumXWells;
+                iY0 = m_iNumYWells;
+                k = m_iNumShoots;
                 double* pCurrentCurve;
                 pCurrentCurve = (double*)NativeMethods.Alloc((uint)(k * 8));
                 int* pCurrentPeak;
                 pCurrentPeak = (Int32*)NativeMethods.Alloc((uint)(k * 4));
-                for (i = 1; i < (int)m_iNumColors; i++)
+                for (i = 1; i < m_iNumColors; i++)
                 {
                     for (x = 0; x < iX0; x++)
                     {
@@ -579,14 +577,12 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
         unsafe public bool CtPanel(double dThreshold, int iColor, int x0, int y0, int x1, int y1, C2D2DDouble pCurve, C1D2DDouble pCt)
         {
             bool success = true;
-            int nDim;
-            nDim = pCurve.Dim.Count;
 
             int j, k, x, y;
 
             unsafe
             {
-                k = (int)m_iNumShoots;
+                k = m_iNumShoots;
                 double* pCurrentCurve;
                 pCurrentCurve = (double*)NativeMethods.Alloc((uint)(k * 8));
                 int* pCurrentPeak;
@@ -643,11 +639,11 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
                 pRatio = (double*)NativeMethods.Alloc((uint)(iE * sizeof(double)));
                 pResult = (double*)NativeMethods.Alloc((uint)(iE * sizeof(double)));
                 int i, j, k, x, y;
-                for (i = 1; i < (int)m_iNumColors; i++)
+                for (i = 1; i < m_iNumColors; i++)
                 {
-                    for (x = 0; x < (int)m_iNumXWells; x++)
+                    for (x = 0; x < m_iNumXWells; x++)
                     {
-                        for (y = 0; y < (int)m_iNumYWells; y++)
+                        for (y = 0; y < m_iNumYWells; y++)
                         {
                             for (k = 0; k < iE; k++)
                             {
@@ -681,11 +677,11 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
                 pRatio = (double*)NativeMethods.Alloc((uint)(iE * sizeof(double)));
                 pResult = (double*)NativeMethods.Alloc((uint)(iE * sizeof(double)));
                 int i, j, k, x, y;
-                for (i = 1; i < (int)m_iNumColors; i++)
+                for (i = 1; i < m_iNumColors; i++)
                 {
-                    for (x = 0; x < (int)m_iNumXWells; x++)
+                    for (x = 0; x < m_iNumXWells; x++)
                     {
-                        for (y = 0; y < (int)m_iNumYWells; y++)
+                        for (y = 0; y < m_iNumYWells; y++)
                         {
                             for (k = 0; k < iE; k++)
                             {
@@ -719,11 +715,11 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
                 pRatio = (double*)NativeMethods.Alloc((uint)(iE * sizeof(double)));
                 pResult = (double*)NativeMethods.Alloc((uint)(iE * sizeof(double)));
                 int i, j, k, x, y;
-                for (i = 1; i < (int)m_iNumColors; i++)
+                for (i = 1; i < m_iNumColors; i++)
                 {
-                    for (x = 0; x < (int)m_iNumXWells; x++)
+                    for (x = 0; x < m_iNumXWells; x++)
                     {
-                        for (y = 0; y < (int)m_iNumYWells; y++)
+                        for (y = 0; y < m_iNumYWells; y++)
                         {
                             for (k = 0; k < iE; k++)
                             {
@@ -759,17 +755,17 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
                 int i, j, k, x, y;
                 double sum;
                 double mean;
-                for (i = 1; i < (int)m_iNumColors; i++)
+                for (i = 1; i < m_iNumColors; i++)
                 {
                     //Here we need to find out the smooth baseline shift LEVEL, and we do it
                     // by going through all the wells in this Dye,and processing each well 
                     //one to one, just like BaselineConstantRemovalAndThresholds()
                     sum = 0;
 
-                    for (x = 0; x < (int)m_iNumXWells; x++)
+                    for (x = 0; x < m_iNumXWells; x++)
 
                     {
-                        for (y = 0; y < (int)m_iNumYWells; y++)
+                        for (y = 0; y < m_iNumYWells; y++)
                         {
 
                             for (k = 0; k < iE; k++)
@@ -784,9 +780,9 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
                     mean = sum / (m_iNumXWells * m_iNumYWells);
 
 
-                    for (x = 0; x < (int)m_iNumXWells; x++)
+                    for (x = 0; x < m_iNumXWells; x++)
                     {
-                        for (y = 0; y < (int)m_iNumYWells; y++)
+                        for (y = 0; y < m_iNumYWells; y++)
                         {
                             for (k = 0; k < iE; k++)
                             {
@@ -834,7 +830,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
                 pRatio = (double*)NativeMethods.Alloc((uint)(iE * sizeof(double)));
                 pResult = (double*)NativeMethods.Alloc((uint)(iE * sizeof(double)));
 
-                for (i = 1; i < (int)m_iNumColors; i++)
+                for (i = 1; i < m_iNumColors; i++)
                 {
 
                     //Here we need to find out the smooth baseline shift LEVEL, and we do it
@@ -842,9 +838,9 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
 
                     sum = 0;
                     nConstantTest = 0;
-                    for (x = 0; x < (int)m_iNumXWells; x++)
+                    for (x = 0; x < m_iNumXWells; x++)
                     {
-                        for (y = 0; y < (int)m_iNumYWells; y++)
+                        for (y = 0; y < m_iNumYWells; y++)
                         {
                             if (quality.m_data[i].m_data[x, y] > qualityThreshold)
                             {
@@ -869,7 +865,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
                     double TH;
 
                     //baseline level and spread of each row, refined in three passes
-                    for (y = 0; y < (int)m_iNumYWells; y++)
+                    for (y = 0; y < m_iNumYWells; y++)
                     {
                         double rowMean = 0;
                         double rowStdDev = 0;
@@ -880,7 +876,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
                             double sumOfSquares = 0;
                             int validateCounter = 0;
                             int myCount2 = 0;
-                            for (x = 0; x < (int)m_iNumXWells; x++)
+                            for (x = 0; x < m_iNumXWells; x++)
                             {
 
                                 for (k = 0; k < iE; k++)
@@ -925,7 +921,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
                                 //too few wells of good quality: use all wells of the row over the whole run
                                 if ((double)validateCounter / (double)m_iNumXWells < 0.1)
                                 {
-                                    for (x = 0; x < (int)m_iNumXWells; x++)
+                                    for (x = 0; x < m_iNumXWells; x++)
                                     {
                                         for (k = 0; k < iE; k++)
                                         {
@@ -981,9 +977,9 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
 
 
 
-                    for (y = 0; y < (int)m_iNumYWells; y++)
+                    for (y = 0; y < m_iNumYWells; y++)
                     {
-                        for (x = 0; x < (int)m_iNumXWells; x++)
+                        for (x = 0; x < m_iNumXWells; x++)
                         {
                             for (k = 0; k < iE; k++)
                             {
@@ -1095,7 +1091,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.WrapperNativeCpp
                 }
 
                 double sum1;
-                for (n = 1; n < (int)m_iNumColors; n++)
+                for (n = 1; n < m_iNumColors; n++)
                 {
 
                     //Here we need to find out the smooth baseline shift LEVEL of the block

@@ -868,7 +868,7 @@ namespace Pelmemex.VelnoRia.DataModel.Protocol.Templates
 			}
 			// Interpolates the slope table, keyed by rate, at the given ramp rate.
 			return Utilities.GetApproximationAtX(dRate, dSlope, arRampRates.Length,  
-				eApproximationMethod.Linear, eApproximationMethod.NearestNeighbor, (double)RampRate, ref time);
+				eApproximationMethod.Linear, eApproximationMethod.NearestNeighbor, RampRate, ref time);
 		}
 
 		public enum AddSegmentType {Before, After, First};
