@@ -34,24 +34,24 @@ namespace Pelmemex.VelnoRia.Common.ImagingProcessing
         protected EAlgorithmType AlgoType;
         protected unsafe VelnoRiaGridFinderBlockOutputs* ArrayOfGridFinderBlockOutputs;
 
-        protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool m)
+        protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (m)
+            if (disposing)
             {
                 VelnoRiaGridFinderBlockOutputs* t;
 
                 t = ArrayOfGridFinderBlockOutputs;
                 if (t != null)
                 {
-                    Module1.DestroyGridFinderBlockOutputs(t);
-                    Module1.delete(t);
+                    GridFinderBlockOutputsMemory.DestroyGridFinderBlockOutputs(t);
+                    GridFinderBlockOutputsMemory.Free(t);
                 }
                 ArrayOfGridFinderBlockOutputs = null;
             }
             else
             {
                 // The finalizer path releases the same grid finder outputs as the managed path.
-                __dtor();
+                ReleaseGridFinderBlockOutputs();
             }
         }
 
@@ -64,15 +64,15 @@ namespace Pelmemex.VelnoRia.Common.ImagingProcessing
         }
 
         private unsafe
-        void __dtor()
+        void ReleaseGridFinderBlockOutputs()
         {
             VelnoRiaGridFinderBlockOutputs* t;
 
             t = ArrayOfGridFinderBlockOutputs;
             if (t != null)
             {
-                Module1.DestroyGridFinderBlockOutputs(t);
-                Module1.delete(t);
+                GridFinderBlockOutputsMemory.DestroyGridFinderBlockOutputs(t);
+                GridFinderBlockOutputsMemory.Free(t);
             }
             ArrayOfGridFinderBlockOutputs = null;
         }
@@ -454,11 +454,11 @@ namespace Pelmemex.VelnoRia.Common.ImagingProcessing
         }
         /* end public methods */
 
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool m)
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // Nothing of its own to release; every path hands over to the base so the grid finder
             // outputs are still freed.
-            if (m)
+            if (disposing)
             {
                 /* try ... finally */
                 try
