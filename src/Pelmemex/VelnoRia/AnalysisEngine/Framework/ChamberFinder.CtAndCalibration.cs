@@ -844,9 +844,8 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                 {
                     for (int nPanelCols = 0; nPanelCols < m_chipRun.chipDefinition.CamberInformation.NumOfBlocks.X; ++nPanelCols) 
                     {
-                        int dummy = 0;
                         int xMin, yMin, xMax, yMax;
-                        yMax = xMax = yMin = xMin =dummy;
+                        yMax = xMax = yMin = xMin = 0;
 
                         m_chipRun.GetImageCoordinateBoundingBoxFromBlockIndex(index,ref xMin, ref yMin,ref xMax,ref yMax);
 
