@@ -202,7 +202,7 @@ namespace Pelmemex.VelnoRia
             string szConfig = GetAnalysisConfigFile(VelnoRiaApplications.SNP);
             ChipRun run = ChipRun.Open(szFileName);
             string[] sources = run.CompositeChipRun.ChipRunFileNames;
-            C2D2DBoxData[] rows = new C2D2DBoxData[sources.Length];
+            C2D2DBoxData[] sourceRipping = new C2D2DBoxData[sources.Length];
             CZenrevioAlgFW fw;
             eAnalysisERROR err;
             for (int i = 0; i < sources.Length; i++)
@@ -217,7 +217,7 @@ namespace Pelmemex.VelnoRia
                 {
                     return sources[i] + " could not be analysed (" + err + ").";
                 }
-                rows[i] = (C2D2DBoxData)fw.APP.m_dataObjectList[fw.APP.GetDataIndexFromName("RippingResults")];
+                sourceRipping[i] = (C2D2DBoxData)fw.APP.m_dataObjectList[fw.APP.GetDataIndexFromName("RippingResults")];
             }
             fw = new CZenrevioAlgFW(szConfig, run, szFileName);
             err = InitFrameWork(fw, VelnoRiaApplications.SNP);
@@ -232,9 +232,9 @@ namespace Pelmemex.VelnoRia
                     {
                         merged.m_data[shoot, color] = new C2DBoxData(fw.APP.m_alDims);
                         merged.m_data[shoot, color].Init();
-                        for (int i = 0; i < rows.Length; i++)
+                        for (int i = 0; i < sourceRipping.Length; i++)
                         {
-                            C2DBoxData source = rows[i].m_data[shoot, color];
+                            C2DBoxData source = sourceRipping[i].m_data[shoot, color];
                             int ny = source.m_data.GetLength(1);
                             for (int x = 0; x < source.m_data.GetLength(0); x++)
                             {
