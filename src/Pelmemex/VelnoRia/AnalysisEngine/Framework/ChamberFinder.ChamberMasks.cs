@@ -211,11 +211,27 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             // and off the outline. Otherwise the first such pixel in the bounding box is used.
             System.Drawing.Point pt = new System.Drawing.Point((minX + maxX) / 2, (minY + maxY) / 2);                         
             // When no pixel inside the polygon is left off the outline, no fill is made.
-            for (int y = minY; y <= maxY && !IsFillSeed(points, mask, pt.X, pt.Y); y++)
-                for (int x = minX; x <= maxX && !IsFillSeed(points, mask, pt.X, pt.Y); x++)
-                    pt = new System.Drawing.Point(x, y);
-            if (IsFillSeed(points, mask, pt.X, pt.Y))
+            if (FindFillSeed(points, mask, minX, maxX, minY, maxY, ref pt))
                 FloodFill(pt, ref mask);
+        }
+
+        /// <summary> finds a pixel inside the polygon that is not on its outline, trying pt first </summary>
+        private bool FindFillSeed(System.Drawing.Point[] points, byte[,] mask, int minX, int maxX, int minY, int maxY, ref System.Drawing.Point pt)
+        {
+            if (IsFillSeed(points, mask, pt.X, pt.Y))
+                return true;
+            for (int y = minY; y <= maxY; y++)
+            {
+                for (int x = minX; x <= maxX; x++)
+                {
+                    if (IsFillSeed(points, mask, x, y))
+                    {
+                        pt = new System.Drawing.Point(x, y);
+                        return true;
+                    }
+                }
+            }
+            return false;
         }
 
         /// <summary> true when (x, y) is inside the mask, not on an outline and inside the polygon </summary>
