@@ -67,9 +67,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 				// rebuilt on next use.
 				if (m_nOpID != value)
 				{
-					m_Histograms = null;
-					m_RatioHistograms = null;
-					m_DiffHistograms = null;
+					ClearHistogramCaches();
 				}
 				m_nOpID = value;
 			}
@@ -77,28 +75,31 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 
 		public PoissonStatistics(int nTotalNumChamber)
 		{
-			m_nTotalNumChamber = nTotalNumChamber;
-			// Five times the chamber count, with a floor of 10000; e.g. 765 chambers give 10000
-			// and 4000 chambers give 20000.
-			nProbabilityHistSize = Math.Max(nMinProbabilityHistSize, nTotalNumChamber * 5);
+			TotalNumChamber = nTotalNumChamber;
 		}
 
 		public int TotalNumChamber
 		{
 			get { return m_nTotalNumChamber; }
 			// Changing this clears the caches and resizes the histogram, so histograms are rebuilt
-			// on next use.
+			// on next use. The size is five times the chamber count, with a floor of 10000; e.g.
+			// 765 chambers give 10000 and 4000 chambers give 20000.
 			set
 			{
 				if (m_nTotalNumChamber != value)
 				{
-					m_Histograms = null;
-					m_RatioHistograms = null;
-					m_DiffHistograms = null;
+					ClearHistogramCaches();
 				}
 				m_nTotalNumChamber = value;
 				nProbabilityHistSize = Math.Max(nMinProbabilityHistSize, value * 5);
 			}
+		}
+
+		private void ClearHistogramCaches()
+		{
+			m_Histograms = null;
+			m_RatioHistograms = null;
+			m_DiffHistograms = null;
 		}
 
 		public int CalculatePoissonCorrectedCount(int nNumHits)
