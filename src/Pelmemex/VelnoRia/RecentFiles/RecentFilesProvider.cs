@@ -6,7 +6,6 @@ namespace Pelmemex.VelnoRia.RecentFiles
     using System.Configuration;
     using System.Diagnostics;
     using System.IO;
-    using System.Reflection;
     using System.Windows.Forms;
 
     /// <summary>
