@@ -125,33 +125,36 @@ namespace Pelmemex.VelnoRia.Tests
                     selection.Add(new Point(c, r));
                 }
             }
-            Thread sta = new Thread(() =>
+            OnStaThread(() =>
             {
                 handler.CopyDataItemsToClipboard(selection);
                 handler.ClearItemData();
                 result = handler.ProcessClipboard(selection);
             });
-            sta.SetApartmentState(ApartmentState.STA);
-            sta.Start();
-            sta.Join();
 
             Assert.Equal(PasteHandlerResult.eSuccess, result);
             Assert.Equal(12.0, ct.DataArray[1, 2]);
             Assert.Equal("n01", name.DataArray[0, 1]);
 
             // two stacked labels take the rows below them in turn; a trailing odd row is left out
-            sta = new Thread(() =>
+            OnStaThread(() =>
             {
                 System.Windows.Forms.Clipboard.SetText("Ct\nName\n1\t2\t3\na\tb\tc\n4\t5\t6\n");
                 result = handler.ProcessClipboard(new List<Point> { new Point(0, 0) });
             });
-            sta.SetApartmentState(ApartmentState.STA);
-            sta.Start();
-            sta.Join();
 
             Assert.Equal(PasteHandlerResult.eSuccess, result);
             Assert.Equal(3.0, ct.DataArray[0, 2]);
             Assert.Equal("b", name.DataArray[0, 1]);
+        }
+
+        // the clipboard needs a single-threaded apartment
+        private static void OnStaThread(ThreadStart work)
+        {
+            Thread sta = new Thread(work);
+            sta.SetApartmentState(ApartmentState.STA);
+            sta.Start();
+            sta.Join();
         }
     }
 }
