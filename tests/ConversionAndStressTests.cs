@@ -45,6 +45,11 @@ namespace Pelmemex.VelnoRia.Tests
             Assert.Equal("FAM_003.tif", ((Pelmemex.VelnoRia.DataModel.Images.BMImage)converted.ImageDataArrayList[1]).FileName);
             Assert.True(File.Exists(Path.Combine(target, "Data", "ROX_003.tif")));
             Assert.False(converted.ConvertToEndPoint(NewFolder("again"), ref error));
+
+            // a conversion into a folder that holds a run fails and leaves that run as it was
+            Assert.False(ChipRun.Open(bml).ConvertToEndPoint(target, ref error));
+            Assert.True(File.Exists(Path.Combine(target, "ChipRun.bml")));
+            Assert.True(File.Exists(Path.Combine(target, "Data", "ROX_003.tif")));
         }
 
         // a SNP run whose samples are named with two tags and assays in two tagged copies becomes a run with one

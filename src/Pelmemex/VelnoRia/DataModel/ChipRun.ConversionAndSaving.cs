@@ -52,6 +52,8 @@ namespace Pelmemex.VelnoRia.DataModel
             }
 
             string outputDataDirectory = System.IO.Path.Combine(szOutputDirectory, "Data");
+            // only what this conversion writes is cleaned up; a run already in the folder stays
+            bool bOutputWritten = bSucceedTest;
             if (bSucceedTest)
             {
                 if (!System.IO.Directory.Exists(szOutputDirectory))
@@ -85,7 +87,7 @@ namespace Pelmemex.VelnoRia.DataModel
             }
 
             // clean up directory
-            if (!bSucceedTest)
+            if (!bSucceedTest && bOutputWritten)
             {
                 CleanOutputDirectory(szOutputDirectory, outputDataDirectory);
             }
@@ -737,13 +739,18 @@ namespace Pelmemex.VelnoRia.DataModel
 			objChipRun.StartTime = DateTime.Now;
 			objChipRun.EndTime = DateTime.Now;
 
-			ChipRun.SaveAs(objChipRun, szFileName);
-
-			objChipRun.iNumOfImageData = iOldNum;
-			objChipRun.ImageDataArrayList = OldList;
-			objChipRun.SystemID = szOldSystemID;
-			objChipRun.StartTime = OldStartTime;
-			objChipRun.EndTime = OldEndTime;
+			try
+			{
+				ChipRun.SaveAs(objChipRun, szFileName);
+			}
+			finally
+			{
+				objChipRun.iNumOfImageData = iOldNum;
+				objChipRun.ImageDataArrayList = OldList;
+				objChipRun.SystemID = szOldSystemID;
+				objChipRun.StartTime = OldStartTime;
+				objChipRun.EndTime = OldEndTime;
+			}
 			return true;
 		}
 
