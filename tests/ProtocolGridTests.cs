@@ -84,6 +84,44 @@ namespace Pelmemex.VelnoRia.Tests
             Assert.False(valid);
         }
 
+        static T Field<T>(object control, string name)
+        {
+            return (T)control.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(control);
+        }
+
+        // The slice editors as the slice dialog uses them: a SMART_TIME capture (taken within the slice's time)
+        // is shown as "At the end of slice", and decimal durations, which validation accepts, are applied
+        [Fact]
+        public void SliceEditors_ShowSmartTimeAsAtTheEnd_ApplyDecimalDurations()
+        {
+            // a protocol of an instrument whose configuration defines no ramp rates
+            ProtocolModelTemplate model = new ProtocolModelTemplate();
+            typeof(ProtocolModelTemplate).GetField("systemConfiguration", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(model, new Pelmemex.VelnoRia.Common.ProtocolSystemConfiguration());
+            ProtocolSliceTemplate slice = new ProtocolSliceTemplate();
+            slice.CaptureImage = true;
+            slice.ImageCaptureMode = eCaptureMode.SMART_TIME;
+            slice.CaptureImageType = ProtocolSliceTemplate.CaptureImageInterval.EndOfSlice;
+            using (SlicePropertiesBase editor = new SlicePropertiesBase(model))
+            {
+                editor.CurrentSlice = slice;
+                Assert.Equal("At the end of slice", Field<ComboBox>(editor, "cbCaptureImageAt").SelectedItem);
+                Assert.True(editor.ApplyChangesToSlice());
+                Assert.Equal(eCaptureMode.SMART_TIME, slice.ImageCaptureMode);
+            }
+
+            ProtocolSliceTemplate melt = new ProtocolSliceTemplate();
+            melt.TempIncrementEndSlice = new ProtocolSliceTemplate();
+            using (MeltingSliceProperties editor = new MeltingSliceProperties(model))
+            {
+                editor.CurrentSlice = melt;
+                Field<TextBox>(editor, "sliceDuration").Text = "25.5";
+                Field<TextBox>(editor, "sliceIncDuration").Text = "3.2";
+                Assert.True(editor.ApplyChangesToSlice());
+                Assert.Equal(26, melt.Duration);
+                Assert.Equal(3, melt.TempIncrementEndSlice.Duration);
+            }
+        }
+
         [Fact]
         public void LagrangeQ4_PutsTheCornersWhereTheyWereSet()
         {

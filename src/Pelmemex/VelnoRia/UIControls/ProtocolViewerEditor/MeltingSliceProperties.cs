@@ -69,11 +69,11 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
       InitializeComponent();
 
       // The add order fixes the indices that LoadSliceProperties and ApplyChangesToSlice use: 0
-      // and 1 pair with EXPERT_TIME, 2 and 3 with SMART_TIME.
-      this.cbCaptureImageAt.Items.Add(strEndofSlice);
-      this.cbCaptureImageAt.Items.Add(strEndofSegment);
+      // and 1 pair with EXPERT_TIME (image after the slice's time), 2 and 3 with SMART_TIME (within it).
       this.cbCaptureImageAt.Items.Add(strAfterEndofSlice);
       this.cbCaptureImageAt.Items.Add(strAfterEndofSegment);
+      this.cbCaptureImageAt.Items.Add(strEndofSlice);
+      this.cbCaptureImageAt.Items.Add(strEndofSegment);
 
       this.cbCaptureImageAt.SelectedIndex = 0;
     }
@@ -111,7 +111,7 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
       checkCaptureImage.Checked = slice.CaptureImage;
       sliceTempInc.Text = slice.TemperatureIncrement.ToString();
 
-      // Any mode other than EXPERT_TIME maps to the "After" entries, 2 or 3.
+      // Any mode other than EXPERT_TIME maps to the "At" entries, 2 or 3.
       if (slice.ImageCaptureMode == eCaptureMode.EXPERT_TIME)
       {
         if (slice.CaptureImageType == ProtocolSliceTemplate.CaptureImageInterval.EndOfSlice)
@@ -246,17 +246,17 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
       {
         try
         {
-          // Assignments run in order; if one text fails to convert, those before it stay applied
-          // and the rest keep their old values. Durations convert as Int32, so a decimal entry
-          // stops here.
+          // Assignments run in order; if one text fails to convert, those before it stay applied,
+          // the rest keep their old values and the slice is not applied. A decimal duration, which
+          // validation accepts, is rounded to whole seconds.
           currentSlice.Temperature = Convert.ToDouble(sliceTemp.Text);
-          currentSlice.Duration = Convert.ToInt32(sliceDuration.Text);
+          currentSlice.Duration = Convert.ToInt32(Convert.ToDouble(sliceDuration.Text));
           currentSlice.TempIncrementEndSlice.Temperature = Convert.ToDouble(sliceEndTemp.Text);
-          currentSlice.TempIncrementEndSlice.Duration = Convert.ToInt32(sliceIncDuration.Text);
+          currentSlice.TempIncrementEndSlice.Duration = Convert.ToInt32(Convert.ToDouble(sliceIncDuration.Text));
           currentSlice.TemperatureIncrement = Convert.ToDouble(sliceTempInc.Text);
 
         }
-        catch { }
+        catch { return false; }
       }
 
       return true;

@@ -83,14 +83,14 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
             InitializeComponent();
 
             // get component strings that needed to be localized.
-            cbCaptureImageAt.Items.Add(strEndofSlice);
+            cbCaptureImageAt.Items.Add(strAfterEndofSlice);
             // The item order is the index mapping shared by LoadSliceProperties and
             // ApplyChangesToSlice: 0 = EXPERT_TIME/EndOfSlice, 1 = EXPERT_TIME/EndOfSegment, 2 =
-            // SMART_TIME/EndOfSlice, 3 = SMART_TIME/EndOfSegment. Reordering these lines changes
-            // what gets saved.
-            cbCaptureImageAt.Items.Add(strEndofSegment);
-            cbCaptureImageAt.Items.Add(strAfterEndofSlice);
+            // SMART_TIME/EndOfSlice, 3 = SMART_TIME/EndOfSegment. An EXPERT_TIME image is taken
+            // after the slice's time, a SMART_TIME one within it (ProtocolModelTemplate.GetExpertTimeModel).
             cbCaptureImageAt.Items.Add(strAfterEndofSegment);
+            cbCaptureImageAt.Items.Add(strEndofSlice);
+            cbCaptureImageAt.Items.Add(strEndofSegment);
 
             // Default selection, so applying without touching the combo saves index 0 (EXPERT_TIME/EndOfSlice).
             cbCaptureImageAt.SelectedIndex = 0;
@@ -301,13 +301,14 @@ namespace Pelmemex.VelnoRia.UIControls.ProtocolViewerEditor
             {
                 // Both values share one try. A bad temperature also skips the duration, while a
                 // bad duration leaves the already written temperature in place. Both conversions
-                // use the current culture's number format.
+                // use the current culture's number format; a decimal duration, which validation
+                // accepts, is rounded to whole seconds.
                 currentSlice.Temperature = Convert.ToDouble(sliceTemp.Text);
-                currentSlice.Duration = Convert.ToInt32(sliceDuration.Text);
+                currentSlice.Duration = Convert.ToInt32(Convert.ToDouble(sliceDuration.Text));
             }
             catch ( Exception )
             {
-                ; // don't apply if there is an improper format
+                return false; // not applied: an improper format
             }
 
             return true;
