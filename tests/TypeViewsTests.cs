@@ -16,7 +16,7 @@ namespace Pelmemex.VelnoRia.Tests
     [Collection("AppPaths")]
     public class TypeViewsTests
     {
-        private static ChipRunEngine Analysed(RunParameters p, string name, string ntc = null)
+        private static ChipRunEngine Analysed(RunParameters p, string name, string ntc = null, string config = null)
         {
             string bml = InstrumentRun.Write(p, Path.Combine(Path.GetTempPath(), "TypeViewsTests_" + Guid.NewGuid().ToString("N"), name));
             if (ntc != null)
@@ -26,7 +26,7 @@ namespace Pelmemex.VelnoRia.Tests
             }
             ChipRunEngine engine = new ChipRunEngine();
             engine.InitializeEngine();
-            engine.SetData(GlobalDataGroupNames.ANALYSIS_CONFIG_FILE, "", EngineAnalysisTests.ConfigFile());
+            engine.SetData(GlobalDataGroupNames.ANALYSIS_CONFIG_FILE, "", config ?? EngineAnalysisTests.ConfigFile());
             string error;
             Assert.Equal(0, engine.LoadFile(bml, out error));
             Assert.Equal(0, engine.PerformAnalysis());
@@ -73,6 +73,45 @@ namespace Pelmemex.VelnoRia.Tests
                 object map;
                 engine.GetDataAt(ChipRunEngine.CMD_GetHeatMapData, ChipRunEngine.DATA_CALL, "", out map);
                 Assert.Equal("AG", ((HeatMapData)map).HeatMapDataItems[5 * 12].ValueLabel);
+            }
+            finally
+            {
+                engine.DeinitializeEngine();
+            }
+        }
+
+        // with an SNP analysis file whose auto calls need a confidence of 80, a chamber between two clusters
+        // (confidence about 73) is no call and the others keep their calls
+        [Fact]
+        public void SnpAutoCallBelowTheMinimumConfidenceIsNoCall()
+        {
+            string config = Path.Combine(Path.GetTempPath(), "TypeViewsTests_" + Guid.NewGuid().ToString("N"), "SNP");
+            string shipped = Path.Combine(Path.GetDirectoryName(EngineAnalysisTests.ConfigFile()), "SNP");
+            Directory.CreateDirectory(config);
+            File.Copy(Path.Combine(shipped, "Presentation.xml"), Path.Combine(config, "Presentation.xml"));
+            string xml = File.ReadAllText(Path.Combine(shipped, "SNP.xml"));
+            string minimum = "Name=\"MinimumConfidence\" DataType=\"double\" Value=\"";
+            int auto = xml.IndexOf(minimum) + minimum.Length; // the first is AutoSNPCalling's "0.5"
+            File.WriteAllText(Path.Combine(config, "SNP.xml"), xml.Remove(auto, 3).Insert(auto, "80"));
+
+            RunParameters p = new RunParameters { Application = VelnoRiaApplications.SNP, ReporterDyes = new[] { "FAM", "VIC" }, Cycles = 1, FirstCycle = 40 };
+            for (int x = 0; x < 12; x++)
+                for (int y = 0; y < 11; y++)
+                {
+                    p.Chamber(x, y).Ct = 20;
+                    p.Chamber(x, y).Ratio = y < 4 ? 0.9 : y < 8 ? 0.5 : 0.1;
+                }
+            p.Chamber(3, 1).Ratio = 0.7;
+            ChipRunEngine engine = Analysed(p, "snp", "NTC", Path.Combine(config, "SNP.xml"));
+            try
+            {
+                object o;
+                engine.GetData(GECommand.CMD_GetFrameWorkObject, "", out o);
+                CZenrevioAlgFW fw = (CZenrevioAlgFW)o;
+                C2DInt calls = (C2DInt)fw.APP.m_dataObjectList[fw.APP.GetDataIndexFromName("SNPAutoCalls")];
+                Assert.Equal(4, calls.m_data[3, 1]);
+                Assert.Equal(0, calls.m_data[4, 1]);
+                Assert.Equal(1, calls.m_data[3, 5]);
             }
             finally
             {

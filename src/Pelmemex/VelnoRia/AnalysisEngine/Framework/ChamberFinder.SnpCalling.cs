@@ -783,10 +783,8 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
 						}
 						else
 						{
-							// This tests the value already in the output grid, not the label.
-							// After the initialization that value is 4, so for a chamber visited
-							// once this branch is not taken and the threshold is not applied here.
-							if (snpAutoCalls.m_data[x, y] != 4 && snpAutoCalls.m_data[x, y] != 5 && snpAutoCalls.m_data[x, y] != 3)
+							// Genotype labels (not NTC, no call or invalid) need the minimum confidence.
+							if (label != 4 && label != 5 && label != 3)
 							{
 								// Apply threshold on confidence level to decide which chambers to consider
 								if (snpAutoCallsConfidence.m_data[x, y] >= dMinimumAutoThre)
