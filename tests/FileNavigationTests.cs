@@ -108,6 +108,32 @@ namespace Pelmemex.VelnoRia.Tests
             m_Controller.RedoCall();
             Assert.Equal(2, Value("2,3"));
             EventHub.RemoveHandler(FrameworkEvent.SelectionChangedReflect, onReflect);
+
+            // Redo to a time stamp takes the state it replays off the redo stack
+            m_Controller.UndoCall();
+            int redo = m_Controller.UndoMemento.CountRedo;
+            m_Controller.RedoCall(m_Controller.UndoMemento.PeekRedo().TimeStamp);
+            Assert.Equal(redo - 1, m_Controller.UndoMemento.CountRedo);
+
+            // a handler whose closure only the hub refers to is still called after a collection
+            List<SelectionEventArgs> once = new List<SelectionEventArgs>();
+            SubscribeOnce(once);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            EventHub.Fire(this, FrameworkEvent.ChangeSelection, new SelectionEventArgs("Details", keys));
+            Assert.Single(once);
+        }
+
+        // subscribed in a method of its own, so that nothing but the hub refers to the handler; it removes itself
+        private static void SubscribeOnce(List<SelectionEventArgs> reflected)
+        {
+            ChangeSelectionEvent handler = null;
+            handler = delegate(object sender, SelectionEventArgs ea)
+            {
+                reflected.Add(ea);
+                EventHub.RemoveHandler(FrameworkEvent.SelectionChangedReflect, handler);
+            };
+            EventHub.AddHandler(FrameworkEvent.SelectionChangedReflect, handler);
         }
 
         private object Value(string szKey)

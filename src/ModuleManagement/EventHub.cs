@@ -124,6 +124,8 @@ namespace ModuleManagement
     {
         private WeakReference target = null;
         private System.Reflection.MethodBase method = null;
+        // a compiler-made closure, which only the delegate refers to, lives as long as this entry
+        private object closure = null;
 
         public WeakReference Target
         {
@@ -144,8 +146,11 @@ namespace ModuleManagement
             {
                 method = del.Method;
                 // Only the target is held weakly; the MethodBase is held strongly, which does not
-                // keep the subscriber alive.
+                // keep the subscriber alive. A closure's target is also held strongly, else it
+                // would be collected while subscribed.
                 target = new WeakReference(del.Target);
+                if (del.Target != null && Attribute.IsDefined(del.Target.GetType(), typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute)))
+                    closure = del.Target;
             }
         }
 

@@ -952,14 +952,15 @@ namespace Pelmemex.VelnoRia
             }
 
             ModuleManagement.ViewNavigationState vns = m_undoMemento.PeekRedo();
-            // States are redone from the top until the one stamped with dt is on top.
+            // States are redone from the top until the one stamped with dt is on top, and then
+            // that state is redone too.
             while (vns != null && vns.TimeStamp != dt)
             {
                 RedoCall();
                 vns = m_undoMemento.PeekRedo();
             }
 
-            RedoCall(vns);
+            RedoCall();
         }
 
         /// <summary>
