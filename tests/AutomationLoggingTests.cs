@@ -160,6 +160,10 @@ namespace Pelmemex.VelnoRia.Tests
             using (AutoExposureManagedLayer layer = new AutoExposureManagedLayer(96, 96, 16, 5))
             {
                 layer.SetChamberInfo(chip);
+                // an image of another bit depth is refused and not stacked
+                BMImage eightBit = ChipImage(6);
+                eightBit.BitsPerColorPlane = 8;
+                Assert.False(layer.InsertBMImageData(eightBit));
                 foreach (int blur in new int[] { 4, 0, 2, 5, 6 })
                     layer.InsertBMImageData(ChipImage(blur));
                 Assert.Equal(AutoFocuserManagedLayer.EAutoFocuserResults.eNoError, layer.RunWithImageStack());

@@ -213,13 +213,8 @@ namespace Pelmemex.VelnoRia.Common.ImagingProcessing
                     BMImageStack[indexI] = bmImageStack[indexI];
                 }
             }
-            // The image is stored and counted before any checks, so a call that returns false
-            // still leaves the image in the stack.
-            BMImageStack[DynamicImageStackHeight] = bmImg;
-            DynamicImageStackHeight++;
-
-            // Any image whose width or height differs from the constructor's values is rejected,
-            // even though it was already inserted.
+            // Any image whose width or height differs from the constructor's values is rejected
+            // and not stored.
             if (bmImg.size.Width == Width &&
                 bmImg.size.Height == Height)
             {
@@ -240,6 +235,8 @@ namespace Pelmemex.VelnoRia.Common.ImagingProcessing
                     MicronsPerPixelX = bmImg.PixelResolution.X;
                     MicronsPerPixelY = bmImg.PixelResolution.Y;
                 }
+                BMImageStack[DynamicImageStackHeight] = bmImg;
+                DynamicImageStackHeight++;
                 return true;
             }
             else
