@@ -29,6 +29,7 @@ namespace ModuleManagement
         /// </summary>
 		public ModuleItem()
 		{
+			m_ModuleIdentity = new ModuleIdentityAttribute();
 			m_szAssociationID = string.Empty;
 		}
 

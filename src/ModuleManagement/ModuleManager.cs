@@ -288,8 +288,8 @@ namespace ModuleManagement
 		}
 
 		/// <summary>
-		/// Only reports whether an instance with a matching ID, compared ignoring case, is cached;
-		/// nothing is removed or uninitialised.
+		/// Removes the cached instance with a matching ID, compared ignoring case; it is not
+		/// uninitialised.
 		/// </summary>
 		public bool DeleteModule(string szModuleInstanceID)
 		{
@@ -303,6 +303,8 @@ namespace ModuleManagement
 				if ( string.Compare(item.ModuleInstanceID, szModuleInstanceID, true, System.Threading.Thread.CurrentThread.CurrentCulture) == 0 )
 				{
 					bDeleted = true;
+					modules.Remove(item);
+					break;
 				}
 			}
 
