@@ -1389,7 +1389,9 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                     if (!Pelmemex.VelnoRia.DataModel.Protocol.Templates.ProtocolSegmentExtractor.MCAProtocolExtractionRequired(ChipRunObject))
                     {
                         UpdateSampleInfo();
-                        m_appDefinition.UpdateResultsFromAlgorithmName("RawCalculation");
+                        err = m_appDefinition.UpdateResultsFromAlgorithmName("RawCalculation");
+                        if (err != ErrorHandle.eAnalysisERROR.ALGO_NO_ERROR)
+                            return err;
 
                         //Update the chip run saved after ide update
                         m_chipRun.IsModified = true;
@@ -2001,14 +2003,14 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
                         int flipX = 0;
                         int flipY = 0;
                         int index = m_chipRun.chipDefinition.CamberInformation.PositionsOfXChambersPerBlock[i];
-                        Pelmemex.VelnoRia.Common.Utilities.RotateCoordinateIndex(index, 0, m_chipRun.chipDefinition.CamberInformation.NumOfYDetectableChambersPerBlock, 1, m_chipRun.CCDCamera.ImageRotationRelatedToChipDefinition, ref blockX, ref blockY, ref flipX, ref flipY);
+                        Pelmemex.VelnoRia.Common.Utilities.RotateCoordinateIndex(index, 0, m_chipRun.chipDefinition.CamberInformation.NumOfXDetectableChambersPerBlock, 1, m_chipRun.CCDCamera.ImageRotationRelatedToChipDefinition, ref blockX, ref blockY, ref flipX, ref flipY);
                         
-                        // Depending on the flip reported by the rotation helper, the Y or the X
-                        // result of the rotated index is sent.
+                        // Depending on the flip reported by the rotation helper, the X or the Y
+                        // result of the rotated index is sent: X while the rotated Y extent stays 1.
                         if (flipY == 1)
-                            ii = blockY;
-                        else
                             ii = blockX;
+                        else
+                            ii = blockY;
                         prerequisites.Add(ii);
                     }
                 }
