@@ -23,15 +23,12 @@ namespace Logger
             }
 
         /// <summary>
-        /// Hashes by name when one is set, otherwise by ID.
+        /// One hash code for every entry: Equals matches on the ID or on the name, so two equal
+        /// entries may differ in either.
         /// </summary>
         public override int GetHashCode()
             {
-            if (Name != null)
-                {
-                return Name.GetHashCode();
-                }
-            return ID.GetHashCode();
+            return 0;
             }
 
         public bool Equals(LogThreadID other)
