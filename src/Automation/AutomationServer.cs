@@ -164,7 +164,7 @@ namespace Automation {
 			clientProvider.Next = new ResponseBufferSinkProvider();
 			// Server provider 
 			BinaryServerFormatterSinkProvider serverProvider = new BinaryServerFormatterSinkProvider();
-			serverProvider.TypeFilterLevel = TypeFilterLevel.Full;
+			serverProvider.TypeFilterLevel = TypeFilterLevel.Low;
 
 			// Properties
 
