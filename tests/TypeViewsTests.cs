@@ -33,9 +33,8 @@ namespace Pelmemex.VelnoRia.Tests
             return engine;
         }
 
-        // the call map shows an SNP run's call symbols, and only SNP and melting curve runs keep it
-        [Fact]
-        public void CallMapShowsTheSnpCalls()
+        // an SNP run whose image rows 0-3, 4-7 and 8-10 have the ratios 0.9, 0.5 and 0.1 (row 11 stays empty)
+        private static RunParameters ThreeGenotypeSnpRun()
         {
             RunParameters p = new RunParameters { Application = VelnoRiaApplications.SNP, ReporterDyes = new[] { "FAM", "VIC" }, Cycles = 1, FirstCycle = 40 };
             for (int x = 0; x < 12; x++)
@@ -44,6 +43,14 @@ namespace Pelmemex.VelnoRia.Tests
                     p.Chamber(x, y).Ct = 20;
                     p.Chamber(x, y).Ratio = y < 4 ? 0.9 : y < 8 ? 0.5 : 0.1;
                 }
+            return p;
+        }
+
+        // the call map shows an SNP run's call symbols, and only SNP and melting curve runs keep it
+        [Fact]
+        public void CallMapShowsTheSnpCalls()
+        {
+            RunParameters p = ThreeGenotypeSnpRun();
             ChipRunEngine engine = Analysed(p, "snp", "NTC");
             try
             {
@@ -94,13 +101,7 @@ namespace Pelmemex.VelnoRia.Tests
             int auto = xml.IndexOf(minimum) + minimum.Length; // the first is AutoSNPCalling's "0.5"
             File.WriteAllText(Path.Combine(config, "SNP.xml"), xml.Remove(auto, 3).Insert(auto, "80"));
 
-            RunParameters p = new RunParameters { Application = VelnoRiaApplications.SNP, ReporterDyes = new[] { "FAM", "VIC" }, Cycles = 1, FirstCycle = 40 };
-            for (int x = 0; x < 12; x++)
-                for (int y = 0; y < 11; y++)
-                {
-                    p.Chamber(x, y).Ct = 20;
-                    p.Chamber(x, y).Ratio = y < 4 ? 0.9 : y < 8 ? 0.5 : 0.1;
-                }
+            RunParameters p = ThreeGenotypeSnpRun();
             p.Chamber(3, 1).Ratio = 0.7;
             ChipRunEngine engine = Analysed(p, "snp", "NTC", Path.Combine(config, "SNP.xml"));
             try
