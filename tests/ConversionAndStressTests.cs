@@ -50,6 +50,14 @@ namespace Pelmemex.VelnoRia.Tests
             Assert.False(ChipRun.Open(bml).ConvertToEndPoint(target, ref error));
             Assert.True(File.Exists(Path.Combine(target, "ChipRun.bml")));
             Assert.True(File.Exists(Path.Combine(target, "Data", "ROX_003.tif")));
+
+            // a run file that cannot be written (a folder stands in its place) fails the conversion, which takes
+            // the copied images away again
+            string blocked = NewFolder("blocked");
+            Directory.CreateDirectory(Path.Combine(blocked, "ChipRun.bml"));
+            Assert.False(ChipRun.Open(bml).ConvertToEndPoint(blocked, ref error));
+            Assert.Contains("could not be written", error);
+            Assert.False(Directory.Exists(Path.Combine(blocked, "Data")));
         }
 
         // a SNP run whose samples are named with two tags and assays in two tagged copies becomes a run with one

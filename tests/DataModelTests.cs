@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using Pelmemex.VelnoRia.DataModel;
 using Pelmemex.VelnoRia.DataModel.AnalysisDataType;
 using Pelmemex.VelnoRia.DataModel.Images;
@@ -80,6 +81,7 @@ namespace Pelmemex.VelnoRia.Tests
             image.FileName = "Data/ROX_0001.tif";
             run.ImageDataArrayList.Add(image);
             run.iNumOfImageData = 1;
+            run.SystemID = "SYS-1";
             string file = Path.Combine(dir, "ChipRun.bml");
             Assert.True(ChipRun.SaveAs(run, file));
 
@@ -93,6 +95,14 @@ namespace Pelmemex.VelnoRia.Tests
             Assert.Equal("Assay2", loaded.GetReagent(2, 1, "FAM-MGB").Name);
             Assert.Single(loaded.ImageDataArrayList);
             Assert.Equal("Data/ROX_0001.tif", ((BMImage)loaded.ImageDataArrayList[0]).FileName);
+
+            // the run's uniformity normalization is read while another reader holds its file open
+            string uniformity = Path.Combine(dir, @"Data\SYS-1_uniformityNormalization.bin");
+            Directory.CreateDirectory(Path.Combine(dir, "Data"));
+            using (FileStream fs = File.Create(uniformity))
+                new BinaryFormatter().Serialize(fs, new UniformityNormalization { SystemID = "SYS-1", Normalizations = new ArrayList() });
+            using (new FileStream(uniformity, FileMode.Open, FileAccess.Read, FileShare.Read))
+                Assert.Equal("SYS-1", ChipRun.Open(file).UniformityNormalization.SystemID);
         }
 
         [Fact]

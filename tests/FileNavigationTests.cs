@@ -122,6 +122,12 @@ namespace Pelmemex.VelnoRia.Tests
             GC.WaitForPendingFinalizers();
             EventHub.Fire(this, FrameworkEvent.ChangeSelection, new SelectionEventArgs("Details", keys));
             Assert.Single(once);
+
+            // a call made while no view is selected is applied and leaves no undo recording open
+            m_Console.Select(null);
+            EventHub.Fire(this, FrameworkEvent.ChangeUserCall, new UserCallEventArgs(1, "MANUAL SNP CALLS") { Keys = keys });
+            Assert.Equal(1, Value("4,1"));
+            Assert.Null(m_Engine.StopRecordingUndoableEvents());
         }
 
         // subscribed in a method of its own, so that nothing but the hub refers to the handler; it removes itself

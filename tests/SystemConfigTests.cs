@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Logger;
 using Pelmemex.VelnoRia.Common;
 using Pelmemex.VelnoRia.DataModel;
@@ -7,6 +8,7 @@ using Pelmemex.VelnoRia.DataModel.AcquisitionDataType;
 using Pelmemex.VelnoRia.DataModel.AnalysisResult;
 using Pelmemex.VelnoRia.DataModel.AppDataXMLWrapper;
 using Pelmemex.VelnoRia.DataModel.DatasetTransform;
+using Pelmemex.VelnoRia.DataModel.Images;
 using Pelmemex.VelnoRia.DataModel.numerics;
 using Pelmemex.VelnoRia.DataModel.Protocol.Templates;
 using Pelmemex.VelnoRia.DataModel.RexDyeNormalization;
@@ -45,7 +47,29 @@ namespace Pelmemex.VelnoRia.Tests
                 Directory.SetCurrentDirectory(Path.Combine(root, "tests"));
                 RegistryAccess.SetLocalMachineValue(RegistryAccess.SystemConfigFileName, "sysconfig");
 
+                // on a sensor wider than high, a defect list's "*" rows run to the last row and its open
+                // column range to the last column
+                string copy = Path.Combine(Path.GetTempPath(), "SystemConfigTests_" + Guid.NewGuid().ToString("N"));
+                foreach (string folder in new[] { "SystemConfig", Path.Combine("ApplicationData", "ChipDefinitions") })
+                {
+                    Directory.CreateDirectory(Path.Combine(copy, folder));
+                    foreach (string file in Directory.GetFiles(Path.Combine(root, folder)))
+                        File.Copy(file, Path.Combine(copy, folder, Path.GetFileName(file)));
+                }
+                string sysconfig = Path.Combine(copy, "SystemConfig", "sysconfig.xml");
+                File.WriteAllText(sysconfig, File.ReadAllText(sysconfig).Replace("Size_Y=\"1024\"", "Size_Y=\"512\"")
+                    .Replace("DefectivePixels=\"\"", "DefectivePixels=\"(*, 5); (3, 7:)\""));
+                XML_FILE_PATH.ApplicationFolderPath = copy;
                 SystemConfigManager manager = SystemConfigManager.GetSingleton();
+                // the program reads its configuration once; the test reads it again, from the copy
+                FieldInfo processed = typeof(SystemConfigManager).GetField("bSystemConfigProcessed", BindingFlags.Instance | BindingFlags.NonPublic);
+                processed.SetValue(manager, false);
+                Assert.Equal(1, manager.ReadSystemParameters());
+                Assert.Equal(511, ((DefectiveRectangleInfo)SystemCamera.GetSingleton().DefectiveAreas[0]).EndY);
+                Assert.Equal(1023, ((DefectiveRectangleInfo)SystemCamera.GetSingleton().DefectiveAreas[1]).EndX);
+                processed.SetValue(manager, false);
+                XML_FILE_PATH.ApplicationFolderPath = root;
+
                 Assert.Equal(1, manager.ReadSystemParameters());
                 Assert.Equal("VR-SIM-01", manager.GetSystemID());
                 Assert.Contains(manager.MonitorInputs, input => input.Type == MonitorInputType.Vacuum);

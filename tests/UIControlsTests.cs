@@ -115,6 +115,11 @@ namespace Pelmemex.VelnoRia.Tests
                 ArrayList selection = ui.GetSelection();
                 Assert.Single(selection);
                 Assert.Same(high, selection[0]);
+
+                // fitted to the height, a matrix of more rows than columns keeps every row in view
+                ui.InitMatrixArray(2, 6);
+                ui.FitToHeight();
+                Assert.True(6 * grid.GridCtrl.CellSize.Height <= grid.ClientSize.Height, grid.GridCtrl.CellSize + " in " + grid.ClientSize);
             }
         }
 

@@ -250,7 +250,11 @@ namespace Pelmemex.VelnoRia
                 index = m_szSelectionProviders.IndexOf(szSelectionProvider);
             }
             // With an empty provider name index stays 0, so the first registered provider is used.
-            // An unknown name gives -1, and indexing with it throws.
+            // An unknown name, or no provider at all, leaves nothing to broadcast to.
+            if (index < 0 || index >= m_szSelectionProviders.Count)
+            {
+                return;
+            }
             Delegate eventHandlers = m_eventHandlerList[m_szSelectionProviders[index]];
             if (eventHandlers == null)
             {
@@ -725,17 +729,22 @@ namespace Pelmemex.VelnoRia
             if (recordEvents != null)
             {
                 // The current view and the affected keys are stored with the change list, so undo
-                // and redo can navigate back and restore the selection before replaying.
+                // and redo can navigate back and restore the selection before replaying. Recording
+                // always stops; with no current view there is no state to push.
                 ModuleManagement.ViewNavigationState vns = GetCurrentViewState();
-                vns.ChangeList = recordEvents.StopRecordingUndoableEvents();
-                vns.SelectionProvider = GetSelectionProviderName(sender as ModuleManagement.IViewModule);
-                vns.Selection = GetKeyListByValueFromTable(hKeys);
-                vns.DisplayAction = "Call";
-                vns.DisplayName = "key";
-                UndoMemento.PushUndo(vns);
-                // A new user action invalidates the redo history, because redone states would be
-                // applied on top of data they were not recorded against.
-                UndoMemento.ClearRedo();
+                List<object> changeList = recordEvents.StopRecordingUndoableEvents();
+                if (vns != null)
+                {
+                    vns.ChangeList = changeList;
+                    vns.SelectionProvider = GetSelectionProviderName(sender as ModuleManagement.IViewModule);
+                    vns.Selection = GetKeyListByValueFromTable(hKeys);
+                    vns.DisplayAction = "Call";
+                    vns.DisplayName = "key";
+                    UndoMemento.PushUndo(vns);
+                    // A new user action invalidates the redo history, because redone states would
+                    // be applied on top of data they were not recorded against.
+                    UndoMemento.ClearRedo();
+                }
             }
             // always fire this event
             ModuleManagement.UserCallEventArgs ee = new ModuleManagement.UserCallEventArgs(ea.Call, ea.Parameters);

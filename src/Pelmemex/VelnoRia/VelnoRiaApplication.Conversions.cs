@@ -114,7 +114,11 @@ namespace Pelmemex.VelnoRia
             {
                 File.Copy(Path.Combine(szSourceData, image.FileName), Path.Combine(szData, image.FileName), true);
             }
-            ChipRun.SaveAs(run, szFile);
+            if (!ChipRun.SaveAs(run, szFile))
+            {
+                MessageBox.Show("Error: " + szFile + " could not be written.", AboutTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return null;
+            }
             return szFile;
         }
 

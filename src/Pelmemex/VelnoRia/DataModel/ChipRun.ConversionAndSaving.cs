@@ -84,6 +84,10 @@ namespace Pelmemex.VelnoRia.DataModel
             if (bSucceedTest)
             {
                 bSucceedTest = ChipRun.SaveAs(this, outputFilePath);
+                if (!bSucceedTest)
+                {
+                    szError = "Error: " + outputFilePath + " could not be written.\n";
+                }
             }
 
             // clean up directory
@@ -577,7 +581,7 @@ namespace Pelmemex.VelnoRia.DataModel
                     }
                 }
                 {
-                    string[] fileEntries = System.IO.Directory.GetFiles(szOutputDirectory);
+                    string[] fileEntries = System.IO.Directory.GetFileSystemEntries(szOutputDirectory);
                     if (0 == fileEntries.GetLength(0)) // it could be CMS directory which indicates a chip run 
                     {
                         System.IO.Directory.Delete(szOutputDirectory);
@@ -709,7 +713,6 @@ namespace Pelmemex.VelnoRia.DataModel
                 Trace.WriteLine(szMsg);
 
                 bIsSucceed = false;
-                throw;
             }
             finally
             {
@@ -739,9 +742,10 @@ namespace Pelmemex.VelnoRia.DataModel
 			objChipRun.StartTime = DateTime.Now;
 			objChipRun.EndTime = DateTime.Now;
 
+			Boolean bIsSucceed;
 			try
 			{
-				ChipRun.SaveAs(objChipRun, szFileName);
+				bIsSucceed = ChipRun.SaveAs(objChipRun, szFileName);
 			}
 			finally
 			{
@@ -751,7 +755,7 @@ namespace Pelmemex.VelnoRia.DataModel
 				objChipRun.StartTime = OldStartTime;
 				objChipRun.EndTime = OldEndTime;
 			}
-			return true;
+			return bIsSucceed;
 		}
 
         public static ChipRun Open(String strFileName)
@@ -779,7 +783,7 @@ namespace Pelmemex.VelnoRia.DataModel
                     string unmnormalizationFile = System.IO.Path.Combine(directory, relativeFileName);
                     if (System.IO.File.Exists(unmnormalizationFile))
                     {
-                        using (System.IO.FileStream unFileStream = new System.IO.FileStream(unmnormalizationFile, System.IO.FileMode.Open))
+                        using (System.IO.FileStream unFileStream = new System.IO.FileStream(unmnormalizationFile, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                         {
                             try
                             {

@@ -352,7 +352,7 @@ namespace Pelmemex.VelnoRia.DataModel
                     string sPath = System.IO.Path.Combine(sFolder, sUniformityFileName);
                     if (System.IO.File.Exists(sPath))
                     {
-                        using (System.IO.FileStream fstream = new System.IO.FileStream(sPath, System.IO.FileMode.Open))
+                        using (System.IO.FileStream fstream = new System.IO.FileStream(sPath, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                         {
                             try
                             {

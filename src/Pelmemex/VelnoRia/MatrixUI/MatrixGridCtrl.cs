@@ -498,14 +498,16 @@ namespace Pelmemex.VelnoRia.MatrixUI
             {
                 return zoom;
             }
-            // The height is converted to a width through the base aspect ratio, so the fit is then
-            // done by columns. The text-mode ratio replaces the shape ratio when text is shown.
+            // The height is converted to a width through the base aspect ratio and the ratio of
+            // columns to rows (outside the 20 margin pixels), so the fit by columns gives cells
+            // whose rows fill the height. The text-mode ratio replaces the shape ratio when text
+            // is shown.
             int fitheight = (int)Math.Floor(height * ((float)baseCellSize.Height / (float)baseCellSize.Width));
             if (showCellText)
             {
                 fitheight = (int)Math.Floor(height * ((float)baseCellTextSize.Height / (float)baseCellTextSize.Width));
             }
-            return FitToWidth(fitheight);
+            return FitToWidth((int)Math.Floor((fitheight - 20) * (double)matrixsize.Width / matrixsize.Height) + 20);
         }
         //-----------------------------------------
         public int FitToWidth(int width)

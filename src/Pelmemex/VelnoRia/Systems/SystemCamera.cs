@@ -165,9 +165,8 @@ namespace Pelmemex.VelnoRia.Systems
                 if ( rowOrRangeXML == "*" )
                 {
                     startRow = 0;
-                    // The "*" and open-ended row range run to ccdWidth - 1, so rows are bounded by
-                    // the sensor width passed in, not by its height.
-                    endRow = ccdWidth - 1;
+                    // The "*" and open-ended row range run to the last row, ccdHeight - 1.
+                    endRow = ccdHeight - 1;
                 }
                 else if ( rowOrRangeXML.Contains( ":" ) )
                 {
@@ -190,14 +189,14 @@ namespace Pelmemex.VelnoRia.Systems
                     // "end" or an empty end such as "3:" means the last row. Only the first ':'
                     // splits the range, so "1:2:3" fails to parse its end.
                     if ( string.Compare( endString, "end", true ) == 0 )
-                        endRow = ccdWidth - 1;
+                        endRow = ccdHeight - 1;
                     else if ( endString.Length > 0 )
                     {
                         if ( !int.TryParse( endString, out endRow ) )
                             throw new ArgumentException( string.Format( "Invalid defective pixel format in {0}. End row index is not in a numerical format", pixelSet ) );
                     }
                     else
-                        endRow = ccdWidth - 1;
+                        endRow = ccdHeight - 1;
                 }
                 else
                 {
@@ -216,10 +215,9 @@ namespace Pelmemex.VelnoRia.Systems
                 if ( colOrRangeXML == "*" )
                 {
                     startCol = 0;
-                    // Columns are bounded the other way round: "*" and open-ended column ranges
-                    // run to ccdHeight - 1. For a 2048 x 1024 sensor, "(*, 5)" covers rows 0 to
-                    // 2047 in column 5.
-                    endCol = ccdHeight - 1;
+                    // "*" and open-ended column ranges run to the last column, ccdWidth - 1. For a
+                    // 2048 x 1024 sensor, "(*, 5)" covers rows 0 to 1023 in column 5.
+                    endCol = ccdWidth - 1;
                 }
                 else if ( colOrRangeXML.Contains( ":" ) )
                 {
@@ -238,14 +236,14 @@ namespace Pelmemex.VelnoRia.Systems
                         startCol = 0;
 
                     if ( string.Compare( endString, "end", true ) == 0 )
-                        endCol = ccdHeight - 1;
+                        endCol = ccdWidth - 1;
                     else if ( endString.Length > 0 )
                     {
                         if ( !int.TryParse( endString, out endCol ) )
                             throw new ArgumentException( string.Format( "Invalid defective pixel format in {0}. End column index is not in a numerical format", pixelSet ) );
                     }
                     else
-                        endCol = ccdHeight - 1;
+                        endCol = ccdWidth - 1;
                 }
                 else
                 {

@@ -2913,17 +2913,18 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             ChamberFinder.chamberFinder.chipCorners[0].X = (int)(Chambers[0].X - iChamberWidth / 2 + .5);
             ChamberFinder.chamberFinder.chipCorners[0].Y = (int)(Chambers[0].Y - iChamberHeight / 2 + .5);
 
-            // m_iNumXWells * (m_iNumYWells - 1) is the first chamber of the last row. This assumes
-            // m_iNumXWells and m_iNumYWells equal the per-block chamber counts times the block
-            // counts, as set in the prerequisite methods.
-            ChamberFinder.chamberFinder.chipCorners[1].X = (int)(Chambers[m_iNumXWells * (m_iNumYWells - 1)].X - iChamberWidth / 2 + .5);
-            ChamberFinder.chamberFinder.chipCorners[1].Y = (int)(Chambers[m_iNumXWells * (m_iNumYWells - 1)].Y + iChamberHeight / 2 + .5);
+            // numXWells * (numYWells - 1) is the first chamber of the last row. The counts are those
+            // of Chambers: the detectable chambers per block times the block counts.
+            int numXWells = m_iNumXBlocks * iNumChambersX;
+            int numYWells = m_iNumYBlocks * iNumChambersY;
+            ChamberFinder.chamberFinder.chipCorners[1].X = (int)(Chambers[numXWells * (numYWells - 1)].X - iChamberWidth / 2 + .5);
+            ChamberFinder.chamberFinder.chipCorners[1].Y = (int)(Chambers[numXWells * (numYWells - 1)].Y + iChamberHeight / 2 + .5);
 
-            ChamberFinder.chamberFinder.chipCorners[2].X = (int)(Chambers[m_iNumXWells - 1].X + iChamberWidth / 2 + .5);
-            ChamberFinder.chamberFinder.chipCorners[2].Y = (int)(Chambers[m_iNumXWells - 1].Y - iChamberHeight / 2 + .5);
+            ChamberFinder.chamberFinder.chipCorners[2].X = (int)(Chambers[numXWells - 1].X + iChamberWidth / 2 + .5);
+            ChamberFinder.chamberFinder.chipCorners[2].Y = (int)(Chambers[numXWells - 1].Y - iChamberHeight / 2 + .5);
 
-            ChamberFinder.chamberFinder.chipCorners[3].X = (int)(Chambers[m_iNumXWells * m_iNumYWells - 1].X + iChamberWidth / 2 + .5);
-            ChamberFinder.chamberFinder.chipCorners[3].Y = (int)(Chambers[m_iNumXWells * m_iNumYWells - 1].Y + iChamberHeight / 2 + .5);
+            ChamberFinder.chamberFinder.chipCorners[3].X = (int)(Chambers[numXWells * numYWells - 1].X + iChamberWidth / 2 + .5);
+            ChamberFinder.chamberFinder.chipCorners[3].Y = (int)(Chambers[numXWells * numYWells - 1].Y + iChamberHeight / 2 + .5);
 
             int[] chipCorners = new int[8];
 

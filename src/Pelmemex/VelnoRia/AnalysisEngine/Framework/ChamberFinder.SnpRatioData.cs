@@ -519,7 +519,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework {
 				double[][] NTCData = null;
 				AssayClusterInfo snpInfoInDatabase = null;
 				// convert the data to double arrays. Remove data from bad chambers. Subtract NTC, etc
-				if (!ClusteringPreProcessing(snp, assayChambersIterator, numPointsTotal, snpRatioData, sampleType, snpManualCalls, snpClusterModel, badChamberDataExists, badChambers, snpInfoInDatabase, ref dataPoints, ref numNTC, ref NTCData, useAssayDatabase, assayDatabase)) {
+				if (!ClusteringPreProcessing(snp, assayChambersIterator, numPointsTotal, snpRatioData, sampleType, snpManualCalls, snpClusterModel, badChamberDataExists, badChambers, ref snpInfoInDatabase, ref dataPoints, ref numNTC, ref NTCData, useAssayDatabase, assayDatabase)) {
 					// Returning false skips clustering for this assay. ForEachAssay still advances
 					// the index, so snp stays aligned with the iterator order.
 					return false; // next assay
@@ -578,7 +578,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework {
 		private bool ClusteringPreProcessing(int snp, AssayChambersIterator assayChambersIterator, int numPointsTotal, 
 		                                       C1D2DDouble snpRatioData, C2DString sampleType, C2DInt snpManualCalls,
 		                                       C2DClusterModel snpClusterModel, bool badChamberDataExists, C2DBool badChambers,
-		                                       AssayClusterInfo snpInfoInDatabase, ref double[][] dataPoints, ref int numNTC, ref double[][] NTCData,
+		                                       ref AssayClusterInfo snpInfoInDatabase, ref double[][] dataPoints, ref int numNTC, ref double[][] NTCData,
 		                                       bool useAssayDatabase, AssayClassifiers assayDatabase) 
 		{
 			// 1. calculate mean of all NTCs: where does the cluster for NTCs lie? NTC mean gets subracted from all points in defining dataPoints for clustering.

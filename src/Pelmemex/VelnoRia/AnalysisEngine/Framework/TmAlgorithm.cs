@@ -598,8 +598,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
             C2D2DDouble origionalDerivative)
         {
 
-            // Returns without touching fData on multi-block chips, so the derivative that follows
-            // would use whatever fData was left from before.
+            // On multi-block chips fData is filled unsmoothed, in the block layout of GetFData.
             GaussianFiltering(ratio, currentProbeIndx, currentAssayIndx);  //smoothing fData            
 
 
@@ -1256,6 +1255,7 @@ namespace Pelmemex.VelnoRia.AnalysisEngine.Framework
         {
             if (chipRun.GetBlockCount() > 1)
             {
+                GetFData(ratio, c, x);
                 return;
             }
             fData = new double[numberOfYWells, numberOfCycles];
